@@ -1,0 +1,160 @@
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Text;
+using System.Threading;
+
+namespace Aid4Mail5.Model
+{
+    /// <summary>
+    /// Starts the helper process and reads its output on background threads for
+    /// A4MFolderTreeConsoleModel.
+    /// </summary>
+    class A4MFolderTreeConsoleThread : BaseThread
+    {
+        private A4MFolderTreeConsoleModel _a4MFolderTreeConsoleModel;
+
+        public A4MFolderTreeConsoleThread(A4MFolderTreeConsoleModel a4MQueryConsoleModel)
+        {
+            _a4MFolderTreeConsoleModel = a4MQueryConsoleModel;
+        }
+        /// <summary>
+        /// Returns false when a process is already attached or the executable cannot be started.
+        /// </summary>
+        public Boolean Init(bool use64)
+        {
+            Boolean output = true;
+
+            // If A4M console process is not running yet.
+            if (_a4MFolderTreeConsoleModel._processA4MConsole == null)
+            {
+                // Start console process with redirected standard input, output and error.
+                ProcessStartInfo startInfo = new ProcessStartInfo
+                {
+                    CreateNoWindow = true,
+                    FileName = use64 ? App.A4M64ExeName : App.A4M32ExeName,
+                    RedirectStandardError = true,
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true,
+                    UseShellExecute = false,
+                    StandardOutputEncoding = System.Text.Encoding.UTF8,
+                    StandardErrorEncoding = System.Text.Encoding.UTF8
+                };
+
+                try
+                {
+                    _a4MFolderTreeConsoleModel._processA4MConsole = Process.Start(startInfo);
+                    _a4MFolderTreeConsoleModel.ProcessConsoleEvent(null, A4MCommandValues.CommandA4MConsoleProcessStarted);
+                }
+                catch (Win32Exception)
+                {
+                    output = false;
+                }
+            }
+            else
+            {
+                output = false;
+            }
+
+            return output;
+        }
+
+        /// <summary>
+        /// Drains standard error so the helper never blocks on a full pipe; the lines are
+        /// discarded.
+        /// </summary>
+        public override void RunThreadError()
+        {
+            while (!_a4MFolderTreeConsoleModel._processA4MConsole.HasExited)
+            {
+                while (_a4MFolderTreeConsoleModel._processA4MConsole.StandardError.ReadLine() != null)
+                {
+                    // Do nothing.
+                }
+                Thread.Sleep(10);
+            }
+            // Reads whatever is left in the pipe once the process has exited.
+            do
+            {
+                // Do nothing.
+            } while (_a4MFolderTreeConsoleModel._processA4MConsole.StandardError.ReadLine() != null);
+        }
+        /// <summary>
+        /// Reads standard output in three phases: until Initializing, then command replies until
+        /// Finalizing, then remaining lines until exit.
+        /// </summary>
+        public override void RunThreadOutput()
+        {
+            try
+            {
+                string result;
+                while (!_a4MFolderTreeConsoleModel._processA4MConsole.HasExited
+                    && (result = _a4MFolderTreeConsoleModel._processA4MConsole.StandardOutput.ReadLine()) != null)
+                {
+                    // Lines are matched by fixed offsets; the command name is expected at
+                    // character 17, and the length test keeps Substring in range.
+                    if (result.Length > 29
+                        && result.Substring(17, 12) == A4MCommandValues.CommandInitializing)
+                    {
+                        _a4MFolderTreeConsoleModel.ProcessConsoleEvent(result, A4MCommandValues.CommandInitializing);
+                        break;
+                    }
+                }
+                while (!_a4MFolderTreeConsoleModel._processA4MConsole.HasExited
+                    && (result = _a4MFolderTreeConsoleModel._processA4MConsole.StandardOutput.ReadLine()) != null)
+                {
+                    if (result.Length > 7
+                        && result.Substring(2, 5) == A4MCommandValues.CommandReady)
+                    {
+                        // Ignore when A4M console process is ready.
+                    }
+                    else if (result.Length > 27
+                            && result.Substring(17, 10) == A4MCommandValues.CommandFinalizing)
+                    {
+                        _a4MFolderTreeConsoleModel.ProcessConsoleEvent(result, A4MCommandValues.CommandFinalizing);
+                        break;
+                    }
+                    else
+                    {
+                        // Parses only the Command field to route the line; ProcessConsoleEvent
+                        // parses the full reply again.
+                        object c2 = new QueryArgs();
+                        Tools.Json.NetJsonReader.ReadObject(result, ref c2);
+                        var c = c2 as QueryArgs;
+                        _a4MFolderTreeConsoleModel.ProcessConsoleEvent(result, c.Command);
+                        Thread.Sleep(10);
+                    }
+                };
+                while (!_a4MFolderTreeConsoleModel._processA4MConsole.HasExited
+                    && (result = _a4MFolderTreeConsoleModel._processA4MConsole.StandardOutput.ReadLine()) != null)
+                {
+                    if (result.Length > 7
+                        && result.Substring(2, 5) == A4MCommandValues.CommandReady)
+                    {
+                        // Ignore when A4M console process is ready.
+                    }
+                    else
+                    {
+                        object c3 = new LicenseArgs();
+                        Tools.Json.NetJsonReader.ReadObject(result, ref c3);
+                        var c = c3 as LicenseArgs;
+                        _a4MFolderTreeConsoleModel.ProcessConsoleEvent(result, c.Command);
+                    }
+                };
+            }
+            catch (NullReferenceException)
+            {
+                // This may happen if A4M console process is killed with task manager.
+                _a4MFolderTreeConsoleModel._processA4MConsole = null;
+            }
+
+            // Reports exit only when the process is still known, passing its exit code so waiting
+            // callers are released.
+            if (_a4MFolderTreeConsoleModel._processA4MConsole != null
+                && _a4MFolderTreeConsoleModel._processA4MConsole.HasExited)
+            {
+                _a4MFolderTreeConsoleModel.ProcessConsoleEvent(null, A4MCommandValues.CommandA4MConsoleProcessExited, _a4MFolderTreeConsoleModel._processA4MConsole.ExitCode);
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace BelsaRel.BridgeApp
+{
+    /// <summary>
+    /// OK, Ready and Bad are written as upper-case keywords; Ready uses the "+ " form.
+    /// </summary>
+    public enum Response
+    {
+        No,
+        OK,
+        Ready,
+        Bad
+    }
+}
