@@ -71,7 +71,7 @@ namespace BelsaRel.BridgeApp
         /// <summary>
         /// The first three whitespace-separated tokens become ID, Object and Command. Once all
         /// three are set, the rest of the line from the next non-space character is handed to
-        /// ParseParameters. The loop stops as soon as a parameter is set.
+        /// ParseParameters, which ends the loop.
         /// </summary>
         public void Parse()
         {
@@ -103,6 +103,7 @@ namespace BelsaRel.BridgeApp
                         {
                             string parameters = Content.Substring(firstCharIndex);
                             this.ParseParameters(parameters);
+                            break;
                         }
                     }
                 }

@@ -1,13 +1,14 @@
 namespace BelsaRel.BridgeApp
 {
     /// <summary>
-    /// OK, Ready and Bad are written as upper-case keywords; Ready uses the "+ " form.
+    /// OK, Ready, Bad and Yes are written as upper-case keywords; Ready uses the "+ " form.
     /// </summary>
     public enum Response
     {
         No,
         OK,
         Ready,
-        Bad
+        Bad,
+        Yes
     }
 }

@@ -228,7 +228,7 @@ namespace BelsaRel.OBridge
         /// </summary>
         private void File_ListAll()
         {
-            // Set back to null when a folder throws, which also ends the loop.
+            // The Api moves to the next folder before anything can throw, so the loop always ends.
             string nextFolder = null;
 
             do

@@ -138,7 +138,7 @@ namespace BelsaRel.Outlook
 
             try
             {
-                Directory.CreateIfMissing(Path);
+                Directory.CreateIfMissing(System.IO.Path.GetDirectoryName(Path));
                 Item.SaveAsMsg(Path);
             }
             catch (Exception ex)

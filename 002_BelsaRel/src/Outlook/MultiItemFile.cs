@@ -45,7 +45,7 @@ namespace BelsaRel.Outlook
             // Usually the root-most folder is not the same as the search folder of a PST file, and does not require
             // go get searched.  Subfolders are only searched once the search folder is found.
 
-            var folderTreeOptions = new FolderTreeOptions(searchChildFolders: true, includeSelf: true, includeHidden: true);
+            var folderTreeOptions = new FolderTreeOptions(true, true, true);
 
             return GetFolders(folderTreeOptions);
         }

@@ -185,7 +185,7 @@ namespace BelsaRel.Outlook
 
                 // GetDirectoryName gives an empty or null result for a bare file name or a root
                 // path. No directory is created then, and the path is used as given.
-                if (!String.IsNullOrEmpty(directoryPath) && !System.IO.Directory.Exists(directoryPath))
+                if (!string.IsNullOrEmpty(directoryPath) && !System.IO.Directory.Exists(directoryPath))
                 {
                     System.IO.Directory.CreateDirectory(directoryPath);
                 }

@@ -137,7 +137,7 @@ namespace BelsaRel.Tools
         {
             text = CreateIntroduction() + text + "\n";
             // WriteAllText replaces any file already at this path; later entries append.
-            File.WriteAllText(FilePath, text);
+            System.IO.File.WriteAllText(FilePath, text);
         }
         /// <summary>
         /// Appends an entry to the log file
