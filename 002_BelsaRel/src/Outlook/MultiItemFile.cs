@@ -1,6 +1,5 @@
 using Aspose.Email.Exceptions;
 using System.Collections.Generic;
-using BelsaRel.Tools;
 using System.Collections.ObjectModel;
 using System;
 

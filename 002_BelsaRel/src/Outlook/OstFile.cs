@@ -1,4 +1,3 @@
-using Aspose.Email.Storage.Pst;
 
 namespace BelsaRel.Outlook
 {

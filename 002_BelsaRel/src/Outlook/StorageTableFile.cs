@@ -1,7 +1,6 @@
 using Aspose.Email.Exceptions;
 using Aspose.Email.Mapi;
 using Aspose.Email.Storage.Pst;
-using BelsaRel.Tools;
 using System;
 using System.Collections.ObjectModel;
 
