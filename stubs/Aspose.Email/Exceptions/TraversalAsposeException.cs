@@ -7,7 +7,7 @@ namespace Aspose.Email.Exceptions
 
     public class TraversalAsposeException : Exception
     {
-        public TraversalAsposeException(string message, Exception innerException) : base(message, innerException)
+        internal TraversalAsposeException(string message, Exception innerException) : base(message, innerException)
         {
         }
     }

@@ -73,6 +73,9 @@ namespace Aspose.Email.Mapi
                 : new MimeMessage();
             if (!hasHeaders)
             {
+                // A new MimeMessage stamps its own date and id; the MSG's properties give those.
+                mime.Headers.RemoveAll(HeaderId.Date);
+                mime.Headers.RemoveAll(HeaderId.MessageId);
                 if (msg.Sender?.Email != null) mime.From.Add(new MailboxAddress(msg.Sender.DisplayName, msg.Sender.Email));
                 foreach (var recipient in msg.Recipients.Where(r => r.Email != null))
                 {
@@ -80,7 +83,7 @@ namespace Aspose.Email.Mapi
                     list.Add(new MailboxAddress(recipient.DisplayName, recipient.Email));
                 }
             }
-            if (mime.Subject == null && msg.Subject != null) mime.Subject = msg.Subject;
+            if (string.IsNullOrEmpty(mime.Subject) && msg.Subject != null) mime.Subject = msg.Subject;
 
             var body = new BodyBuilder { TextBody = msg.BodyText, HtmlBody = msg.BodyHtml };
             foreach (var attachment in msg.Attachments)
