@@ -168,8 +168,9 @@ namespace Aspose.Email.Mapi
             {
                 return descriptor.DataType switch
                 {
-                    PropertyDataType.Integer32 => int.Parse(text, CultureInfo.InvariantCulture),
-                    PropertyDataType.Time => DateUtils.TryParse(text, out var time) ? time.UtcDateTime : throw new FormatException("Not a date: " + text),
+                    // A header value that does not parse leaves the property absent.
+                    PropertyDataType.Integer32 => int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out int number) ? number : null,
+                    PropertyDataType.Time => DateUtils.TryParse(text, out var time) ? time.UtcDateTime : null,
                     PropertyDataType.Binary => Convert.FromHexString(text),
                     _ => descriptor == KnownPropertyList.Keywords ? string.Join(", ", _mime.Headers.Where(h => h.Id == HeaderId.Keywords)
                         .SelectMany(h => h.Value.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))) : text
