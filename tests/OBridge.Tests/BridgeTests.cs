@@ -91,8 +91,9 @@ public class BridgeTests : IDisposable
         Assert.Equal("1 OK", bridge.SendBytes("app setlicense 5", "abcde"u8.ToArray()));
         Assert.Equal("OK", bridge.Ask("app exit"));
         Assert.Equal(0, bridge.WaitForExit());
-        string log = Directory.GetFiles(Path.GetTempPath(), "OBridgeLog-*.txt").Select(File.ReadAllText).Single(text => text.Contains(name));
-        Assert.Contains("S: 1 OK", log);
+        string log = Directory.GetFiles(Path.GetTempPath(), "OBridgeLog-*.txt").Single(file => File.ReadAllText(file).Contains(name));
+        Assert.Contains("S: 1 OK", File.ReadAllText(log));
+        File.Delete(log);
 
         // The licence class of the stand-in refuses every key.
         var api = new BelsaRel.OBridge.Api();
@@ -196,6 +197,7 @@ public class BridgeTests : IDisposable
             Assert.Equal("OK", bridge.Ask($"file open {path}"));
             Assert.Equal("OK", bridge.Ask("folder add Inbox\\Sub\\Deeper"));
             AddItem(bridge, Eml(5), "PR_MESSAGE_FLAGS=1", "PR_FLAG_STATUS=2");
+            Assert.Equal("OK", bridge.Ask("folder select Inbox\\Sub\\Deeper")); // listed once it holds an item
             Assert.Equal("OK", bridge.Ask("file close"));
         }
         using var reader = Open(path);

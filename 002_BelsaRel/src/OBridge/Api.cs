@@ -7,9 +7,9 @@ using BelsaRel.Outlook;
 namespace BelsaRel.OBridge
 {
     /// <summary>
-    /// Holds the open file, its folder list (built once per folder tree options), the folder cursor
-    /// and the current folder and item. Folder paths are unique paths with backslashes; tabs are
-    /// accepted in their place.
+    /// Holds the open file, its folder list (built again after a change of options or content), the
+    /// folder cursor and the current folder and item. Folder paths are unique paths with
+    /// backslashes; tabs are accepted in their place.
     /// </summary>
     public class Api : BridgeApp.Api
     {
@@ -39,6 +39,8 @@ namespace BelsaRel.OBridge
                 {
                     var folders = (File as MultiItemFile)?.GetFolders(FolderTreeOptions);
                     _folders = (folders == null) ? new List<IFolder>() : new List<IFolder>(folders);
+                    // A list built again after a change puts the cursor back on the current folder.
+                    _folderIndex = (_folder == null) ? -1 : _folders.FindIndex(folder => folder.UniquePath == _folder.UniquePath);
                 }
                 return _folders;
             }
@@ -76,12 +78,6 @@ namespace BelsaRel.OBridge
         }
 
         #endregion
-
-        public override void Exit()
-        {
-            CloseFile();
-            base.Exit();
-        }
 
         #region File
 
@@ -193,16 +189,15 @@ namespace BelsaRel.OBridge
         {
             var pstFile = File as PstFile;
             if (pstFile == null || !pstFile.IsEditable) return false;
-            List<IFolder> folders = Folders; // marks the tree root, so paths start below it
+            _ = Folders; // building the list marks the tree root, so new paths start below it
             var folder = (PstFolder)(FolderTreeOptions.HiddenFoldersIncluded ? pstFile.MessageStoreRootFolder : pstFile.VisibleRootFolder);
             foreach (string folderName in folderPath.Split('\\', '\t'))
             {
                 var subfolder = folder.GetSubfolders()?.FirstOrDefault(f => f.UniqueName == folderName) as PstFolder;
                 folder = subfolder ?? pstFile.AddFolder(folderName, folder);
             }
-            ClearFolders();
-            _folderIndex = Folders.FindIndex(f => f.UniquePath == folder.UniquePath);
-            SetCurrentFolder((_folderIndex >= 0) ? Folders[_folderIndex] : folder);
+            SetCurrentFolder(folder);
+            _folders = null;
             return true;
         }
 
@@ -313,6 +308,7 @@ namespace BelsaRel.OBridge
             var item = new Item(content, metadata);
             if (_folder is IEditableFolder folder) folder.AddItem(item);
             else ((IEditableFile)File).AddItem(item);
+            _folders = null; // a folder that was empty may now be listed
         }
 
         private Item CurrentItem
