@@ -217,7 +217,9 @@ public class BridgeTests : IDisposable
         Assert.Equal("NO", bridge.Ask("folder list"));
         Assert.Equal("OK XXX", bridge.Ask("item selectnext"));
         Assert.Equal("OK IPM.Note", bridge.Ask("item type"));
-        Assert.Contains("PR_SUBJECT=Hello 4", bridge.AskLines("item metadata"));
+        var metadata = bridge.AskLines("item metadata");
+        Assert.Contains("PR_SUBJECT=Hello 4", metadata);
+        Assert.Contains("PR_MESSAGE_FLAGS=1", metadata);
         Assert.Contains("Body 4", bridge.AskBytes("item mime"));
         Assert.Equal("NO", bridge.Ask("item selectnext"));
     }
@@ -292,13 +294,18 @@ public class BridgeTests : IDisposable
     }
 
     [Fact]
-    public void SecondSaveToMsg_IsRefused()
+    public void MsgWriting_RefusesBadMetadataAndASecondSave()
     {
         using var bridge = Start("Create");
         Assert.Equal("OK", bridge.Ask($"file open {Path.Combine(_dir, "one.msg")}"));
         Assert.Equal("BAD There is no new item", bridge.Ask("item addmetadata 1"));
-        AddItem(bridge, Eml(1));
-        Assert.Equal("1 OK", bridge.SendBytes("item add 3", "a\r\n"u8.ToArray()));
+        byte[] content = Encoding.UTF8.GetBytes(Eml(1));
+        Assert.Equal("1 OK", bridge.SendBytes($"item add {content.Length}", content));
+        Assert.Equal("1 OK", bridge.Send("item addmetadata 2", "PR_NOPE=1", "PR_MESSAGE_FLAGS=x"));
+        Assert.Equal("BAD MAPI property not recognized: PR_NOPE; Value for PR_MESSAGE_FLAGS cannot be parsed: x", bridge.Ask("item save"));
+        Assert.Equal("1 OK", bridge.Send("item addmetadata 1", "PR_MESSAGE_FLAGS=1"));
+        Assert.Equal("OK", bridge.Ask("item save"));
+        Assert.Equal("1 OK", bridge.SendBytes($"item add {content.Length}", content));
         Assert.Equal("BAD No file is open for editing", bridge.Ask("item save"));
     }
 

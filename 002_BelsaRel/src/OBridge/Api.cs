@@ -83,7 +83,8 @@ namespace BelsaRel.OBridge
 
         /// <summary>
         /// Read opens any format read-only. Append opens an existing PST for writing or creates it;
-        /// Create makes a new PST or MSG and refuses an existing path. OST and OLM are read-only.
+        /// Create makes a new PST. Both make a new MSG; neither mode overwrites an existing one, nor
+        /// does Create an existing PST. OST and OLM are read-only.
         /// </summary>
         public void OpenFile(string filePath)
         {
