@@ -1,4 +1,4 @@
-using Aid4Mail5.MVVM;
+using MVVM;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 

@@ -7,7 +7,6 @@ using Aid4Mail5.Model;
 using Aid4Mail5.Tools;
 using ExtractHelper;
 using Microsoft.Win32;
-using MVVM;
 using LicenseManager;
 
 namespace Aid4Mail5.ViewModel

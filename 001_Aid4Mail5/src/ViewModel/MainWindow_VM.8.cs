@@ -1,6 +1,6 @@
 using Aid4Mail5.AttachmentManager;
 using Aid4Mail5.Interfaces;
-using Aid4Mail5.MVVM;
+using MVVM;
 using MailArchiver;
 using Microsoft.Win32;
 using System;

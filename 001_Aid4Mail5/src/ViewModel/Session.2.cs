@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using Aid4Mail5.Model;
-using Aid4Mail5.MVVM;
+using MVVM;
 using Aid4Mail5.Tools;
 
 namespace Aid4Mail5.ViewModel

@@ -1,4 +1,4 @@
-using Aid4Mail5.MVVM;
+using MVVM;
 using Aid4Mail5.Global.Properties;
 using System;
 using System.Collections.Generic;
@@ -10,7 +10,6 @@ using static Aid4Mail5.Global.LogFileNames;
 using Aid4Mail5.Model;
 using static Alerts.View.ColoredMessageBoxWrapperService;
 using Aid4Mail5.DP;
-using Aid4Mail5.MVVM.Command;
 using System.IO;
 using Aid4Mail5.Javascript;
 using System.Text.Json;

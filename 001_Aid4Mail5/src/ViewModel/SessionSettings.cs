@@ -3,7 +3,6 @@ using System.Windows;
 using System.Collections;
 using Aid4Mail5.View;
 using System.Windows.Threading;
-using MVVM.Commands;
 using System.Collections.Generic;
 using System.IO;
 using System.Timers;
