@@ -1,5 +1,3 @@
-using Aid4Mail5.Controls;
-using Aid4Mail5.ViewModel;
 
 namespace Aid4Mail5.Controls
 {
