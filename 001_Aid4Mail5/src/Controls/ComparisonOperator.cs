@@ -1,4 +1,3 @@
-
 namespace Aid4Mail5.Controls
 {
     /// <summary>
