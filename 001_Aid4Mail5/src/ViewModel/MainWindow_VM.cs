@@ -293,8 +293,6 @@ namespace Aid4Mail5.ViewModel
         public DispatcherTimer       _exDispatcherTimer_SaveSessionIniFile;
         private BackgroundWorker     _BackgroundWorker_CleaningUp;
 
-        public Process ProcessA4MAuthenticator { get; set; }
-
         public Gui Gui { get; set; }
 
         public bool IsMsgSourceOutlookOptionAvailable { get; set; }
@@ -303,8 +301,6 @@ namespace Aid4Mail5.ViewModel
         public bool IsPstTargetOutlookOptionAvailable { get; set; }
 
         public bool Into_SelectedSessionIndex { get; set; }
-
-        public string TmpOAuthTokenFilePath { get; set; }
 
         public bool IsFirstDisplayUI { get; set; }
 

@@ -3,32 +3,6 @@ using MVVM;
 
 namespace Aid4Mail5.ViewModel
 {
-    #region Enumerations
-
-    public enum MessageBoxDlgResult
-    {
-        OK,
-        Cancel,
-        Abort,
-        Retry,
-        Ignore,
-        Yes,
-        No,
-        None
-    }
-
-    public enum MessageBoxDlgButtons
-    {
-        OK,
-        OKCancel,
-        AbortRetryIgnore,
-        YesNoCancel,
-        YesNo,
-        RetryCancel
-    }
-
-    #endregion
-
     #region Class MessageBoxDlg_VM
 
     public class MessageBoxDlg_VM : Base_VM
