@@ -569,12 +569,12 @@ namespace Aid4Mail5.View
 
 						// These checks are ordered: a format that accepts only a path is handled
 						// before the looser path-or-file check.
-						if (MailFormatHelper.AcceptsOnlyPathName(cbVal.Key))
+						if (MailFormatHelper.AcceptsOnlyPathName(cbVal.Key, true))
 						{
 							tbxSourceMailLocation_placeholder.Text = App.Localized["lblEnterExistingPathName"] ?? "";
 							_mainWindow_VM.SelectedSession.ShowSourceFolderOrFilePopup = false;
 						}
-						else if (MailFormatHelper.AcceptsPathOrFileName(cbVal.Key))
+						else if (MailFormatHelper.AcceptsPathOrFileName(cbVal.Key, true))
 						{
 							tbxSourceMailLocation_placeholder.Text = App.Localized["lblEnterExistingPathOrFileName"] ?? "";
 							_mainWindow_VM.SelectedSession.ShowSourceFolderOrFilePopup = true;

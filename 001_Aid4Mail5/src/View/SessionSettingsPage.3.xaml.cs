@@ -7,7 +7,6 @@ namespace Aid4Mail5.View {
 	using System.Windows.Controls;
 	using System.Windows.Data;
 	using ViewModel;
-	using Properties;
 
 	public partial class SessionSettingsPage	{
 
@@ -298,9 +297,9 @@ namespace Aid4Mail5.View {
 					_mainWindow_VM.SelectedSession.SessionSettings.TargetMailLocation = _mainWindow_VM.SelectedSession.SessionSettings.GetLastTargetMailLocationFromFormat(item.Key);
 				}
 
-				// Unknown hides the whole target settings panel, but the format-specific branches
+				// None hides the whole target settings panel, but the format-specific branches
 				// still run.
-				stpTargetSettings.Visibility = item.Key == MailFormat.Unknown ? Visibility.Collapsed : Visibility.Visible;
+				stpTargetSettings.Visibility = item.Key == MailFormat.None ? Visibility.Collapsed : Visibility.Visible;
 				
 				if (item.Key == MailFormat.Gmail) {
 					this.tbxTargetMailLocation_placeholder.Text = App.Localized["lblOptionalFolderName"] ?? "";
@@ -358,9 +357,9 @@ namespace Aid4Mail5.View {
 				} else {
 					// Formats not listed here keep the previous text, which is shown only when
 					// AcceptsExcelOption is true.
-					if (item.Key == MailFormat.Excel || item.Key == MailFormat.CSV) {
+					if (item.Key == MailFormat.CsvExcel || item.Key == MailFormat.CSV) {
 						this.txbTargetHasExcelOption.Text = "CSV for Excel";
-					} else if (item.Key == MailFormat.TSV || item.Key == MailFormat.PestPatrol) {
+					} else if (item.Key == MailFormat.TSV || item.Key == MailFormat.TsvExcel) {
 						this.txbTargetHasExcelOption.Text = "TSV for Excel";
 					}
 					lblTargetFileContentFields.Content = EmailFieldList_VM.GetEmailFieldsTitle(item.Key, true) + ":";
@@ -446,8 +445,8 @@ namespace Aid4Mail5.View {
 					// previous fields file is kept if the new dictionary has it; otherwise it
 					// becomes "(None)". The old name is read before the reload.
 					if (item.Key != _mainWindow_VM.SelectedSession.SessionSettings.TargetMailFormat) {
-						if (item.Key == MailFormat.Unknown) {
-							// Unknown also turns off the Mimecast download.
+						if (item.Key == MailFormat.None) {
+							// None also turns off the Mimecast download.
 							_mainWindow_VM.SelectedSession.SessionSettings.SourceMimecastDownload = false;
 						}
 						string pastFieldsFileName = _mainWindow_VM.SelectedSession.SessionSettings.FieldsFileFullName;

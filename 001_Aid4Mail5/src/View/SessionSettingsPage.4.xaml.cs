@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Aid4Mail5.ViewModel;
 using Aid4Mail5.Tools;
-using Aid4Mail5.Licensing;
 using System.Diagnostics;
 using Microsoft.Win32;
 
@@ -198,7 +197,7 @@ namespace Aid4Mail5.View
                         _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_FolderSearchQuery = false;
 
                         // The tree is built only when the source format is known.
-                        if (_mainWindow_VM.SelectedSession.SessionSettings.SourceMailFormat != MailFormat.Unknown)
+                        if (_mainWindow_VM.SelectedSession.SessionSettings.SourceMailFormat != MailFormat.None)
                         {
                             _mainWindow_VM.SelectedSession.BuildSourceFolderTree();
                         }
@@ -895,9 +894,9 @@ namespace Aid4Mail5.View
                 _savSourceMailLocation = tbxSourceMailLocation.Text;
                 _mainWindow_VM.SelectedSession.Update_PasswordSourcePstFileLink(false);
 
-                // The debounce timer is not started while the format is Unknown, so no location
-                // change is applied for an unknown format.
-                if (_mainWindow_VM.SelectedSession.SessionSettings.SourceMailFormat != MailFormat.Unknown)
+                // The debounce timer is not started while the format is None, so no location
+                // change is applied for no format.
+                if (_mainWindow_VM.SelectedSession.SessionSettings.SourceMailFormat != MailFormat.None)
                 {
                     // Stop then Start restarts the delay on each keystroke. Stop also detaches the
                     // Tick handler that Start attaches, so the handler is never subscribed twice.

@@ -8,292 +8,6 @@ namespace Aid4Mail5.View
 {
     public partial class SessionSettingsPage : Page
     {
-        #region Layout elements
-        #region -- Session
-        internal ScrollViewer svSessionSettingsPage;
-        internal StackPanel stpMain;
-        internal Label lblSessionName;
-        internal Grid gridSessionName;
-        internal TextBox tbxSessionName;
-        internal Label lblSessionNameErrorDescription;
-        internal TextBlock tbxIOMessage;
-        #endregion
-
-        #region -- Source
-        internal Expander expanderSourceSettings;
-        internal StackPanel ContainerSettings;
-        internal Label lblSourceFormat;
-        internal ComboBox cbxSourceFormat;
-        internal Label lblSourceMailFormatErrorDescription;
-        internal StackPanel stpSourceHasOutlookOption;
-        internal CheckBox chbxSourceHasOutlookOption;
-        internal TextBlock txbSourceHasOutlookOption;
-        internal StackPanel stpSourceMimecastDownload;
-        internal CheckBox chbxSourceMimecastDownload;
-        internal TextBlock txbSourceMimecastDownload;
-        internal StackPanel stpSourceSettings;
-        internal StackPanel stpSourceMailLocation;
-        internal Label lblSourceMailLocation;
-        internal WrapPanel wrpPasswordSourcePstFile;
-        internal Hyperlink hlkPasswordSourcePstFile;
-        internal TextBlock txblPasswordSourcePstFile;
-        internal WrapPanel wrpFindSourceMailLocation;
-        internal Hyperlink hlkLocalizeSourceMailLocation;
-        internal WrapPanel wrpSourceMailbox;
-        internal Hyperlink hlkSelectSourceMailLocation;
-        internal FSPopupMenu FSPopup_SelectSourceFolderOrFile;
-        internal TextBlock tbxSourceMailLocation_placeholder;
-        internal TextBox tbxSourceMailLocation;
-        internal Label lblSourceMailLocationErrorDescription;
-        internal StackPanel stpSourcePassword;
-        internal Label lblSourcePassword;
-        internal TextBlock tbxSourcePassword_placeholder;
-        internal PasswordBox pwdSourcePassword;
-        internal Label lblSourcePasswordErrorDescription;
-        internal StackPanel stpSourceMailAddress;
-        internal Label lblSourceEmailAddress;
-        internal WrapPanel wrpAddSourceEmailAddress;
-        internal Hyperlink hlkAddSourceEmailAddress;
-        internal FSPopupMenu FSPopup_MoreSourceEmailAddress;
-        internal ComboBox cbxSourceMailAddress;
-        internal Label lblSourceOAuthTokenFileErrorDescription;
-        internal StackPanel stpSourceDelegateSection;
-        internal CheckBox chbxSourceDelegateAddress;
-        internal TextBox tbxSourceDelegateAddress;
-        internal StackPanel stpSourceIMAP;
-        internal Label lblSourceImapAddress;
-        internal WrapPanel wrpEditSourceIMAPTokenFile;
-        internal Hyperlink hlkEditSourceIMAPTokenFile;
-        internal WrapPanel wrpAddSourceIMAPAddress;
-        internal Hyperlink hlkAddSourceIMAPAddress;
-        internal FSPopupMenu FSPopup_MoreSourceIMAPTokenFile;
-        internal ComboBox cbxSourceImapAddress;
-        internal Label lblSourceIMAPFileErrorDescription;
-        internal CheckBox chbxSourceHasNamespace;
-        internal ComboBox cbxSourceIMAPNamespace;
-        internal TextBlock txblSourceNamespacesMessage;
-        internal StackPanel stpSourceMapiProfile;
-        internal Label lblSourceMapiProfile;
-        internal Hyperlink hlkReloadSourceMapiProfile;
-        internal ComboBox cbxSourceMapiProfile;
-        internal Label lblSourceMapiStore;
-        internal Hyperlink hlkSourceMapiStore;
-        internal ComboBox cbxSourceMapiStore;
-        internal CheckBox chbxMapiOpenRemoteStore;
-        internal CheckBox chbxRemoveJournalingEnvelope;
-        internal CheckBox chbxSaveIncrementalData;
-        internal CheckBox chxIncrementalProcessing;
-        #endregion
-
-        #region -- Target
-        internal Expander expanderTargetSettings;
-        internal StackPanel ContainerTarget;
-        internal Label lblTargetFormat;
-        internal ComboBox cbxTargetFormat;
-        internal Label lblTargetMailFormatErrorDescription;
-        internal StackPanel stpTargetHasOutlookOption;
-        internal CheckBox chbxTargetHasOutlookOption;
-        internal TextBlock txbTargetHasOutlookOption;
-        internal StackPanel stpTargetHasExcelOption;
-        internal CheckBox chbxTargetHasExcelOption;
-        internal TextBlock txbTargetHasExcelOption;
-        internal StackPanel stpPdfFileStandard;
-        internal Label lblPdfFileStandard;
-        internal ComboBox comboboxPdfFileStandard;
-        internal StackPanel stpTargetSettings;
-        internal StackPanel stpTargetIMAP;
-        internal Label lblTargetImapAddress;
-        internal WrapPanel wrpEditTargetIMAPTokenFile;
-        internal Hyperlink hlkEditTargetIMAPTokenFile;
-        internal WrapPanel wrpAddTargetIMAPAddress;
-        internal Hyperlink hlkAddTargetIMAPAddress;
-        internal FSPopupMenu FSPopup_MoreTargetIMAPTokenFile;
-        internal ComboBox cbxTargetImapAddress;
-        internal Label lblTargetImapFileErrorDescription;
-        internal CheckBox chbxTargetHasNamespace;
-        internal ComboBox cmbxTargetIMAPNamespace;
-        internal TextBlock txblTargetNamespacesMessage;
-        internal StackPanel stpTargetMapi;
-        internal Label lblTargetMapiProfile;
-        internal Hyperlink hlkReloadTargetMapiProfileLink;
-        internal ComboBox cbxTargetMapiProfile;
-        internal Label lblTargetMapiStore;
-        internal Hyperlink hlkTargetMapiStore;
-        internal ComboBox cbxTargetMapiStore;
-        internal StackPanel stpTargetMailAddress;
-        internal Label lblTargetMailAddress;
-        internal WrapPanel wrpAddTargetEmailAddress;
-        internal Hyperlink hlkAddTargetEmailAddress;
-        internal FSPopupMenu FSPopup_MoreTargetEmailAddress;
-        internal ComboBox cbxTargetMailAddress;
-        internal Label lblTargetOAuthTokenFileErrorDescription;
-        internal StackPanel stpTargetDelegateSection;
-        internal CheckBox chbxTargetDelegateAddress;
-        internal TextBox tbxTargetDelegateAddress;
-        internal StackPanel stpTargetPstFile;
-        internal Label lblPstFile;
-        internal WrapPanel wrpPasswordTargetPstFile;
-        internal Hyperlink hlkPasswordTargetPstFile;
-        internal TextBlock txblPasswordTargetPstFile;
-        internal WrapPanel wrpTargetPstFile;
-        internal Hyperlink hlkSelectFileTargetPstFile;
-        internal TextBlock txblSelectTargetPstFile;
-        internal TextBlock tbxTargetPstFile_placeholder;
-        internal TextBox tbxTargetPstFile;
-        internal Label lblTargetPstFileErrorDescription;
-        internal StackPanel stpAllowEmbeddedAttachments;
-        internal CheckBox chbxAllowEmbeddedAttachments;
-        internal TextBlock txbAllowEmbeddedAttachments;
-        internal StackPanel stpExportAllToASingleFile;
-        internal CheckBox chbxExportAllToASingleFile;
-        internal TextBlock txbExportAllToASingleFile;
-        internal StackPanel stpTargetMailLocation;
-        internal Label lblTargetMailLocation;
-        internal WrapPanel wrpFindTargetMailLocation;
-        internal Hyperlink hlkLocalizeTargetMailLocation;
-        internal WrapPanel wrpTargetMailbox;
-        internal Hyperlink hlkSelectTargetMailLocation;
-        internal FSPopupMenu FSPopup_SelectTargetFolderOrFile;
-        internal TextBlock tbxTargetMailLocation_placeholder;
-        internal TextBox tbxTargetMailLocation;
-        internal Label lblTargetMailLocationErrorDescription;
-        internal StackPanel stpTargetCloudAttachmentLocation;
-        internal Label lblTargetCloudAttachmentLocation;
-        internal WrapPanel wrpTargetCloudAttachmentbox;
-        internal Hyperlink hlkSelectTargetCloudAttachmentLocation;
-        internal TextBlock tbxTargetCloudAttachmentLocation_placeholder;
-        internal TextBox tbxTargetCloudAttachmentLocation;
-        internal Label lblTargetCloudAttachmentLocationErrorDescription;
-        internal StackPanel stpTargetFolderPathFormat;
-        internal Label lblTargetFolderPathFormat;
-        internal ComboBox cbxTargetFolderPathFormat;
-        internal Label lblFolderStructureTemplate;
-        internal Label FolderStructureTokens;
-        internal TwoLevelPopup Popup_FolderStructureTokens;
-        internal TextBox tbxTargetFolderPathTemplate;
-        internal Label lblTargetFolderPathTemplateErrorDescription;
-        internal StackPanel stpFileName;
-        internal Label lblTargetFileNameFormat;
-        internal ComboBox cbxTargetFileNameFormat;
-        internal DockPanel dkpFileNameTemplate;
-        internal Label lblFileNameTemplate;
-        internal Label FileNameTokens;
-        internal TwoLevelPopup Popup_FileNameTokens;
-        internal TextBox tbxTargetFileNameTemplate;
-        internal Label lblTargetFileNameTemplateErrorDescription;
-        internal StackPanel stpTargetFieldsFileName;
-        internal Label lblTargetFileContentFields;
-        internal WrapPanel wrpEditTargetEmailFieldList;
-        internal Hyperlink hlkEditTargetEmailFieldList;
-        internal WrapPanel wrpAddTargetEmailFieldList;
-        internal Hyperlink hlkAddTargetEmailFieldList;
-        internal FSPopupMenu FSPopup_MoreTargetEmailFieldList;
-        internal ComboBox cmbxTargetFieldsFileName;
-        internal Label lblTargetFieldsFileNameErrorDescription;
-        internal Label lblTargetModifierScript;
-        internal WrapPanel wrpOpenModifierScript;
-        internal Hyperlink hlkEditModifierScript;
-        internal WrapPanel wrpAddModifierScript;
-        internal Hyperlink hlkAddModifierScript;
-        internal FSPopupMenu FSPopup_MoreModifierScript;
-        internal ComboBox cmbxModifierScript;
-        internal StackPanel stpLimitPstFileSize;
-        internal Label lblTargetLimitPstFileSize;
-        internal ComboBox comboboxLimitPstFileSize;
-        internal CheckBox chxTargetCreateIndex;
-        internal CheckBox chxTargetCanAppendMail;
-        internal CheckBox chxAddMetadataToHeader;
-        #endregion
-
-        #region -- Filter
-        internal Expander expanderFilterSettings;
-        internal StackPanel stpFilter;
-        internal StackPanel ContainerFilter;
-        internal RadioButton rbtnProcessAllFolders;
-        internal RadioButton rbtnSelectInFolderTree;
-        internal RadioButton rbtnFolderSearchQuery;
-        internal CheckBox chbxIncludeHiddenFolders;
-        internal WrapPanel wrpExportFolderTree;
-        internal Hyperlink hlkExportFolderTree;
-        internal Hyperlink hlkReloadSourceFolderTree;
-        internal Grid gridFolderTree;
-        internal TextBox tbxSourceFolderTreeMessage;
-        internal TreeView tvSourceFolderTreeView;
-        internal StackPanel stpDummySourceFolderTreeView;
-        internal DockPanel dplSelectedFoldersLabel;
-        internal Label lblSelectedFoldersLabel;
-        internal Hyperlink hlkShowHideEmptyFolders;
-        internal Hyperlink hlkFolderSearchClear;
-        internal Hyperlink hlkFolderSearchValidate;
-        internal TextBox tbxFolderSearchCriteria;
-        internal SearchBox SearchBoxFolder;
-        internal Hyperlink hlkOpenCloseSearchBoxFolderAssistant;
-        internal StackPanel stpNativeFilterSection;
-        internal RadioButton rbtnProcessAll;
-        internal RadioButton rbtnNativeDateFilter;
-        internal RadioButton rbtnNativeSearchQuery;
-        internal StackPanel stpNativeSearch;
-        internal StackPanel stpWarningNativeFilterSection;
-        internal RadioButton rbtnNativeAnyDate;
-        internal RadioButton rbtnNativeSpecificDate;
-        internal RadioButton rbtnNativeDateRange;
-        internal Grid gridNativeDate;
-        internal TextBox tbxNativeDate;
-        internal Grid gridNativeDateFrom;
-        internal TextBox tbxNativeDateFrom;
-        internal Label lblNativeDateErrorDescription;
-        internal Label lblNativeDateFromErrorDescription;
-        internal Grid gridNativeDateTo;
-        internal TextBox tbxNativeDateTo;
-        internal Label lblNativeDateToErrorDescription;
-        internal TextBox tbxNativeSearchCriteria;
-        internal StackPanel ContainerItemFilter;
-        internal RadioButton rbtnProcessAllItems;
-        internal RadioButton rbtnBasicSearch;
-        internal RadioButton rbtnItemSearchQuery;
-        internal CheckBox chxSkipDuplicates;
-        internal CheckBox chxSkipUnpurged;
-        internal RadioButton rbtnAnyDate;
-        internal RadioButton rbtnSpecificDate;
-        internal RadioButton rbtnDateRange;
-        internal Grid gridDate;
-        internal TextBox tbxDate;
-        internal Grid gridDateFrom;
-        internal TextBox tbxDateFrom;
-        internal Label lblDateErrorDescription;
-        internal Label lblDateFromErrorDescription;
-        internal Grid gridDateTo;
-        internal TextBox tbxDateTo;
-        internal Label lblDateToErrorDescription;
-        internal WrapPanel wrpSearchListEdit;
-        internal Hyperlink hlkSearchListEdit;
-        internal WrapPanel wrpSearchListAdd;
-        internal Hyperlink hlkSearchListAdd;
-        internal FSPopupMenu FSPopup_MoreSearchList;
-        internal ComboBox cmbxSearchList;
-        internal FSPopupMenu FSPopup_SelectTokenization_BS;
-        internal FSPopupMenu FSPopup_CaseDetection_BS;
-        internal Hyperlink hlkItemSearchClear;
-        internal Hyperlink hlkItemSearchValidate;
-        internal TextBox tbxItemSearchCriteria;
-        internal SearchBox SearchBoxItem;
-        internal FSPopupMenu FSPopup_SelectTokenization;
-        internal FSPopupMenu FSPopup_CaseDetection;
-        internal Hyperlink hlkOpenCloseSearchBoxItemAssistant;
-        internal CheckBox chxSearchAttachments;
-        internal CheckBox chxSearchInContainers;
-        internal CheckBox chxSearchFileMetadata;
-        internal StackPanel ContainerPythonScript;
-        internal Label lblFilterScript;
-        internal WrapPanel wrpOpenFilterScript;
-        internal Hyperlink hlkEditFilterScript;
-        internal WrapPanel wrpAddFilterScript;
-        internal Hyperlink hlkAddFilterScript;
-        internal FSPopupMenu FSPopup_MoreFilterScript;
-        internal ComboBox cmbxFilterScript;
-        #endregion
-        #endregion
-
         /// <summary>
         /// Runs once per page instance, after the layout has been loaded and its names registered.
         /// That makes it the earliest point where FindName can return the page's elements, and it
@@ -304,8 +18,7 @@ namespace Aid4Mail5.View
             // The base call comes first so the Initialized event and any base setup finish before
             // the fields are filled and the handlers are attached.
             base.OnInitialized(e);
-            // Every field in the Layout elements region is null until this call returns. Code that
-            // reads those fields must not run before OnInitialized.
+            // The named fields are filled by InitializeComponent; this call attaches their handlers.
             ConnectLayout();
         }
 
@@ -383,6 +96,7 @@ namespace Aid4Mail5.View
             hlkSelectSourceMailLocation = (Hyperlink)FindName("hlkSelectSourceMailLocation");
             hlkSelectSourceMailLocation.Click += SelectSourceMailLocation_Click;
             FSPopup_SelectSourceFolderOrFile = (FSPopupMenu)FindName("FSPopup_SelectSourceFolderOrFile");
+            FSPopup_SelectSourceFolderOrFile.SelectionChanged += FSPopup_SelectSourceFolderOrFile_SelectionChanged;
             tbxSourceMailLocation_placeholder = (TextBlock)FindName("tbxSourceMailLocation_placeholder");
             tbxSourceMailLocation = (TextBox)FindName("tbxSourceMailLocation");
             // The same shared preview handler that is used for the session name box.
@@ -408,6 +122,7 @@ namespace Aid4Mail5.View
             hlkAddSourceEmailAddress = (Hyperlink)FindName("hlkAddSourceEmailAddress");
             hlkAddSourceEmailAddress.Click += AddSourceEmailAddress_Click;
             FSPopup_MoreSourceEmailAddress = (FSPopupMenu)FindName("FSPopup_MoreSourceEmailAddress");
+            FSPopup_MoreSourceEmailAddress.SelectionChanged += FSPopup_MoreSourceEmailAddress_SelectionChanged;
             cbxSourceMailAddress = (ComboBox)FindName("cbxSourceMailAddress");
             cbxSourceMailAddress.SelectionChanged += CbxSourceMailAddress_SelectionChanged;
             lblSourceOAuthTokenFileErrorDescription = (Label)FindName("lblSourceOAuthTokenFileErrorDescription");
@@ -429,6 +144,7 @@ namespace Aid4Mail5.View
             hlkAddSourceIMAPAddress = (Hyperlink)FindName("hlkAddSourceIMAPAddress");
             hlkAddSourceIMAPAddress.Click += AddSourceImapFile_Click;
             FSPopup_MoreSourceIMAPTokenFile = (FSPopupMenu)FindName("FSPopup_MoreSourceIMAPTokenFile");
+            FSPopup_MoreSourceIMAPTokenFile.SelectionChanged += FSPopup_MoreSourceIMAPTokenFile_SelectionChanged;
             cbxSourceImapAddress = (ComboBox)FindName("cbxSourceImapAddress");
             cbxSourceImapAddress.SelectionChanged += CbxSourceImapFile_SelectionChanged;
             lblSourceIMAPFileErrorDescription = (Label)FindName("lblSourceIMAPFileErrorDescription");
@@ -489,6 +205,7 @@ namespace Aid4Mail5.View
             hlkAddTargetIMAPAddress = (Hyperlink)FindName("hlkAddTargetIMAPAddress");
             hlkAddTargetIMAPAddress.Click += AddTargetImapFile_Click;
             FSPopup_MoreTargetIMAPTokenFile = (FSPopupMenu)FindName("FSPopup_MoreTargetIMAPTokenFile");
+            FSPopup_MoreTargetIMAPTokenFile.SelectionChanged += FSPopup_MoreTargetIMAPTokenFile_SelectionChanged;
             cbxTargetImapAddress = (ComboBox)FindName("cbxTargetImapAddress");
             cbxTargetImapAddress.SelectionChanged += CbxTargetImapFile_SelectionChanged;
             lblTargetImapFileErrorDescription = (Label)FindName("lblTargetImapFileErrorDescription");
@@ -514,6 +231,7 @@ namespace Aid4Mail5.View
             hlkAddTargetEmailAddress = (Hyperlink)FindName("hlkAddTargetEmailAddress");
             hlkAddTargetEmailAddress.Click += AddTargetEmailAddress_Click;
             FSPopup_MoreTargetEmailAddress = (FSPopupMenu)FindName("FSPopup_MoreTargetEmailAddress");
+            FSPopup_MoreTargetEmailAddress.SelectionChanged += FSPopup_MoreTargetEmailAddress_SelectionChanged;
             cbxTargetMailAddress = (ComboBox)FindName("cbxTargetMailAddress");
             cbxTargetMailAddress.SelectionChanged += CbxTargetMailAddress_SelectionChanged;
             lblTargetOAuthTokenFileErrorDescription = (Label)FindName("lblTargetOAuthTokenFileErrorDescription");
@@ -557,6 +275,7 @@ namespace Aid4Mail5.View
             hlkSelectTargetMailLocation = (Hyperlink)FindName("hlkSelectTargetMailLocation");
             hlkSelectTargetMailLocation.Click += SelectTargetLocationButton_Click;
             FSPopup_SelectTargetFolderOrFile = (FSPopupMenu)FindName("FSPopup_SelectTargetFolderOrFile");
+            FSPopup_SelectTargetFolderOrFile.SelectionChanged += FSPopup_SelectTargetFolderOrFile_SelectionChanged;
             tbxTargetMailLocation_placeholder = (TextBlock)FindName("tbxTargetMailLocation_placeholder");
             tbxTargetMailLocation = (TextBox)FindName("tbxTargetMailLocation");
             tbxTargetMailLocation.KeyUp += TbxTargetMailLocation_KeyUp;
@@ -598,6 +317,7 @@ namespace Aid4Mail5.View
             }
 
             Popup_FolderStructureTokens = (TwoLevelPopup)FindName("Popup_FolderStructureTokens");
+            Popup_FolderStructureTokens.SelectionChanged += Popup_FolderStructureTokens_SelectionChanged;
             tbxTargetFolderPathTemplate = (TextBox)FindName("tbxTargetFolderPathTemplate");
             tbxTargetFolderPathTemplate.KeyUp += TbxTargetFolderPathTemplate_KeyUp;
             tbxTargetFolderPathTemplate.PreviewMouseDown += TextBox_PreviewMouseDown;
@@ -628,6 +348,7 @@ namespace Aid4Mail5.View
             }
 
             Popup_FileNameTokens = (TwoLevelPopup)FindName("Popup_FileNameTokens");
+            Popup_FileNameTokens.SelectionChanged += Popup_FileNameTokens_SelectionChanged;
             tbxTargetFileNameTemplate = (TextBox)FindName("tbxTargetFileNameTemplate");
             // Unlike the folder path template, which reacts on KeyUp, this template reacts to
             // every text change, including changes made from code.
@@ -650,6 +371,7 @@ namespace Aid4Mail5.View
             hlkAddTargetEmailFieldList = (Hyperlink)FindName("hlkAddTargetEmailFieldList");
             hlkAddTargetEmailFieldList.Click += HlkAddTargetEmailFieldList_Click;
             FSPopup_MoreTargetEmailFieldList = (FSPopupMenu)FindName("FSPopup_MoreTargetEmailFieldList");
+            FSPopup_MoreTargetEmailFieldList.SelectionChanged += FSPopup_MoreTargetEmailFieldList_SelectionChanged;
             cmbxTargetFieldsFileName = (ComboBox)FindName("cmbxTargetFieldsFileName");
             cmbxTargetFieldsFileName.SelectionChanged += CmbxTargetFieldsFileName_SelectionChanged;
             lblTargetFieldsFileNameErrorDescription = (Label)FindName("lblTargetFieldsFileNameErrorDescription");
@@ -661,6 +383,7 @@ namespace Aid4Mail5.View
             hlkAddModifierScript = (Hyperlink)FindName("hlkAddModifierScript");
             hlkAddModifierScript.Click += HlkAddModifierScript_Click;
             FSPopup_MoreModifierScript = (FSPopupMenu)FindName("FSPopup_MoreModifierScript");
+            FSPopup_MoreModifierScript.SelectionChanged += FSPopup_MoreModifierScript_SelectionChanged;
             cmbxModifierScript = (ComboBox)FindName("cmbxModifierScript");
             cmbxModifierScript.SelectionChanged += cmbxModifierScript_SelectionChanged;
             stpLimitPstFileSize = (StackPanel)FindName("stpLimitPstFileSize");
@@ -722,6 +445,8 @@ namespace Aid4Mail5.View
                 folderSearchCriteriaImage.MouseLeftButtonDown += FolderSearchCriteriaImage_MouseLeftButtonDown;
 
             SearchBoxFolder = (SearchBox)FindName("SearchBoxFolder");
+            SearchBoxFolder.RequestValidation += FolderSearchBox_RequestValidation;
+            SearchBoxFolder.RequestValidationReset += FolderSearchBox_RequestValidationReset;
             hlkOpenCloseSearchBoxFolderAssistant = (Hyperlink)FindName("hlkOpenCloseSearchBoxFolderAssistant");
             hlkOpenCloseSearchBoxFolderAssistant.Click += OpenCloseSearchBoxFolderAssistant_Click;
             stpNativeFilterSection = (StackPanel)FindName("stpNativeFilterSection");
@@ -798,10 +523,13 @@ namespace Aid4Mail5.View
             hlkSearchListAdd = (Hyperlink)FindName("hlkSearchListAdd");
             hlkSearchListAdd.Click += HlkSearchListAdd_Click;
             FSPopup_MoreSearchList = (FSPopupMenu)FindName("FSPopup_MoreSearchList");
+            FSPopup_MoreSearchList.SelectionChanged += FSPopup_MoreSearchList_SelectionChanged;
             cmbxSearchList = (ComboBox)FindName("cmbxSearchList");
             cmbxSearchList.SelectionChanged += CmbxSearchList_SelectionChanged;
             FSPopup_SelectTokenization_BS = (FSPopupMenu)FindName("FSPopup_SelectTokenization_BS");
+            FSPopup_SelectTokenization_BS.SelectionChanged += FSPopup_SelectTokenization_BS_SelectionChanged;
             FSPopup_CaseDetection_BS = (FSPopupMenu)FindName("FSPopup_CaseDetection_BS");
+            FSPopup_CaseDetection_BS.SelectionChanged += FSPopup_CaseDetection_BS_SelectionChanged;
             hlkItemSearchClear = (Hyperlink)FindName("hlkItemSearchClear");
             hlkItemSearchClear.Click += ItemSearchClear_Click;
             hlkItemSearchValidate = (Hyperlink)FindName("hlkItemSearchValidate");
@@ -822,8 +550,12 @@ namespace Aid4Mail5.View
                 itemSearchCriteriaImage.MouseLeftButtonDown += ItemSearchCriteriaImage_MouseLeftButtonDown;
 
             SearchBoxItem = (SearchBox)FindName("SearchBoxItem");
+            SearchBoxItem.RequestValidation += ItemSearchBox_RequestValidation;
+            SearchBoxItem.RequestValidationReset += ItemSearchBox_RequestValidationReset;
             FSPopup_SelectTokenization = (FSPopupMenu)FindName("FSPopup_SelectTokenization");
+            FSPopup_SelectTokenization.SelectionChanged += FSPopup_SelectTokenization_SelectionChanged;
             FSPopup_CaseDetection = (FSPopupMenu)FindName("FSPopup_CaseDetection");
+            FSPopup_CaseDetection.SelectionChanged += FSPopup_CaseDetection_SelectionChanged;
             hlkOpenCloseSearchBoxItemAssistant = (Hyperlink)FindName("hlkOpenCloseSearchBoxItemAssistant");
             hlkOpenCloseSearchBoxItemAssistant.Click += OpenCloseSearchBoxItemAssistant_Click;
             chxSearchAttachments = (CheckBox)FindName("chxSearchAttachments");
@@ -843,6 +575,7 @@ namespace Aid4Mail5.View
             hlkAddFilterScript = (Hyperlink)FindName("hlkAddFilterScript");
             hlkAddFilterScript.Click += HlkAddFilterScript_Click;
             FSPopup_MoreFilterScript = (FSPopupMenu)FindName("FSPopup_MoreFilterScript");
+            FSPopup_MoreFilterScript.SelectionChanged += FSPopup_MoreFilterScript_SelectionChanged;
             cmbxFilterScript = (ComboBox)FindName("cmbxFilterScript");
             cmbxFilterScript.SelectionChanged += cmbxFilterScript_SelectionChanged;
             #endregion
