@@ -1,5 +1,4 @@
 using Aid4Mail5.Model;
-using Aid4Mail5.Panels;
 using Aid4Mail5.Tools;
 using Aid4Mail5.ViewModel;
 using System;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Aid4Mail5.ViewModel;
-using Aid4Mail5.View.Dialogs;
 using Aid4Mail5.Tools;
 
 namespace Aid4Mail5.View

@@ -9,7 +9,6 @@ using System.Windows.Interop;
 using Aid4Mail5.ViewModel;
 using Aid4Mail5.Tools;
 using Aid4Mail5.Model;
-using Globalization;
 
 public partial class SessionErrorLogPage : Page
 {

@@ -1,5 +1,4 @@
 using System;
-using Aid4Mail5.Support;
 using System.Collections.Generic;
 
 namespace Aid4Mail5.ViewModel

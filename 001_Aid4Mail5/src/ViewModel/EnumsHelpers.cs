@@ -1,4 +1,3 @@
-using Aid4Mail.Utilities;
 
 namespace Aid4Mail5.ViewModel
 {

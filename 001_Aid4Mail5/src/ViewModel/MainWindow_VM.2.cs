@@ -15,7 +15,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Microsoft.Win32;
 
-using A4MLocalization;
 
 namespace Aid4Mail5.ViewModel
 {

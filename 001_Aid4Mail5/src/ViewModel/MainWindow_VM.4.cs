@@ -12,11 +12,9 @@ using Microsoft.Win32;
 using System.Linq;
 using System.Drawing;
 using Aid4Mail5.Model;
-using Aid4Mail5.Lib;
 using Aid4Mail5.Interfaces;
 
 using MVVM;
-using MimeKit;
 using System.ComponentModel;
 
 namespace Aid4Mail5.ViewModel

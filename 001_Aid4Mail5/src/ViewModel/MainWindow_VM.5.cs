@@ -5,9 +5,7 @@ using System.Windows.Controls;
 using Aid4Mail5.Interfaces;
 using Aid4Mail5.Model;
 using Aid4Mail5.Tools;
-using ExtractHelper;
 using Microsoft.Win32;
-using LicenseManager;
 
 namespace Aid4Mail5.ViewModel
 {

@@ -4,12 +4,9 @@ using System.Linq;
 using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
-using MailConverter;
 using Aid4Mail5.Model;
 using Aid4Mail5.Interfaces;
 using Aid4Mail5.Tools;
-using Aid4Mail5.Model.AppSettings;
-using Aid4Mail5.ViewModel.Settings_VM;
 
 namespace Aid4Mail5.ViewModel
 {

@@ -1,7 +1,5 @@
-using Aid4Mail5.AttachmentManager;
 using Aid4Mail5.Interfaces;
 using MVVM;
-using MailArchiver;
 using Microsoft.Win32;
 using System;
 using System.Media;

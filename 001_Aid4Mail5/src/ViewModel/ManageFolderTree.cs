@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
-using Aid4Mail.Utilities;
 
 namespace Aid4Mail5.ViewModel
 {

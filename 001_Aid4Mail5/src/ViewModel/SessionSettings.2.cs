@@ -1,28 +1,14 @@
 using MVVM;
-using Aid4Mail5.Global.Properties;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using Aid4Mail5.View;
-using Aid4Mail5.Global;
-using GlobalIni = Aid4Mail5.Global.Ini;
-using static Aid4Mail5.Global.LogFileNames;
 using Aid4Mail5.Model;
-using static Alerts.View.ColoredMessageBoxWrapperService;
-using Aid4Mail5.DP;
 using System.IO;
-using Aid4Mail5.Javascript;
 using System.Text.Json;
-using Aid4Mail5.Model.Source;
-using Aid4Mail5.Model.Target;
-using Aid4Mail5.Model.Configure;
-using Aid4Mail5.Model.Shell;
 using System.Text.Json.Serialization;
-using Aid4Mail5.Model.Imap;
-using Aid4Mail5.View.Window;
 using System.Security.Policy;
 using System.Security.Cryptography;
-using Aid4Mail5.View.Shell;
 
 namespace Aid4Mail5.ViewModel
 {

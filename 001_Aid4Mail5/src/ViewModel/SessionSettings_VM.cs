@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using Aid4Mail5.Model;
-using Aid4Mail5.ViewModel.Helpers;
 
 namespace Aid4Mail5.ViewModel
 {
