@@ -200,11 +200,11 @@ namespace Aid4Mail5.View
         /// </summary>
         void SelectTargetLocationButton_Click(object sender, RoutedEventArgs e)
         {
-            if (_mainWindow_VM.SelectedSession.SessionSettings.TargetMailFormat.HasLogicalLocation())
+            if (MailFormatHelper.HasLogicalLocation(_mainWindow_VM.SelectedSession.SessionSettings.TargetMailFormat))
             {
                 _mainWindow_VM.SelectTargetMailLocationInTargetFolderTree();
             }
-            else if (_mainWindow_VM.SelectedSession.SessionSettings.TargetMailFormat.AcceptsExportOnlyToASingleFile() || _mainWindow_VM.SelectedSession.SessionSettings.ExportAllToASingleFile)
+            else if (MailFormatHelper.AcceptsExportOnlyToASingleFile(_mainWindow_VM.SelectedSession.SessionSettings.TargetMailFormat) || _mainWindow_VM.SelectedSession.SessionSettings.ExportAllToASingleFile)
             {
                 var targetMailLocation = tbxTargetMailLocation.Text;
  
