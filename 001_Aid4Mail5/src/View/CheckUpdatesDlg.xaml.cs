@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Media.Imaging;
-using System.Windows.Navigation;
 using Aid4Mail5.ViewModel;
 
 namespace Aid4Mail5.View
@@ -25,10 +24,14 @@ namespace Aid4Mail5.View
                 imgIcon.Source = Imaging.CreateBitmapSourceFromHIcon(checkUpdatesDlg_VM.Icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
         }
 
-        private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
+        private void DownloadLink_Click(object sender, RoutedEventArgs e)
         {
-            MainWindow_VM.Get().OpenURL(e.Uri.AbsoluteUri);
-            e.Handled = true;
+            MainWindow_VM.Get().OpenURL(_checkUpdatesDlg_VM.DownloadLink);
+        }
+
+        private void WhatsNewLink_Click(object sender, RoutedEventArgs e)
+        {
+            MainWindow_VM.Get().OpenURL(_checkUpdatesDlg_VM.WhatsNewLink);
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)
