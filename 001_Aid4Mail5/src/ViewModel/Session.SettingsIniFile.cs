@@ -929,9 +929,9 @@ namespace Aid4Mail5.ViewModel
                     iniFileReaderWriter.ModifyValue(index, _session.Progress.FolderName, true);
                 }
 
-                if ((index = iniFileReaderWriter.FindFullKey("progress.folderiize", sectionIndex)) < 0)
+                if ((index = iniFileReaderWriter.FindFullKey("progress.foldersize", sectionIndex)) < 0)
                 {
-                    iniFileReaderWriter.InsertLine(++insertIndex, "progress.folderiize", "FolderSize", _session.Progress.FolderSize);
+                    iniFileReaderWriter.InsertLine(++insertIndex, "progress.foldersize", "FolderSize", _session.Progress.FolderSize);
                 }
                 else
                 {

@@ -430,11 +430,11 @@ namespace Aid4Mail5.ViewModel
 					// states.
 					if (SessionSettings.FilterFolderList.Contains(sourceFolderTreeViewNew[0].Path))
 					{
-						sourceFolderTreeViewNew[0].SetIsChecked(!sourceSkipSelectedFolders);
+						sourceFolderTreeViewNew[0].SetIsChecked(!sourceSkipSelectedFolders, false, false);
 					}
 					else
 					{
-						sourceFolderTreeViewNew[0].SetIsChecked(sourceSkipSelectedFolders);
+						sourceFolderTreeViewNew[0].SetIsChecked(sourceSkipSelectedFolders, false, false);
 					}
 					ManageFolderTree.CheckFolderTreeItems(sourceFolderTreeViewNew[0], SessionSettings.FilterFolderList, sourceSkipSelectedFolders);
 					ManageFolderTree.SetVisibilityInFolderTree(sourceFolderTreeViewNew[0], HideEmptyFolders, ref CounterHiddenEmptyFolderTreeItems);
@@ -466,7 +466,7 @@ namespace Aid4Mail5.ViewModel
 			}
 		}
 
-		public void ClearSourceFolderTree(bool backgroundQuit, bool resetFilterFolderList = false)
+		public void ClearSourceFolderTree(bool backgroundQuit = false, bool resetFilterFolderList = false)
 		{
 			SelectedFoldersLabel = "";
 
@@ -655,7 +655,7 @@ namespace Aid4Mail5.ViewModel
 		private void _BuildTargetFolderTree(ref ExBackgroundWorker exBackgroundWorker)
 		{
 			// Check if outlook is installed
-			bool useOutlook = MailFormatHelper.IsMapiFormat(_sessionSettings.TargetMailFormat, useOutlook: true);
+			bool useOutlook = MailFormatHelper.IsMapiFormat(_sessionSettings.TargetMailFormat, _sessionSettings.TargetHasOutlookOption);
 			if (useOutlook && App.IsOutlookInstalled == false)
 			{
 				try

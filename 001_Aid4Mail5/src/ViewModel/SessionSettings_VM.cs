@@ -1301,11 +1301,10 @@ namespace Aid4Mail5.ViewModel
                 if ((insertPos = iniFileReaderWriter.FindFullKey("modify.usefoldermapping", sectionLinePos)) < 0)
                 {
                     // Folder mapping is written only when it is allowed, enabled, and the path
-                    // format is MirrorSource, None or FirstLevel.
+                    // format is MirrorSource or FirstLevel.
                     if (Aid4MailSettings_VM.Get().CanUseFolderMapping
                         && Aid4MailSettings_VM.Get().UseFolderMapping
                         && (TargetFolderPathFormat == TargetFolderPathFormat.MirrorSource
-                        || TargetFolderPathFormat == TargetFolderPathFormat.None
                         || TargetFolderPathFormat == TargetFolderPathFormat.FirstLevel))
                     {
                         iniFileReaderWriter.InsertLine(insertionOrderLine = insertionOrderLine + 1, "modify.usefoldermapping", "UseFolderMapping", Aid4MailSettings_VM.Get().UseFolderMapping);
@@ -1314,7 +1313,6 @@ namespace Aid4Mail5.ViewModel
                 else if (!Aid4MailSettings_VM.Get().CanUseFolderMapping
                     || !Aid4MailSettings_VM.Get().UseFolderMapping
                     || (TargetFolderPathFormat != TargetFolderPathFormat.MirrorSource
-                    && TargetFolderPathFormat != TargetFolderPathFormat.None
                     && TargetFolderPathFormat != TargetFolderPathFormat.FirstLevel))
                 {
                     iniFileReaderWriter.ModifyType(insertPos, LINE_TYPE.SKIP);
