@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using System.Windows.Controls;
 
 namespace Aid4Mail5.ViewModel
 {
