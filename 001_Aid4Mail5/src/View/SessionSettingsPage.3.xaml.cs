@@ -1,6 +1,5 @@
 namespace Aid4Mail5.View {
 	using System;
-	using System.Diagnostics;
 	using System.Windows.Input;
 	using System.Collections.Generic;
 	using System.Windows;
