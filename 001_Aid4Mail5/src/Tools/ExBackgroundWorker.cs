@@ -8,7 +8,9 @@ namespace Aid4Mail5.Tools
 	/// </summary>
 	public class ExBackgroundWorker : BackgroundWorker
 	{
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public bool StopProcess { get; set; }
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public bool CanProcess { get; set; } = true;
 	}
 }

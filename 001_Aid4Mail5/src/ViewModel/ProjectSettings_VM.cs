@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using MVVM;
+
+namespace Aid4Mail5.ViewModel
+{
+    /// <summary>
+    /// Settings of the open project, shown by ProjectSettingsPage and written into each session's
+    /// settings file when it is saved. Reached through Get(); the CanUse and Show flags come from
+    /// the licence (A4MLicense.LoadSettingsFromConfigInfo).
+    /// </summary>
+    public class ProjectSettings_VM : Base_VM
+    {
+        private static ProjectSettings_VM _projectSettings_VM;
+
+        public static ProjectSettings_VM Get()
+        {
+            if (_projectSettings_VM == null)
+            {
+                _projectSettings_VM = new ProjectSettings_VM();
+            }
+            return _projectSettings_VM;
+        }
+
+        private Project _project;
+
+        private ProjectSettings_VM()
+        {
+        }
+
+        /// <summary>
+        /// Links the settings to the project they are saved with: a change marks it modified.
+        /// </summary>
+        public void SetProject(Project project)
+        {
+            _project = project;
+        }
+
+        // Sets the field and notifies only when the value differs; the settings saved with the
+        // project also mark it modified.
+        private void _Set<T>(ref T field, T value, bool isSaved = true, [CallerMemberName] string propertyName = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+                return;
+            field = value;
+            NotifyPropertyChanged(propertyName);
+            if (isSaved && _project != null)
+                _project.IsModified = true;
+        }
+
+        string _name = "", _projectFolderPath = "";
+        public string Name { get { return _name; } set { _Set(ref _name, value, false); } }
+        public string ProjectFolderPath { get { return _projectFolderPath; } set { _Set(ref _projectFolderPath, value, false); } }
+
+        int _startNumber = 1;
+        public int StartNumber { get { return _startNumber; } set { _Set(ref _startNumber, value); } }
+
+        string _stemming = "(None)", _tokenizationFile = "(None)";
+        public string Stemming { get { return _stemming; } set { _Set(ref _stemming, value); } }
+        public string TokenizationFile { get { return _tokenizationFile; } set { _Set(ref _tokenizationFile, value); } }
+
+        string _pdfAuthor = "", _pdfTitle = "", _pdfSubject = "", _pdfKeywords = "";
+        public string PdfAuthor { get { return _pdfAuthor; } set { _Set(ref _pdfAuthor, value); } }
+        public string PdfTitle { get { return _pdfTitle; } set { _Set(ref _pdfTitle, value); } }
+        public string PdfSubject { get { return _pdfSubject; } set { _Set(ref _pdfSubject, value); } }
+        public string PdfKeywords { get { return _pdfKeywords; } set { _Set(ref _pdfKeywords, value); } }
+
+        string _headerTextLeft = "", _headerTextRight = "", _footerTextLeft = "", _footerTextRight = "";
+        public string HeaderTextLeft { get { return _headerTextLeft; } set { _Set(ref _headerTextLeft, value); } }
+        public string HeaderTextRight { get { return _headerTextRight; } set { _Set(ref _headerTextRight, value); } }
+        public string FooterTextLeft { get { return _footerTextLeft; } set { _Set(ref _footerTextLeft, value); } }
+        public string FooterTextRight { get { return _footerTextRight; } set { _Set(ref _footerTextRight, value); } }
+
+        // Without a password no permission can be withheld (ProjectSettingsPage.Unload), so all
+        // three start allowed.
+        bool _allowCopying = true, _allowEditing = true, _allowPrinting = true, _allowRemoteContent;
+        public bool AllowCopying { get { return _allowCopying; } set { _Set(ref _allowCopying, value); } }
+        public bool AllowEditing { get { return _allowEditing; } set { _Set(ref _allowEditing, value); } }
+        public bool AllowPrinting { get { return _allowPrinting; } set { _Set(ref _allowPrinting, value); } }
+        public bool AllowRemoteContent { get { return _allowRemoteContent; } set { _Set(ref _allowRemoteContent, value); } }
+
+        string _passwordOwner = "", _passwordUser = "";
+        public string PasswordOwner { get { return _passwordOwner; } set { _Set(ref _passwordOwner, value); } }
+        public string PasswordUser { get { return _passwordUser; } set { _Set(ref _passwordUser, value); } }
+
+        bool _canUseTokenization, _canUseBatesNumbering, _canUsePdfFormat, _showProjectSettingsForensicInfo, _showContinueButton;
+        public bool CanUseTokenization { get { return _canUseTokenization; } set { _Set(ref _canUseTokenization, value, false); } }
+        public bool CanUseBatesNumbering { get { return _canUseBatesNumbering; } set { _Set(ref _canUseBatesNumbering, value, false); } }
+        public bool CanUsePdfFormat { get { return _canUsePdfFormat; } set { _Set(ref _canUsePdfFormat, value, false); } }
+        public bool ShowProjectSettingsForensicInfo { get { return _showProjectSettingsForensicInfo; } set { _Set(ref _showProjectSettingsForensicInfo, value, false); } }
+        public bool ShowContinueButton { get { return _showContinueButton; } set { _Set(ref _showContinueButton, value, false); } }
+    }
+}
