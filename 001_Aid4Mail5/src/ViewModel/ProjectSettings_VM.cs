@@ -22,18 +22,24 @@ namespace Aid4Mail5.ViewModel
             return _projectSettings_VM;
         }
 
-        private Project _project;
-
         private ProjectSettings_VM()
         {
         }
 
+        private Project _project;
+
         /// <summary>
-        /// Links the settings to the project they are saved with: a change marks it modified.
+        /// The open project, which the settings are saved with: a change marks it modified.
+        /// </summary>
+        public Project Project { get { return _project; } }
+
+        /// <summary>
+        /// Links the settings to the project they are saved with.
         /// </summary>
         public void SetProject(Project project)
         {
             _project = project;
+            NotifyPropertyChanged(nameof(Project));
         }
 
         // Sets the field and notifies only when the value differs; the settings saved with the
