@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
@@ -7,18 +8,21 @@ using MVVM;
 namespace Aid4Mail5.ViewModel
 {
     /// <summary>
-    /// A project is a folder under the projects folder holding Project.ini and one subfolder per
-    /// session. It owns the sessions of the session list, in display order.
+    /// A project is a folder holding Project.ini and one folder per session. Project.ini keeps the
+    /// project settings and, in its [SessionList] section, the session names in display order.
     /// </summary>
     public class Project : Base_VM
     {
         private MainWindow_VM _mainWindow_VM;
         private bool _isModified;
         private string _projectNameErrorDescription = "";
+        private LogCollection _progressLogLines = new LogCollection();
+        private LogCollection _errorLogLines = new LogCollection();
 
         public Project(MainWindow_VM viewModel)
         {
             _mainWindow_VM = viewModel;
+            ProjectSettings_VM.Get().SetProject(this);
         }
 
         public ObservableCollection<Session> Sessions { get; } = new ObservableCollection<Session>();
@@ -34,5 +38,358 @@ namespace Aid4Mail5.ViewModel
             get { return _projectNameErrorDescription; }
             set { if (_projectNameErrorDescription != value) { _projectNameErrorDescription = value; NotifyPropertyChanged(nameof(ProjectNameErrorDescription)); } }
         }
+
+        public string FolderPath { get { return ProjectSettings_VM.Get().ProjectFolderPath ?? ""; } }
+        public string Name { get { return ProjectSettings_VM.Get().Name ?? ""; } }
+        public string IniFilePath { get { return Path.Combine(FolderPath, App.A4MProjectIniName); } }
+
+        public LogCollection ProgressLogLines() { return _progressLogLines; }
+        public LogCollection ErrorLogLines() { return _errorLogLines; }
+
+        public bool HasTwoOrMoreSessionsRunning() { return Sessions.Count(s => s.IsRunning) >= 2; }
+        public bool HasSessionActive() { return Sessions.Any(s => s.IsRunning || s.IsWaiting); }
+
+        public bool IsSessionNameAlreadyExists(int displayIndex, string name)
+        {
+            return Sessions.Any(s => s.DisplayIndex != displayIndex && string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        #region Project files
+        public static string ReadProjectDescription(string projectIniFilePath)
+        {
+            try
+            {
+                IniFileReader iniFileReader = new IniFileReader(projectIniFilePath);
+                iniFileReader.ReadProjectIniFile();
+                if (iniFileReader.Read("Project", "Description", out string description))
+                    return IniFileIOBase.RemoveQuotes(description);
+            }
+            catch (Exception) { }
+            return "";
+        }
+
+        /// <summary>
+        /// Makes the project folder with one new session and saves both.
+        /// </summary>
+        public bool Create(string projectFolderPath)
+        {
+            try
+            {
+                Directory.CreateDirectory(projectFolderPath);
+                _SetFolder(projectFolderPath);
+                Sessions.Clear();
+                NewSession();
+                return SaveProjectIniFile(true);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Reads the project settings and its sessions, in the order of the session list (the
+        /// session folders, by name, when the list is missing). False when the folder holds no
+        /// project.
+        /// </summary>
+        public bool Open(string projectFolderPath)
+        {
+            string iniFilePath = Path.Combine(projectFolderPath, App.A4MProjectIniName);
+            if (!File.Exists(iniFilePath))
+                return false;
+            _SetFolder(projectFolderPath);
+            Sessions.Clear();
+            List<string> names = new List<string>();
+            try
+            {
+                IniFileReader ini = new IniFileReader(iniFilePath);
+                ini.ReadProjectIniFile();
+                _ReadProjectSettings(ini);
+                int start = ini.Lines.FindIndex(l => l.Trim().Equals("[SessionList]", StringComparison.OrdinalIgnoreCase));
+                for (int i = start + 1; start >= 0 && i < ini.Lines.Count && ini.Lines[i].Trim() != "" && !ini.Lines[i].StartsWith("["); i++)
+                    names.Add(IniFileIOBase.RemoveQuotes(ini.Lines[i].Trim()));
+            }
+            catch (Exception) { }
+            if (names.Count == 0)
+                names = Directory.GetDirectories(projectFolderPath).Select(Path.GetFileName)
+                    .Where(n => File.Exists(Path.Combine(projectFolderPath, n, n + App.SettingsIniExt))).OrderBy(n => n).ToList();
+            foreach (string name in names)
+            {
+                Session session = new Session(_mainWindow_VM, name, Sessions.Count + 1);
+                session.SessionSettings.Reset();
+                if (session.SessionSettings.ReadSessionIniFile())
+                    session.SaveSessionIniFile(true, false);
+                session.SessionSettings.IsModified = false;
+                session.ReadProgress();
+                session.CheckIfReadyToStart();
+                Sessions.Add(session);
+            }
+            IsModified = false;
+            return true;
+        }
+
+        /// <summary>
+        /// Saves Project.ini: the project settings, the session list state, the Bates counter
+        /// (when given, i.e. not -1) and the session list.
+        /// </summary>
+        public bool SaveProjectIniFile(bool force = false, long batesCounter = -1L)
+        {
+            if (FolderPath == "")
+                return false;
+            try
+            {
+                Directory.CreateDirectory(FolderPath);
+                if (!File.Exists(IniFilePath))
+                    File.Create(IniFilePath).Close();
+                IniFileReaderWriter ini = new IniFileReaderWriter(IniFilePath);
+                ini.ReadProjectIniFile();
+                ProjectSettings_VM ps = ProjectSettings_VM.Get();
+                _SetValue(ini, "Project", "FileVersion", "1.0");
+                _SetValue(ini, "Project", "Stemming", IniFileIOBase.AddQuotes(ps.Stemming ?? ""));
+                _SetValue(ini, "Project", "TokenizationFile", IniFileIOBase.AddQuotes(ps.TokenizationFile ?? ""));
+                _SetValue(ini, "UI", "ShowSessionList", _mainWindow_VM.SessionListIsOpen ? "Yes" : "No");
+                _SetValue(ini, "Bates", "StartNumber", ps.StartNumber.ToString());
+                if (batesCounter != -1L)
+                    _SetValue(ini, "Bates", "BatesCounter", batesCounter.ToString());
+                _SetValue(ini, "PDF", "PdfAuthor", IniFileIOBase.AddQuotes(ps.PdfAuthor ?? ""));
+                _SetValue(ini, "PDF", "PdfTitle", IniFileIOBase.AddQuotes(ps.PdfTitle ?? ""));
+                _SetValue(ini, "PDF", "PdfSubject", IniFileIOBase.AddQuotes(ps.PdfSubject ?? ""));
+                _SetValue(ini, "PDF", "PdfKeywords", IniFileIOBase.AddQuotes(ps.PdfKeywords ?? ""));
+                _SetValue(ini, "PDF", "HeaderTextLeft", IniFileIOBase.AddQuotes(ps.HeaderTextLeft ?? ""));
+                _SetValue(ini, "PDF", "HeaderTextRight", IniFileIOBase.AddQuotes(ps.HeaderTextRight ?? ""));
+                _SetValue(ini, "PDF", "FooterTextLeft", IniFileIOBase.AddQuotes(ps.FooterTextLeft ?? ""));
+                _SetValue(ini, "PDF", "FooterTextRight", IniFileIOBase.AddQuotes(ps.FooterTextRight ?? ""));
+                _SetValue(ini, "PDF", "AllowCopying", ps.AllowCopying ? "Yes" : "No");
+                _SetValue(ini, "PDF", "AllowEditing", ps.AllowEditing ? "Yes" : "No");
+                _SetValue(ini, "PDF", "AllowPrinting", ps.AllowPrinting ? "Yes" : "No");
+                _SetValue(ini, "PDF", "AllowRemoteContent", ps.AllowRemoteContent ? "Yes" : "No");
+                _SetValue(ini, "PDF", "PasswordOwner", IniFileIOBase.AddQuotes(ps.PasswordOwner ?? ""));
+                _SetValue(ini, "PDF", "PasswordUser", IniFileIOBase.AddQuotes(ps.PasswordUser ?? ""));
+                // The reader keeps the [SessionList] header but not its lines, so the list is
+                // written afresh after it.
+                int index = _FindOrAddSection(ini, "SessionList");
+                foreach (Session session in Sessions)
+                    ini.InsertValueLine(++index, IniFileIOBase.AddQuotesInList(session.Name));
+                bool written = ini.WriteFile(force);
+                if (written)
+                    IsModified = false;
+                return written;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Renames the project folder (or makes it, for a project not saved yet) and moves every
+        /// session path along. Refused while a session runs or when the folder exists.
+        /// </summary>
+        public bool CreateOrUpdateProjectName(string newName)
+        {
+            if (HasSessionActive())
+                return false;
+            try
+            {
+                string newFolderPath = Path.Combine(Aid4MailSettings_VM.Get().ProjectsFolderPath, newName);
+                if (Directory.Exists(newFolderPath))
+                    return false;
+                if (FolderPath != "" && Directory.Exists(FolderPath))
+                    Directory.Move(FolderPath, newFolderPath);
+                else
+                    Directory.CreateDirectory(newFolderPath);
+                _SetFolder(newFolderPath);
+                foreach (Session session in Sessions)
+                    session.UpdateSessionPaths(session.Name);
+                return SaveProjectIniFile(true);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        private void _SetFolder(string projectFolderPath)
+        {
+            ProjectSettings_VM.Get().ProjectFolderPath = projectFolderPath;
+            ProjectSettings_VM.Get().Name = Path.GetFileName(projectFolderPath.TrimEnd(Path.DirectorySeparatorChar));
+            NotifyPropertyChanged(nameof(FolderPath));
+            NotifyPropertyChanged(nameof(Name));
+        }
+
+        private static void _ReadProjectSettings(IniFileReader ini)
+        {
+            ProjectSettings_VM ps = ProjectSettings_VM.Get();
+            string Text(string section, string key) { return ini.Read(section, key, out string value) ? IniFileIOBase.RemoveQuotes(value) : ""; }
+            bool Flag(string section, string key) { return ini.Read(section, key, out bool value) && value; }
+            ps.Stemming = Text("Project", "Stemming");
+            ps.TokenizationFile = Text("Project", "TokenizationFile");
+            if (ini.Read("Bates", "StartNumber", out int startNumber))
+                ps.StartNumber = startNumber;
+            ps.PdfAuthor = Text("PDF", "PdfAuthor");
+            ps.PdfTitle = Text("PDF", "PdfTitle");
+            ps.PdfSubject = Text("PDF", "PdfSubject");
+            ps.PdfKeywords = Text("PDF", "PdfKeywords");
+            ps.HeaderTextLeft = Text("PDF", "HeaderTextLeft");
+            ps.HeaderTextRight = Text("PDF", "HeaderTextRight");
+            ps.FooterTextLeft = Text("PDF", "FooterTextLeft");
+            ps.FooterTextRight = Text("PDF", "FooterTextRight");
+            ps.AllowCopying = Flag("PDF", "AllowCopying");
+            ps.AllowEditing = Flag("PDF", "AllowEditing");
+            ps.AllowPrinting = Flag("PDF", "AllowPrinting");
+            ps.AllowRemoteContent = Flag("PDF", "AllowRemoteContent");
+            ps.PasswordOwner = Text("PDF", "PasswordOwner");
+            ps.PasswordUser = Text("PDF", "PasswordUser");
+        }
+
+        private static void _SetValue(IniFileReaderWriter ini, string section, string key, string value)
+        {
+            int index = ini.FindFullKey((section + "." + key).ToLower());
+            if (index >= 0)
+                ini.ModifyValue(index, value, true);
+            else
+                ini.InsertLine(_FindOrAddSection(ini, section) + 1, (section + "." + key).ToLower(), key, value);
+        }
+
+        /// <summary>
+        /// The index of the section's header line; a missing section is added before the end.
+        /// </summary>
+        private static int _FindOrAddSection(IniFileReaderWriter ini, string section)
+        {
+            int index = ini.FindFullKey(section.ToLower());
+            if (index >= 0)
+                return index;
+            index = ini.Lines.FindLastIndex(l => l.lineType == LINE_TYPE.END);
+            if (index < 0)
+                index = ini.Lines.Count;
+            ini.InsertBlankLine(index);
+            ini.InsertSectionLine(index + 1, section);
+            return index + 1;
+        }
+        #endregion
+
+        #region Sessions
+        /// <summary>
+        /// Appends a session with default settings, named from the session name template with the
+        /// first free number.
+        /// </summary>
+        public Session NewSession()
+        {
+            string template = Aid4MailSettings_VM.Get().SessionNameTemplate;
+            if (string.IsNullOrWhiteSpace(template))
+                template = "Session";
+            int number = 1;
+            while (Sessions.Any(s => string.Equals(s.Name, template + " " + number, StringComparison.OrdinalIgnoreCase)))
+                number++;
+            Session session = new Session(_mainWindow_VM, template + " " + number, Sessions.Count + 1);
+            session.SessionSettings.CanChange_IsModified_Flag = false;
+            session.SessionSettings.Reset();
+            session.SessionSettings.CanChange_IsModified_Flag = true;
+            session.UpdateTargetFileNameFormatDictionary();
+            session.CheckIfReadyToStart();
+            Sessions.Add(session);
+            session.SaveSessionIniFile(true, false);
+            IsModified = true;
+            return session;
+        }
+
+        /// <summary>
+        /// Inserts a copy of the session after it. The copy's name is the original's with "*"
+        /// added until it is unique.
+        /// </summary>
+        public Session DuplicateSession(Session session)
+        {
+            string name = session.Name + "*";
+            while (IsSessionNameAlreadyExists(-1, name))
+                name += "*";
+            Session copy = new Session(_mainWindow_VM, name, 0);
+            copy.SessionSettings = session.SessionSettings.Duplicate(copy);
+            copy.UpdateTargetFileNameFormatDictionary();
+            copy.CheckIfReadyToStart();
+            Sessions.Insert(Sessions.IndexOf(session) + 1, copy);
+            _Renumber();
+            copy.SaveSessionIniFile(true, false);
+            IsModified = true;
+            return copy;
+        }
+
+        /// <summary>
+        /// Removes a session that is not running, with its folder.
+        /// </summary>
+        public void DeleteSession(Session session)
+        {
+            if (session.IsRunning || session.IsConsoleRunning || !Sessions.Remove(session))
+                return;
+            session.StopProcess();
+            try
+            {
+                if (Directory.Exists(session.SessionFolderPath))
+                    Directory.Delete(session.SessionFolderPath, true);
+            }
+            catch (Exception) { }
+            _Renumber();
+            IsModified = true;
+        }
+
+        /// <summary>
+        /// Resets the session's last run; its settings stay.
+        /// </summary>
+        public void ResetSession(Session session)
+        {
+            session.ResetProgress();
+            IsModified = true;
+        }
+
+        public void MoveSession(int oldIndex, int newIndex)
+        {
+            if (oldIndex < 0 || oldIndex >= Sessions.Count || newIndex < 0 || newIndex >= Sessions.Count || oldIndex == newIndex)
+                return;
+            Sessions.Move(oldIndex, newIndex);
+            _Renumber();
+            IsModified = true;
+        }
+
+        private void _Renumber()
+        {
+            for (int i = 0; i < Sessions.Count; i++)
+                Sessions[i].DisplayIndex = i + 1;
+        }
+
+        /// <summary>
+        /// After a change of the MAPI settings, MAPI source trees are built again: the selected
+        /// session's now, the others when they are next shown.
+        /// </summary>
+        public void ReloadMapiSourceFolderTrees()
+        {
+            foreach (Session session in Sessions.Where(s => s.SessionSettings.SourceMailFormat == MailFormat.MAPI))
+            {
+                if (session == _mainWindow_VM.SelectedSession && session.SessionSettings.IsChecked_SelectInFolderTree)
+                    session.ReloadSourceFolderTree(true);
+                else
+                {
+                    session.ResetSourceFolderTree(true);
+                    session.IsSourceFolderTreeLoaded = false;
+                }
+            }
+        }
+
+        public void UpdateTargetFolderPathFormatInSessions()
+        {
+            foreach (Session session in Sessions)
+                session.UpdateTargetFolderPathFormat();
+        }
+
+        public void UpdateTargetFileNameFormatDictionaryInSessions()
+        {
+            foreach (Session session in Sessions)
+                session.UpdateTargetFileNameFormatDictionary();
+        }
+
+        public void UpdateTargetFileNameFormatInSessions()
+        {
+            foreach (Session session in Sessions)
+                session.UpdateTargetFileNameFormat();
+        }
+        #endregion
     }
 }

@@ -1,0 +1,405 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Text.Json;
+using System.Windows;
+using System.Windows.Threading;
+using MVVM;
+using Aid4Mail5.Model;
+using Aid4Mail5.Tools;
+
+namespace Aid4Mail5.ViewModel
+{
+    /// <summary>
+    /// Running a session, and the target MAPI profile and store lists. The session is processed by
+    /// the helper engine, started like the query consoles and told by one JSON line on its standard
+    /// input what to do. While it runs, it writes the session's progress ini file and logs, which
+    /// are read back here once a second.
+    /// </summary>
+    public partial class Session : Base_VM
+    {
+        private Process _processA4MSessionConsole;
+        private DispatcherTimer _dispatcherTimer_Progress;
+        private ConsoleStatus _consoleStatus = ConsoleStatus.None;
+
+        public ConsoleStatus ConsoleStatus
+        {
+            get { return _consoleStatus; }
+            private set { if (_consoleStatus != value) { _consoleStatus = value; NotifyPropertyChanged(nameof(ConsoleStatus)); NotifyPropertyChanged(nameof(IsConsoleRunning)); } }
+        }
+
+        public bool IsConsoleRunning { get { return _consoleStatus == ConsoleStatus.Running; } }
+
+        #region Run, pause, resume, stop
+        /// <summary>
+        /// Saves the settings, clears the progress and starts the engine on this session. Returns
+        /// false when the session is not ready or the engine cannot be started.
+        /// </summary>
+        public bool Run()
+        {
+            if (IsConsoleRunning || (Status != SessionStatus.Ready && IsDefaultState))
+                return false;
+            SaveSessionIniFile(true, false);
+            Progress.Clear();
+            Status = SessionStatus.Initializing;
+            try
+            {
+                ProcessStartInfo startInfo = new ProcessStartInfo(_mainWindow_VM.Is64BitOS ? App.A4M64ExeName : App.A4M32ExeName)
+                {
+                    UseShellExecute = false,
+                    CreateNoWindow = true,
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true,
+                    StandardInputEncoding = new UTF8Encoding(false),
+                    StandardOutputEncoding = Encoding.UTF8
+                };
+                _processA4MSessionConsole = new Process { StartInfo = startInfo, EnableRaisingEvents = true };
+                _processA4MSessionConsole.OutputDataReceived += (s, e) => { };
+                _processA4MSessionConsole.ErrorDataReceived += (s, e) => { };
+                _processA4MSessionConsole.Exited += _ProcessA4MSessionConsole_Exited;
+                _processA4MSessionConsole.Start();
+                _processA4MSessionConsole.BeginOutputReadLine();
+                _processA4MSessionConsole.BeginErrorReadLine();
+            }
+            catch (Exception e)
+            {
+                _processA4MSessionConsole = null;
+                Status = SessionStatus.FailedAtStart;
+                ShowSessionNameErrorDescription(e.Message);
+                return false;
+            }
+            ConsoleStatus = ConsoleStatus.Running;
+            _WriteCommand(new Dictionary<string, object>
+            {
+                { "Command", "RunSession" },
+                { "ProjectFolder", ProjectSettings_VM.Get().ProjectFolderPath },
+                { "SessionName", Name },
+                { "SessionUID", UID },
+                { "SettingsFile", SettingsFilePath },
+                { "ProgressFile", ProgressFilePath },
+                { "ProgressLogFile", ProgressLogFilePath },
+                { "ErrorLogFile", ErrorLogFilePath }
+            });
+            _StartProgressTimer();
+            return true;
+        }
+
+        public void Pause()
+        {
+            if (Status == SessionStatus.Processing && _WriteCommand(new Dictionary<string, object> { { "Command", "Pause" } }))
+                Status = SessionStatus.Paused;
+        }
+
+        public void Resume()
+        {
+            if (Status == SessionStatus.Paused && _WriteCommand(new Dictionary<string, object> { { "Command", "Resume" } }))
+                Status = SessionStatus.Processing;
+        }
+
+        /// <summary>
+        /// Asks the engine to stop; it ends the session in its own time according to the mode.
+        /// </summary>
+        public void Stop(StopMode stopMode = StopMode.Orderly)
+        {
+            if (IsRunning && !IsStopping && _WriteCommand(new Dictionary<string, object> { { "Command", "Stop" }, { "Mode", stopMode.ToString() } }))
+                Status = SessionStatus.Stopping;
+        }
+
+        /// <summary>
+        /// Ends the engine at once; the session is aborted with what it has written so far.
+        /// </summary>
+        public void ForceStop()
+        {
+            try
+            {
+                if (_processA4MSessionConsole != null && !_processA4MSessionConsole.HasExited)
+                    _processA4MSessionConsole.Kill(true);
+            }
+            catch (Exception) { }
+            if (IsRunning)
+                Status = SessionStatus.Aborted;
+        }
+
+        /// <summary>
+        /// A reset session forgets its last run: progress, progress file and logs go, and its
+        /// status is worked out again from its settings.
+        /// </summary>
+        public void ResetProgress()
+        {
+            if (IsConsoleRunning)
+                return;
+            Progress.Clear();
+            foreach (string path in new[] { ProgressFilePath, ProgressLogFilePath, ErrorLogFilePath })
+            {
+                try { if (File.Exists(path)) File.Delete(path); } catch (Exception) { }
+            }
+            Status = SessionStatus.NotReady;
+            CheckIfReadyToStart(null, null);
+            Update_StatusLinks(true, true);
+        }
+
+        private bool _WriteCommand(Dictionary<string, object> command)
+        {
+            try
+            {
+                if (_processA4MSessionConsole == null || _processA4MSessionConsole.HasExited)
+                    return false;
+                _processA4MSessionConsole.StandardInput.WriteLine(JsonSerializer.Serialize(command));
+                _processA4MSessionConsole.StandardInput.Flush();
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        private void _ProcessA4MSessionConsole_Exited(object sender, EventArgs e)
+        {
+            try
+            {
+                Application.Current?.Dispatcher.Invoke(new Action(() => _OnSessionConsoleExited((Process)sender)));
+            }
+            catch (Exception) { }
+        }
+
+        /// <summary>
+        /// The engine's last progress file gives the final status; an engine that ended without
+        /// one failed, or was aborted when it was force-stopped.
+        /// </summary>
+        private void _OnSessionConsoleExited(Process process)
+        {
+            _dispatcherTimer_Progress?.Stop();
+            int exitCode = process.ExitCode;
+            _ReadProgress();
+            if (IsRunning)
+                Status = IsStopping ? SessionStatus.Stopped : (exitCode == 0 ? SessionStatus.Successful : SessionStatus.Failed);
+            ConsoleStatus = exitCode == 0 ? ConsoleStatus.Finished : ConsoleStatus.Failed;
+            process.Dispose();
+            _processA4MSessionConsole = null;
+            _AfterProgressRead();
+            ConsoleStatus = ConsoleStatus.Finalized;
+            _mainWindow_VM.ResetTaskbarItemInfo();
+        }
+
+        private void _StartProgressTimer()
+        {
+            if (_dispatcherTimer_Progress == null)
+            {
+                _dispatcherTimer_Progress = new DispatcherTimer(DispatcherPriority.Background, Application.Current?.Dispatcher ?? Dispatcher.CurrentDispatcher) { Interval = TimeSpan.FromSeconds(1) };
+                _dispatcherTimer_Progress.Tick += (s, e) =>
+                {
+                    _ReadProgress();
+                    _AfterProgressRead();
+                };
+            }
+            _dispatcherTimer_Progress.Start();
+        }
+
+        private void _AfterProgressRead()
+        {
+            Update_StatusLinks(true, true);
+            _mainWindow_VM.UpdateTaskbarItemInfo(this);
+            if (_mainWindow_VM.SelectedSession == this)
+            {
+                _mainWindow_VM.ReloadProgressLog();
+                _mainWindow_VM.ReloadErrorLog();
+            }
+        }
+
+        /// <summary>
+        /// Reads the engine's progress file into the bound progress and takes over the status the
+        /// engine reports while it runs.
+        /// </summary>
+        private void _ReadProgress()
+        {
+            if (!File.Exists(ProgressFilePath) || !_sessionSettings.ReadProgressIniFile())
+                return;
+            _ApplyProgressData();
+            // A pause or stop asked for here holds until the engine reports a later state.
+            ProgressData d = Progress.ProgressData;
+            if (IsRunning && d.SessionStatus != SessionStatus.NotReady
+                && !(IsPaused && d.SessionStatus == SessionStatus.Processing)
+                && !(IsStopping && (d.SessionStatus == SessionStatus.Processing || d.SessionStatus == SessionStatus.Paused)))
+                Status = d.SessionStatus;
+        }
+
+        /// <summary>
+        /// Shows the progress of the last run of a session just opened, with the status it ended
+        /// in.
+        /// </summary>
+        public void ReadProgress()
+        {
+            if (!File.Exists(ProgressFilePath) || !_sessionSettings.ReadProgressIniFile())
+                return;
+            _ApplyProgressData();
+            if (!_IsDefaultStatus(Progress.ProgressData.SessionStatus))
+                Status = Progress.ProgressData.SessionStatus;
+        }
+
+        private void _ApplyProgressData()
+        {
+            ProgressData d = Progress.ProgressData;
+            Progress.TotalItems = d.TotalItems;
+            Progress.SourceSize = d.SourceSize;
+            Progress.PercentProcessed = d.PercentProcessed;
+            Progress.BytesProcessed = d.BytesProcessed;
+            Progress.ItemName = d.ItemName;
+            Progress.ItemsPerSecond = d.ItemsPerSecond;
+            Progress.ItemsProcessed = d.ItemsProcessed;
+            Progress.ItemsCompleted = d.ItemsCompleted;
+            Progress.ItemsSkipped = d.ItemsSkipped;
+            Progress.ItemsFailed = d.ItemsFailed;
+            Progress.FolderName = d.FolderName;
+            Progress.FolderSize = d.FolderSize;
+            Progress.FolderItems = d.FolderItems;
+            Progress.FolderProcessed = d.FolderProcessed;
+            Progress.FolderPercent = d.FolderPercent;
+            Progress.FolderBytesProcessed = d.FolderBytesProcessed;
+            Progress.FoldersProcessed = d.FoldersProcessed;
+            Progress.FoldersCompleted = d.FoldersCompleted;
+            Progress.FoldersFailed = d.FoldersFailed;
+            Progress.FoldersSkipped = d.FoldersSkipped;
+            Progress.FoldersSkippedFilter = d.FoldersSkippedFilter;
+            Progress.FoldersSkippedIncremental = d.FoldersSkippedIncremental;
+            Progress.FoldersSkippedInvalid = d.FoldersSkippedInvalid;
+            Progress.FoldersSkippedUnprocessed = d.FoldersSkippedUnprocessed;
+            Progress.ItemsSkippedFilter = d.ItemsSkippedFilter;
+            Progress.ItemsSkippedIncremental = d.ItemsSkippedIncremental;
+            Progress.ItemsSkippedInvalid = d.ItemsSkippedInvalid;
+            Progress.ItemsSkippedUnprocessed = d.ItemsSkippedUnprocessed;
+            Progress.SkippedUnprocessed = d.SkippedUnprocessed;
+            Progress.ErrorSource = d.ErrorSource;
+            Progress.ErrorTarget = d.ErrorTarget;
+            Progress.ErrorOther = d.ErrorOther;
+            Progress.ElapsedTime = d.ElapsedTime;
+            Progress.SecondsRemaining = d.SecondsRemaining;
+            Progress.BytesPerSecond = d.BytesPerSecond;
+            Progress.MailStoreName = d.MailStoreName;
+        }
+        #endregion
+
+        #region Target MAPI profiles and stores
+        public List<string> TargetMapiProfiles { get { return _targetMapiProfiles; } set { _Set(ref _targetMapiProfiles, value); } }
+        public bool IsTargetMapiProfilesLoaded { get; set; }
+        public bool IsTargetMapiStoresLoaded { get; set; }
+
+        public void BuildTargetMapiProfiles(bool killConsole = false)
+        {
+            if (IsTargetMapiProfilesLoaded || _sessionSettings.TargetMailFormat != MailFormat.MAPI)
+                return;
+            _RunTargetMapiList(false, killConsole);
+        }
+
+        public void ReloadTargetMapiProfiles()
+        {
+            IsTargetMapiProfilesLoaded = false;
+            _sessionSettings.DelayedTargetMapiProfile = _sessionSettings.TargetMapiProfile ?? _sessionSettings.DelayedTargetMapiProfile;
+            _RunTargetMapiList(false, true);
+        }
+
+        public void BuildTargetMapiStores(bool killConsole = false)
+        {
+            if (IsTargetMapiStoresLoaded || _sessionSettings.TargetMailFormat != MailFormat.MAPI)
+                return;
+            _RunTargetMapiList(true, killConsole);
+        }
+
+        /// <summary>
+        /// forceReload reloads a loaded list; resetList starts it again from the default store and
+        /// the given store (when set), which is selected again if the reload still lists it.
+        /// </summary>
+        public void ReloadTargetMapiStores(bool killConsole = false, bool forceReload = false, bool resetList = false, string mapiStore = null)
+        {
+            if (IsTargetMapiStoresLoaded && !forceReload)
+                return;
+            if (resetList)
+            {
+                List<string> stores = new List<string> { App.Localized["strDefaultMapiStore"] ?? "" };
+                if (mapiStore != null && !stores.Contains(mapiStore))
+                    stores.Add(mapiStore);
+                TargetMapiStores = stores;
+            }
+            if (mapiStore != null)
+                _sessionSettings.DelayedTargetMapiStore = mapiStore;
+            IsTargetMapiStoresLoaded = false;
+            _RunTargetMapiList(true, killConsole);
+        }
+
+        private void _RunTargetMapiList(bool stores, bool killConsole)
+        {
+            if (killConsole)
+            {
+                _CloseConsole(A4MTargetMapiProfileConsoleModel, ClosingMode.Kill);
+                _CloseConsole(A4MTargetMapiStoreConsoleModel, ClosingMode.Kill);
+            }
+            _BackgroundWorker_BuildTargetMapiList = _RestartWorker(_BackgroundWorker_BuildTargetMapiList, (s, e) => _BuildTargetMapiList((ExBackgroundWorker)s, stores));
+        }
+
+        /// <summary>
+        /// Built like the source lists: the default entry first, then what the console lists; the
+        /// remembered choice stays selected when the new list still holds it.
+        /// </summary>
+        private void _BuildTargetMapiList(ExBackgroundWorker exBackgroundWorker, bool stores)
+        {
+            bool use64 = MailFormatHelper.IsMapiFormat(_sessionSettings.TargetMailFormat, _sessionSettings.TargetHasOutlookOption) && App.IsOutlook64Installed;
+            if (!App.IsOutlookInstalled)
+                return;
+            lock (LockBuildTargetMapiList)
+            {
+                if (_backgroundWorker_BuildTargetMapiList_Counter >= _mainWindow_VM.MaxConcurrentQueryConsoles)
+                    return;
+                _backgroundWorker_BuildTargetMapiList_Counter++;
+                string defaultEntry = stores ? App.Localized["strDefaultMapiStore"] ?? "" : App.Localized["strDefaultMapiProfile"] ?? "";
+                List<string> result = new List<string> { defaultEntry };
+                try
+                {
+                    if (stores)
+                    {
+                        A4MTargetMapiStoreConsoleModel = new A4MMapiStoreConsoleModel();
+                        if (A4MTargetMapiStoreConsoleModel.Run(use64))
+                        {
+                            A4MTargetMapiStoreConsoleModel.SetCacheTempRoot(Aid4MailSettings_VM.Get().CacheFolder, Aid4MailSettings_VM.Get().TempFolder);
+                            GetMapiStoresArgs args = A4MTargetMapiStoreConsoleModel.GetMapiStores(_sessionSettings.TargetMapiProfile ?? _sessionSettings.DelayedTargetMapiProfile);
+                            if (args?.Result != null)
+                                result.AddRange(args.Result.Stores.FindAll(x => x != ""));
+                        }
+                    }
+                    else
+                    {
+                        A4MTargetMapiProfileConsoleModel = new A4MMapiProfileConsoleModel();
+                        if (A4MTargetMapiProfileConsoleModel.Run(use64))
+                        {
+                            A4MTargetMapiProfileConsoleModel.SetCacheTempRoot(Aid4MailSettings_VM.Get().CacheFolder, Aid4MailSettings_VM.Get().TempFolder);
+                            GetMapiProfilesArgs args = A4MTargetMapiProfileConsoleModel.GetMapiProfiles();
+                            if (args?.Result != null)
+                                result.AddRange(args.Result.Profiles.FindAll(x => x != ""));
+                        }
+                    }
+                }
+                catch (ExceptionEx) { }
+                _CloseConsole(stores ? A4MTargetMapiStoreConsoleModel : A4MTargetMapiProfileConsoleModel, ClosingMode.BackgroundQuit);
+                _backgroundWorker_BuildTargetMapiList_Counter--;
+                if (exBackgroundWorker.StopProcess)
+                    return;
+                if (stores)
+                {
+                    IsTargetMapiStoresLoaded = true;
+                    TargetMapiStores = result;
+                    _sessionSettings.TargetMapiStore = result.Contains(_sessionSettings.DelayedTargetMapiStore) ? _sessionSettings.DelayedTargetMapiStore : defaultEntry;
+                }
+                else
+                {
+                    IsTargetMapiProfilesLoaded = true;
+                    TargetMapiProfiles = result;
+                    _sessionSettings.TargetMapiProfile = result.Contains(_sessionSettings.DelayedTargetMapiProfile) ? _sessionSettings.DelayedTargetMapiProfile : defaultEntry;
+                }
+            }
+        }
+        #endregion
+    }
+}
