@@ -169,9 +169,7 @@ namespace Aid4Mail5.Model
                     Profile = MapiProfile
                 };
                 NetJsonWriter netJsonWriter = new NetJsonWriter(c);
-                // Writes through the process's own standard input writer rather than
-                // _UTF8StandardInput, so this line uses that writer's encoding.
-                _processA4MConsole.StandardInput.WriteLine(netJsonWriter.BuildJson());
+                WriteLineIntoUTF8StandardInput(netJsonWriter.BuildJson());
 
                 while (!_gotMapiStores && attempts < attemptsMax)
                 {

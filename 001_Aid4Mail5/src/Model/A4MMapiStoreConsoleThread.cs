@@ -7,7 +7,7 @@ using System.Threading;
 namespace Aid4Mail5.Model
 {
     /// <summary>
-    /// Starts the store helper and reads its standard output on a background thread for
+    /// Starts the store helper and reads its output on background threads for
     /// A4MMapiStoreConsoleModel.
     /// </summary>
     class A4MMapiStoreConsoleThread : BaseThread
@@ -60,10 +60,23 @@ namespace Aid4Mail5.Model
         }
 
         /// <summary>
-        /// Standard error is redirected but never read here.
+        /// Discards standard error so a full pipe cannot stall the helper, then drains what remains
+        /// after exit.
         /// </summary>
         public override void RunThreadError()
         {
+            while (!_a4MMapiStoreConsoleModel._processA4MConsole.HasExited)
+            {
+                while (_a4MMapiStoreConsoleModel._processA4MConsole.StandardError.ReadLine() != null)
+                {
+                    // Do nothing.
+                }
+                Thread.Sleep(10);
+            }
+            do
+            {
+                // Do nothing.
+            } while (_a4MMapiStoreConsoleModel._processA4MConsole.StandardError.ReadLine() != null);
         }
         /// <summary>
         /// Reads until Initializing, then replies until Finalizing, then remaining lines until the
