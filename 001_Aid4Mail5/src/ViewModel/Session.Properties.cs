@@ -213,7 +213,11 @@ namespace Aid4Mail5.ViewModel
                     NotifyPropertyChanged(nameof(Status));
                     foreach (string name in new[] { nameof(IsRunning), nameof(IsPaused), nameof(IsStopping), nameof(IsWaiting), nameof(IsUnsaved), nameof(IsNotReady), nameof(IsDefaultState) })
                         NotifyPropertyChanged(name);
-                    _mainWindow_VM.UpdateMainSessionFlags();
+                    try
+                    {
+                        Application.Current?.Dispatcher.Invoke(new Action(() => _mainWindow_VM.UpdateMainSessionFlags()));
+                    }
+                    catch (Exception) { }
                 }
             }
         }
@@ -235,7 +239,8 @@ namespace Aid4Mail5.ViewModel
         /// <summary>
         /// Tells whether the session can start, from its settings, with the given text standing for
         /// a location still being typed (null takes the saved location). A session that has not run
-        /// takes Ready, NotReady, or Error for a Gmail source without Google API credentials.
+        /// takes Ready or NotReady, Unsaved while its settings are not saved, or Error for a Gmail
+        /// source without Google API credentials.
         /// </summary>
         public bool CheckIfReadyToStart(string sourceMailLocation = null, string targetMailLocation = null)
         {
@@ -248,7 +253,7 @@ namespace Aid4Mail5.ViewModel
                 && (!MailFormatHelper.NeedsLocation(_sessionSettings.SourceMailFormat, true) || !string.IsNullOrWhiteSpace(sourceMailLocation))
                 && (!MailFormatHelper.NeedsLocation(_sessionSettings.TargetMailFormat, false) || !string.IsNullOrWhiteSpace(targetMailLocation));
             if (IsDefaultState)
-                Status = ready ? SessionStatus.Ready : (credentials ? SessionStatus.NotReady : SessionStatus.Error);
+                Status = !credentials ? SessionStatus.Error : _sessionSettings.IsModified ? SessionStatus.Unsaved : ready ? SessionStatus.Ready : SessionStatus.NotReady;
             return ready;
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -40,9 +39,11 @@ namespace Aid4Mail5.ViewModel
         /// </summary>
         public bool Run()
         {
-            if (IsConsoleRunning || (Status != SessionStatus.Ready && IsDefaultState))
+            if (IsConsoleRunning || IsRunning)
                 return false;
             SaveSessionIniFile(true, false);
+            if (!CheckIfReadyToStart())
+                return false;
             Progress.Clear();
             Status = SessionStatus.Initializing;
             try

@@ -176,7 +176,17 @@ namespace Aid4Mail5.ViewModel
         public bool IsModified
         {
             get { return _isModified; }
-            set { if (_isModified != value) { _isModified = value; NotifyPropertyChanged(nameof(IsModified)); } }
+            set
+            {
+                if (_isModified != value)
+                {
+                    _isModified = value;
+                    NotifyPropertyChanged(nameof(IsModified));
+                    // A session not run yet shows Unsaved until its settings are saved.
+                    if (_session.SessionSettings == this)
+                        _session.CheckIfReadyToStart();
+                }
+            }
         }
 
         public string FolderSearchCriteriaErrorDescription { get { return _folderSearchCriteriaErrorDescription; } set { _SetProperty(ref _folderSearchCriteriaErrorDescription, value); } }
