@@ -34,7 +34,7 @@ namespace Aid4Mail5.ViewModel
 			{
 				// The console is created hidden. If Run fails, or no signature arguments come
 				// back, the method ends without a message and only restores opacity.
-				A4MQueryConsoleModel console = A4MQueryConsoleModel.Get(showConsole: false);
+				A4MQueryConsoleModel console = A4MQueryConsoleModel.Get(false);
 				if (console.Run())
 				{
 					HardwareSigArgs hardwareSigArgs = console.GetHardwareSig(selectTypeMachineSig.Type, selectTypeMachineSig.Drive);
@@ -330,7 +330,7 @@ namespace Aid4Mail5.ViewModel
 				{
 					SelectedSession.CloseSourceFolderTreeConsole(ClosingMode.BackgroundQuit);
 					SelectedSession.IsSourceFolderTreeLoaded = false;
-					SelectedSession.ResetSourceFolderTree(treeViewIsCollapsed: false);
+					SelectedSession.ResetSourceFolderTree(false);
 
 					// Update source folder tree
 					if (SelectedSession.SessionSettings.IsChecked_SelectInFolderTree)

@@ -247,10 +247,10 @@ namespace Aid4Mail5.ViewModel
                 }
                 // boolvalue here is the value just read for SmartCaseDetection, or false when the
                 // key is absent (TryRead-style out parameters are reset on failure by convention),
-                // so CaseDetection follows SmartCaseDetection: true gives Exact, false gives
+                // so CaseDetection follows SmartCaseDetection: true gives Auto, false gives
                 // Ignore. Moving another Read between these lines would make CaseDetection follow
                 // the wrong key.
-                Aid4MailSettings_VM.Get().CaseDetection = boolvalue ? CaseDetection.Exact : CaseDetection.Ignore; // get a proper setting
+                Aid4MailSettings_VM.Get().CaseDetection = boolvalue ? CaseDetection.Auto : CaseDetection.Ignore; // get a proper setting
 
                 // tokenization in the case filter
                 if (rdrIni.Read("Filter", "Tokenization", out boolvalue))
@@ -262,9 +262,9 @@ namespace Aid4Mail5.ViewModel
                     Aid4MailSettings_VM.Get().Tokenization = false;   // new default
                 }
                 // Same pattern as CaseDetection: TokenizationMode depends on the boolvalue left by
-                // the Tokenization read just above, so true gives WholeWord and false or absent
-                // gives KeepToken. Keep this line directly after that read.
-                Aid4MailSettings_VM.Get().TokenizationMode = boolvalue ? TokenizationMode.WholeWord : TokenizationMode.KeepToken; // get a proper setting
+                // the Tokenization read just above, so true gives On and false or absent
+                // gives Off. Keep this line directly after that read.
+                Aid4MailSettings_VM.Get().TokenizationMode = boolvalue ? TokenizationMode.On : TokenizationMode.Off; // get a proper setting
 
                 // filter out IncludeEmptyFolders
                 if (rdrIni.Read("Filter", "IncludeEmptyFolders", out boolvalue))

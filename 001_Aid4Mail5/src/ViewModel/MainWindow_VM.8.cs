@@ -227,7 +227,7 @@ namespace Aid4Mail5.ViewModel
                                 _DispatcherTimer_BuildSourceFolderTree_Stop();
 
                                 // Clear SourceFolderTree
-                                SelectedSession.ClearSourceFolderTree(clearFolderList: true, clearBackup: false);
+                                SelectedSession.ClearSourceFolderTree(true, true);
                                 SelectedSession.IsSourceFolderTreeLoaded = false;
                                 SelectedSession.Update_ExportSourceFolderTreeLink();
                                 SelectedSession.Update_ReloadSourceFolderTreeLink();

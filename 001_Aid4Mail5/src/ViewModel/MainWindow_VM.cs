@@ -457,10 +457,10 @@ namespace Aid4Mail5.ViewModel
 
             LicenseArgs licenseArgs = null;
 
-            // The license comes from a query console run without capturing its output. When the
+            // The license comes from the query console (not forced to 64-bit). When the
             // run fails, licenseArgs stays null and that null is passed on to
             // _PrepareUIAccordingToLicense at the end.
-            a4MQueryConsoleModel = A4MQueryConsoleModel.Get(isCaptureOutput: false);
+            a4MQueryConsoleModel = A4MQueryConsoleModel.Get(false);
             runQueryConsoleSuccess = a4MQueryConsoleModel.Run();
 
             if (runQueryConsoleSuccess)
@@ -562,7 +562,7 @@ namespace Aid4Mail5.ViewModel
                 CreateProject(true, true);
             }
 
-            MainPage = new MainPage(viewModel: this);
+            MainPage = new MainPage(this);
 
             // saveState false restores the stored session list state without writing it back to
             // the settings.
@@ -611,11 +611,11 @@ namespace Aid4Mail5.ViewModel
             _proxySettingsHttpPage = new ProxySettingsPage(this, proxy_VM_Http);
             _proxySettingsImapPage = new ProxySettingsImapPage(this, proxy_VM_Imap);
 
-            HomePage_VM homePage_VM = new HomePage_VM(viewModel: this);
+            HomePage_VM homePage_VM = new HomePage_VM(this);
             HomePage = new HomePage(viewModel: homePage_VM);
 
-            NewsPage_VM newsPage_VM = new NewsPage_VM(viewModel: this);
-            NewsPage = new NewsPage(viewModel: newsPage_VM);
+            NewsPage_VM newsPage_VM = new NewsPage_VM(this);
+            NewsPage = new NewsPage(newsPage_VM);
         }
 
         private void _CreateProjectPages()
@@ -858,7 +858,7 @@ namespace Aid4Mail5.ViewModel
                                     // The "don't display again" checkbox is shown only for
                                     // automatic checks, since a menu request should always be able
                                     // to show the dialog.
-                                    var checkUpdatesDlg_VM = new CheckUpdatesDlg_VM(scale: Zoom, buttons: MessageBoxDlgButtons.OK, checkboxVisibility: !fromMenu)
+                                    var checkUpdatesDlg_VM = new CheckUpdatesDlg_VM(Zoom, MessageBoxDlgButtons.OK, !fromMenu)
                                     {
                                         Caption                  = (App.Localized["mnuCheckAppUpdate"]   ?? "").Replace("_", "").Replace("…", ""),
                                         Icon                     = System.Drawing.SystemIcons.Information,
