@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
+using Aid4Mail5.Controls;
 using Aid4Mail5.Tools;
 using Aid4Mail5.ViewModel;
 using Microsoft.Win32;
@@ -91,6 +92,12 @@ namespace Aid4Mail5.View
             lblProjectNameErrorDescription.Visibility = Visibility.Hidden;
 
             CheckPasswords();
+
+            // The Tokens links offer the file name tokens, taken again on each visit because a
+            // new licence rebuilds them.
+            foreach (TwoLevelPopup popup in new[] { Popup_PrefixBatesTokens, Popup_SuffixBatesTokens, Popup_PdfAuthorTokens, Popup_PdfTitleTokens,
+                Popup_PdfSubjectTokens, Popup_PdfKeywordsTokens, Popup_HeaderTextLeftTokens, Popup_HeaderTextRightTokens, Popup_FooterTextLeftTokens, Popup_FooterTextRightTokens })
+                popup.ItemsSource = A4MTokens.FileNameTokens;
 
             // Keep the session list's open state so Unloaded can restore it when the user leaves
             // this page.
