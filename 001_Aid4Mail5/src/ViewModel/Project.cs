@@ -9,7 +9,7 @@ namespace Aid4Mail5.ViewModel
 {
     /// <summary>
     /// A project is a folder holding Project.ini and one folder per session. Project.ini keeps the
-    /// project settings and, in its [SessionList] section, the session names in display order.
+    /// project settings and, in its [SessionList] section, the session folders in display order.
     /// </summary>
     public class Project : Base_VM
     {
@@ -166,10 +166,11 @@ namespace Aid4Mail5.ViewModel
                 _SetValue(ini, "PDF", "PasswordOwner", IniFileIOBase.AddQuotes(ps.PasswordOwner ?? ""));
                 _SetValue(ini, "PDF", "PasswordUser", IniFileIOBase.AddQuotes(ps.PasswordUser ?? ""));
                 // The reader keeps the [SessionList] header but not its lines, so the list is
-                // written afresh after it.
+                // written afresh after it. It names the session folders: a session renamed since
+                // keeps its folder until its settings file is read again (ReadSessionIniFile).
                 int index = _FindOrAddSection(ini, "SessionList");
                 foreach (Session session in Sessions)
-                    ini.InsertValueLine(++index, IniFileIOBase.AddQuotesInList(session.Name));
+                    ini.InsertValueLine(++index, IniFileIOBase.AddQuotesInList(Path.GetFileName(session.SessionFolderPath)));
                 bool written = ini.WriteFile(force);
                 if (written)
                     IsModified = false;
@@ -200,7 +201,7 @@ namespace Aid4Mail5.ViewModel
                     Directory.CreateDirectory(newFolderPath);
                 _SetFolder(newFolderPath);
                 foreach (Session session in Sessions)
-                    session.UpdateSessionPaths(session.Name);
+                    session.UpdateSessionPaths(Path.GetFileName(session.SessionFolderPath));
                 return SaveProjectIniFile(true);
             }
             catch (Exception)
@@ -279,7 +280,7 @@ namespace Aid4Mail5.ViewModel
             if (string.IsNullOrWhiteSpace(template))
                 template = "Session";
             int number = 1;
-            while (Sessions.Any(s => string.Equals(s.Name, template + " " + number, StringComparison.OrdinalIgnoreCase)))
+            while (_IsNameTaken(template + " " + number))
                 number++;
             Session session = new Session(_mainWindow_VM, template + " " + number, Sessions.Count + 1);
             session.SessionSettings.CanChange_IsModified_Flag = false;
@@ -300,7 +301,7 @@ namespace Aid4Mail5.ViewModel
         public Session DuplicateSession(Session session)
         {
             string name = session.Name + "*";
-            while (IsSessionNameAlreadyExists(-1, name))
+            while (_IsNameTaken(name))
                 name += "*";
             Session copy = new Session(_mainWindow_VM, name, 0);
             copy.SessionSettings = session.SessionSettings.Duplicate(copy);
@@ -347,6 +348,16 @@ namespace Aid4Mail5.ViewModel
             Sessions.Move(oldIndex, newIndex);
             _Renumber();
             IsModified = true;
+        }
+
+        /// <summary>
+        /// A new name may be neither a session's name nor a folder of the project, since a renamed
+        /// session keeps its folder until it is read again.
+        /// </summary>
+        private bool _IsNameTaken(string name)
+        {
+            return IsSessionNameAlreadyExists(-1, name)
+                || (FolderPath != "" && Directory.Exists(Path.Combine(FolderPath, name.Replace("*", App.SpecialDuplicateChar))));
         }
 
         private void _Renumber()

@@ -213,11 +213,7 @@ namespace Aid4Mail5.ViewModel
                     NotifyPropertyChanged(nameof(Status));
                     foreach (string name in new[] { nameof(IsRunning), nameof(IsPaused), nameof(IsStopping), nameof(IsWaiting), nameof(IsUnsaved), nameof(IsNotReady), nameof(IsDefaultState) })
                         NotifyPropertyChanged(name);
-                    try
-                    {
-                        Application.Current?.Dispatcher.Invoke(new Action(() => _mainWindow_VM.UpdateMainSessionFlags()));
-                    }
-                    catch (Exception) { }
+                    _OnUIThread(() => _mainWindow_VM.UpdateMainSessionFlags());
                 }
             }
         }
@@ -384,34 +380,26 @@ namespace Aid4Mail5.ViewModel
 
         private void _DispatcherTimer_ShowMessageLoadingFolderTree_Start()
         {
-            try
+            _OnUIThread(() =>
             {
-                Application.Current?.Dispatcher.Invoke(new Action(() =>
+                if (_dispatcherTimer_ShowMessageLoadingFolderTree == null)
                 {
-                    if (_dispatcherTimer_ShowMessageLoadingFolderTree == null)
+                    _dispatcherTimer_ShowMessageLoadingFolderTree = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromMilliseconds(500) };
+                    _dispatcherTimer_ShowMessageLoadingFolderTree.Tick += (s, e) =>
                     {
-                        _dispatcherTimer_ShowMessageLoadingFolderTree = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromMilliseconds(500) };
-                        _dispatcherTimer_ShowMessageLoadingFolderTree.Tick += (s, e) =>
-                        {
-                            _dispatcherTimer_ShowMessageLoadingFolderTree.Stop();
-                            if (IsSourceFolderTreeLoading)
-                                ShowSourceFolderTreeMessage(_sessionSettings.SourceMailFormat != MailFormat.Thunderbird
-                                    ? App.Localized["strLoadingFolderTree"] ?? "" : App.Localized["strLoadingFolderTree_2"] ?? "", false);
-                        };
-                    }
-                    _dispatcherTimer_ShowMessageLoadingFolderTree.Start();
-                }));
-            }
-            catch (Exception) { }
+                        _dispatcherTimer_ShowMessageLoadingFolderTree.Stop();
+                        if (IsSourceFolderTreeLoading)
+                            ShowSourceFolderTreeMessage(_sessionSettings.SourceMailFormat != MailFormat.Thunderbird
+                                ? App.Localized["strLoadingFolderTree"] ?? "" : App.Localized["strLoadingFolderTree_2"] ?? "", false);
+                    };
+                }
+                _dispatcherTimer_ShowMessageLoadingFolderTree.Start();
+            });
         }
 
         private void _DispatcherTimer_ShowMessageLoadingFolderTree_Stop()
         {
-            try
-            {
-                Application.Current?.Dispatcher.Invoke(new Action(() => _dispatcherTimer_ShowMessageLoadingFolderTree?.Stop()));
-            }
-            catch (Exception) { }
+            _OnUIThread(() => _dispatcherTimer_ShowMessageLoadingFolderTree?.Stop());
         }
         #endregion
 
@@ -655,13 +643,28 @@ namespace Aid4Mail5.ViewModel
         /// </summary>
         private void _OnPage(Action<SessionSettingsPage> action)
         {
+            _OnUIThread(() =>
+            {
+                if (_mainWindow_VM.SessionSettingsPage != null && _mainWindow_VM.SelectedSession == this)
+                    action(_mainWindow_VM.SessionSettingsPage);
+            });
+        }
+
+        /// <summary>
+        /// Runs at once on the UI thread; from a worker, which may hold a build lock, it is queued
+        /// rather than waited for.
+        /// </summary>
+        private static void _OnUIThread(Action action)
+        {
             try
             {
-                Application.Current?.Dispatcher.Invoke(new Action(() =>
-                {
-                    if (_mainWindow_VM.SessionSettingsPage != null && _mainWindow_VM.SelectedSession == this)
-                        action(_mainWindow_VM.SessionSettingsPage);
-                }));
+                System.Windows.Threading.Dispatcher dispatcher = Application.Current?.Dispatcher;
+                if (dispatcher == null)
+                    return;
+                if (dispatcher.CheckAccess())
+                    action();
+                else
+                    dispatcher.BeginInvoke(action);
             }
             catch (Exception) { }
         }
