@@ -60,7 +60,7 @@ namespace Aid4Mail5.View
         {
             if (lbxProjects.SelectedItem is ProjectItem_VM project)
             {
-                _homePage_VM.MainWindow_VM.OpenProject(project.FullPath, true, false);
+                _homePage_VM.MainWindow_VM.OpenProject(project.FullPath, false, true);
             }
         }
     }
