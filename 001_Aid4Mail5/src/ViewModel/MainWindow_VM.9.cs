@@ -747,9 +747,9 @@ namespace Aid4Mail5.ViewModel
 
             if (initMainWindow)
             {
-                // A full licence goes straight to the main page; anything else starts on the intro
-                // pages, where the licence can be activated.
-                if (isLicensed && A4MLicense.IsFullVersion)
+                // A bought licence goes straight to the main page; a trial or no licence starts on
+                // the intro pages, where a licence can be activated.
+                if (isLicensed && !A4MLicense.IsTrialVersion)
                 {
                     LoadMainPage(false);
                 }
@@ -1498,7 +1498,7 @@ namespace Aid4Mail5.ViewModel
             if (MainWindow.ShowMessage("Do you want to reset the progress and logs of the session \"" + SelectedSession.Name + "\"?", App.Aid4Mail, MessageBoxDlgButtons.YesNo,
                 System.Drawing.SystemIcons.Question, MessageBoxDefaultButton.Button2) == MessageBoxDlgResult.Yes)
             {
-                SelectedSession.ResetProgress();
+                Project.ResetSession(SelectedSession);
                 UpdateMainSessionFlags();
             }
         }
