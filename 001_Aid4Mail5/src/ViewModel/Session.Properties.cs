@@ -284,7 +284,7 @@ namespace Aid4Mail5.ViewModel
                 RemoveSourceMailFormatErrorDescription();
                 return true;
             }
-            _ShowPageLabel(p => p.lblSourceMailFormatErrorDescription, App.Localized["msgSourceMailFormatRequired"] ?? "Select a source format");
+            _ShowPageLabel(p => p.lblSourceMailFormatErrorDescription, "Select a source format");
             return false;
         }
 
@@ -296,7 +296,7 @@ namespace Aid4Mail5.ViewModel
                 RemoveSourceMailLocationErrorDescription();
                 return true;
             }
-            _ShowPageLabel(p => p.lblSourceMailLocationErrorDescription, App.Localized["msgSourceMailLocationRequired"] ?? "Enter the source location");
+            _ShowPageLabel(p => p.lblSourceMailLocationErrorDescription, "Enter the source location");
             return false;
         }
         #endregion
@@ -608,7 +608,7 @@ namespace Aid4Mail5.ViewModel
                     continue;
                 string key = ("Result.sections.Modify.settings.TargetFileNameFormat.values." + format + ".available").Replace(".", "");
                 if (_mainWindow_VM.A4MLicense.ConfigDictionary.TryGetValue(key, out string available) && available == "true")
-                    formats.Add(format, App.Localized["lblTargetFileNameFormat" + format] ?? format.ToString());
+                    formats.Add(format, format.ToString());
             }
             _sessionSettings.TargetFileNameFormatDictionary = formats;
         }

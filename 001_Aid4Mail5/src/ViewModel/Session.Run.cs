@@ -3,18 +3,18 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
-using System.Text.Json;
 using System.Windows;
 using System.Windows.Threading;
 using MVVM;
 using Aid4Mail5.Model;
 using Aid4Mail5.Tools;
+using Aid4Mail5.Tools.Json;
 
 namespace Aid4Mail5.ViewModel
 {
     /// <summary>
     /// Running a session, and the target MAPI profile and store lists. The session is processed by
-    /// the helper engine, started like the query consoles and told by one JSON line on its standard
+    /// the helper engine, started like the query consoles and told by JSON lines on its standard
     /// input what to do. While it runs, it writes the session's progress ini file and logs, which
     /// are read back here once a second.
     /// </summary>
@@ -74,6 +74,12 @@ namespace Aid4Mail5.ViewModel
                 return false;
             }
             ConsoleStatus = ConsoleStatus.Running;
+            _WriteCommand(new A4MCommandSetCacheTempRoot
+            {
+                Command = A4MCommandValues.CommandSetCacheTempRoot,
+                CacheFolder = Aid4MailSettings_VM.Get().CacheFolder,
+                TempFolder = Aid4MailSettings_VM.Get().TempFolder
+            });
             _WriteCommand(new Dictionary<string, object>
             {
                 { "Command", "RunSession" },
@@ -91,13 +97,13 @@ namespace Aid4Mail5.ViewModel
 
         public void Pause()
         {
-            if (Status == SessionStatus.Processing && _WriteCommand(new Dictionary<string, object> { { "Command", "Pause" } }))
+            if (Status == SessionStatus.Processing && _WriteCommand(new A4MCommand { Command = "Pause" }))
                 Status = SessionStatus.Paused;
         }
 
         public void Resume()
         {
-            if (Status == SessionStatus.Paused && _WriteCommand(new Dictionary<string, object> { { "Command", "Resume" } }))
+            if (Status == SessionStatus.Paused && _WriteCommand(new A4MCommand { Command = "Resume" }))
                 Status = SessionStatus.Processing;
         }
 
@@ -143,13 +149,13 @@ namespace Aid4Mail5.ViewModel
             Update_StatusLinks(true, true);
         }
 
-        private bool _WriteCommand(Dictionary<string, object> command)
+        private bool _WriteCommand(object command)
         {
             try
             {
                 if (_processA4MSessionConsole == null || _processA4MSessionConsole.HasExited)
                     return false;
-                _processA4MSessionConsole.StandardInput.WriteLine(JsonSerializer.Serialize(command));
+                _processA4MSessionConsole.StandardInput.WriteLine(new NetJsonWriter(command).BuildJson());
                 _processA4MSessionConsole.StandardInput.Flush();
                 return true;
             }
