@@ -10,7 +10,7 @@ namespace Aid4Mail5.Controls
     /// with the criteria. Opened, it shows an entry field and an operator; accepting the entry
     /// appends it to the criteria, joined by the operator when criteria are already there.
     /// RequestValidationReset is raised whenever the criteria change, RequestValidation when the
-    /// assistant closes with its criteria complete.
+    /// open assistant closes, its criteria complete.
     /// </summary>
     public partial class SearchBox : UserControl
     {
@@ -41,9 +41,12 @@ namespace Aid4Mail5.Controls
 
         public void Close(bool focus)
         {
+            // Only closing an open assistant completes an edit worth validating.
+            bool wasOpen = Assistant.IsOpen;
             SearchOperatorSelector.CloseSubmenu();
             Assistant.IsOpen = false;
-            RequestValidation?.Invoke(this, EventArgs.Empty);
+            if (wasOpen)
+                RequestValidation?.Invoke(this, EventArgs.Empty);
             if (focus)
                 Target?.Focus();
         }
