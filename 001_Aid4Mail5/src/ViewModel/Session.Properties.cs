@@ -508,7 +508,7 @@ namespace Aid4Mail5.ViewModel
         #endregion
 
         #region Page state
-        public bool EnableReloadSourceFolderTreeLink { get { return _enableReloadSourceFolderTreeLink; } set { _Set(ref _enableReloadSourceFolderTreeLink, value); _OnPage(p => p.hlkReloadSourceFolderTree.IsEnabled = value); } }
+        public bool EnableReloadSourceFolderTreeLink { get { return _enableReloadSourceFolderTreeLink; } set { _Set(ref _enableReloadSourceFolderTreeLink, value); } }
         public bool EnableOpenTargetLocation { get { return _enableOpenTargetLocation; } set { _Set(ref _enableOpenTargetLocation, value); } }
         public bool ShowOpenTargetLocation { get { return _showOpenTargetLocation; } set { _Set(ref _showOpenTargetLocation, value); } }
         public bool ShowSourceFolderOrFilePopup { get { return _showSourceFolderOrFilePopup; } set { _Set(ref _showSourceFolderOrFilePopup, value); } }
