@@ -70,7 +70,7 @@ namespace Aid4Mail5.Controls
                 // A first entry has nothing to join; only NOT still applies to it.
                 criteria = SearchOperatorSelector.Operator == BooleanOperator.NOT ? "NOT " + entry : entry;
 
-            Target.Text = criteria;
+            _SetCriteria(criteria);
             tbxEntry.Text = "";
             RequestValidationReset?.Invoke(this, EventArgs.Empty);
         }
@@ -78,9 +78,19 @@ namespace Aid4Mail5.Controls
         public void Clear()
         {
             if (Target != null)
-                Target.Text = "";
+                _SetCriteria("");
             tbxEntry.Text = "";
             RequestValidationReset?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The criteria box may update its source only on losing focus, so the new text is pushed
+        /// at once for the validation that follows.
+        /// </summary>
+        void _SetCriteria(string criteria)
+        {
+            Target.Text = criteria;
+            Target.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
         }
 
         /// <summary>
