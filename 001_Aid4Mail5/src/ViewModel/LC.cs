@@ -390,11 +390,7 @@ namespace Aid4Mail5.ViewModel
         public const string ItemsSkipped = "itemsskipped";
         public const string ItemsFailed = "itemsfailed";
         public const string FolderName = "foldername";
-        /// <summary>
-        /// This key's text does not follow the pattern of its constant name. Any file or reader
-        /// that uses this key has to use the exact spelling shown, or the entry will not match.
-        /// </summary>
-        public const string FolderSize = "folderiize";
+        public const string FolderSize = "foldersize";
         public const string FolderItems = "folderitems";
         public const string FolderProcessed = "folderprocessed";
         public const string FolderPercent = "folderpercent";
