@@ -120,14 +120,14 @@ namespace Aid4Mail5.Model
                         _gotSetCacheTempRoot = true;
                         break;
                     case A4MCommandValues.CommandA4MConsoleProcessExited:
-                        // Also releases a GetFolderTree caller blocked waiting for a reply, since
-                        // no reply will come after the process exits.
-                        _gotFolderTree = true;
                         EventThreadBase eventThreadBase = new EventThreadBase()
                         {
                             ExitCode = exitCode
                         };
                         A4MConsoleProcessExited?.Invoke(this, eventThreadBase);
+                        // Also releases a GetFolderTree caller blocked waiting for a reply, since
+                        // no reply will come after the process exits; set last so it sees ExitCode.
+                        _gotFolderTree = true;
                         break;
                     case A4MCommandValues.CommandA4MConsoleProcessStarted:
                         break;

@@ -107,9 +107,6 @@ namespace Aid4Mail5.Model
                         _gotSetCacheTempRoot = true;
                         break;
                     case A4MCommandValues.CommandA4MConsoleProcessExited:
-                        // Releases a blocked GetMapiProfiles caller, since no reply will follow an
-                        // exit.
-                        _gotMapiProfiles = true;
                         EventThreadBase eventThreadBase = new EventThreadBase()
                         {
                             ExitCode = exitCode
@@ -119,6 +116,9 @@ namespace Aid4Mail5.Model
                             A4MConsoleProcessExited(this, eventThreadBase);
 
                         }
+                        // Releases a blocked GetMapiProfiles caller, since no reply will follow an
+                        // exit; set last so it sees ExitCode.
+                        _gotMapiProfiles = true;
                         break;
                     case A4MCommandValues.CommandA4MConsoleProcessStarted:
                         break;

@@ -106,13 +106,14 @@ namespace Aid4Mail5.Model
                         _gotSetCacheTempRoot = true;
                         break;
                     case A4MCommandValues.CommandA4MConsoleProcessExited:
-                        // Releases a GetMapiStores caller waiting on a reply that will never come.
-                        _gotMapiStores = true;
                         EventThreadBase eventThreadBase = new EventThreadBase()
                         {
                             ExitCode = exitCode
                         };
                         A4MConsoleProcessExited?.Invoke(this, eventThreadBase);
+                        // Releases a GetMapiStores caller waiting on a reply that will never come;
+                        // set last so it sees ExitCode.
+                        _gotMapiStores = true;
                         break;
                     case A4MCommandValues.CommandA4MConsoleProcessStarted:
                         break;

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
-using System.Text;
 using System.Threading;
 
 namespace Aid4Mail5.Model

@@ -2,7 +2,6 @@ namespace Aid4Mail5.Model
 {
     using System;
     using System.Diagnostics;
-    using System.Windows;
     using Aid4Mail5.Tools.Json;
 
     /// <summary>
