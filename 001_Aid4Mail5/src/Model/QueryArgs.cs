@@ -128,7 +128,10 @@ namespace Aid4Mail5.Model
         }
     }
 
-    public class GetAppNewsArgs : QueryArgs { }
+    public class GetAppNewsArgs : QueryArgs
+    {
+        public List<NewsItem> Result { get; set; }
+    }
     public class GetConfigPathArgs : QueryArgs { }
     public class GetOutlookInfoArgs : QueryArgs { }
     public class GetWindowsInfoArgs : QueryArgs { }

@@ -46,6 +46,7 @@ namespace Aid4Mail5.View
             ViewModel.NewsInsertPage_VM BlogInsertPage_VM = new ViewModel.NewsInsertPage_VM(_newsPage_VM.MainWindow_VM.Zoom, false);
             BlogInsertPage = new BlogInsertPage(BlogInsertPage_VM);
             BlogFrame.Content = BlogInsertPage;
+            _newsPage_VM.MainWindow_VM.FillNewsInserts(newsInsertPage_VM, BlogInsertPage_VM);
 
             _newsPage_VM.MainWindow_VM.SetSelectedPage("NewsPage");
             ViewModel.Navigator.Get().Add(this, _newsPage_VM.MainWindow_VM.SelectedSession);

@@ -876,7 +876,35 @@ namespace Aid4Mail5.ViewModel
 
         public void LoadNewsPage()
         {
+            A4MQueryConsoleModel a4MQueryConsoleModel = A4MQueryConsoleModel.Get(false);
+            if (a4MQueryConsoleModel != null && a4MQueryConsoleModel.Run())
+            {
+                _getAppNewsArgs = a4MQueryConsoleModel.GetAppNews();
+            }
             _LoadOverviewPage(NewsPage);
+        }
+
+        /// <summary>
+        /// Fills the news and blog inserts from the last GetAppNews reply: Blog items go to the
+        /// blog insert, the others to the news insert; an error or no reply is shown on both.
+        /// </summary>
+        public void FillNewsInserts(NewsInsertPage_VM newsInsertPage_VM, NewsInsertPage_VM blogInsertPage_VM)
+        {
+            if (_getAppNewsArgs == null || _getAppNewsArgs.ErrorCode != 0 || _getAppNewsArgs.Result == null)
+            {
+                string error = (App.Localized["msgServerConnexionError_1"] ?? "") + (_getAppNewsArgs?.ErrorMsg ?? "");
+                foreach (NewsInsertPage_VM insert in new[] { newsInsertPage_VM, blogInsertPage_VM })
+                {
+                    insert.NewsErrorDescription = error;
+                    insert.NewsErrorVisibility = Visibility.Visible;
+                    insert.IsNewsErrorVisible = true;
+                }
+                return;
+            }
+            foreach (NewsItem newsItem in _getAppNewsArgs.Result)
+            {
+                (newsItem.Type == "Blog" ? blogInsertPage_VM : newsInsertPage_VM).AddNews(newsItem);
+            }
         }
 
         public void LoadIntroLicenseSelectionPage()
