@@ -1,4 +1,3 @@
-using System;
 
 namespace Aid4Mail5.Controls
 {

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.Serialization.Json;
  
 namespace Aid4Mail5.Singletons
 {

@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using System.Windows;
 
 namespace Aid4Mail5.Tools

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media;
 using Aid4Mail5.ViewModel;
 using System.Windows;
 

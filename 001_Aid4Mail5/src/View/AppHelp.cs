@@ -1,4 +1,3 @@
-using System.Windows;
 
 namespace Aid4Mail5.View
 {

@@ -1,6 +1,5 @@
 using MVVM;
 using System.Collections.Generic;
-using System.Linq.Expressions;
 
 namespace Aid4Mail5.ViewModel
 {

@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 
 namespace Aid4Mail5.ViewModel
 {

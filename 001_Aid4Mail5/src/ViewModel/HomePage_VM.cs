@@ -1,4 +1,3 @@
-using Aid4Mail5.Tools;
 using MVVM;
 using System;
 using System.Collections.ObjectModel;

@@ -1,4 +1,3 @@
-using Aid4Mail5.Model;
 
 namespace Aid4Mail5.ViewModel
 {

@@ -1,17 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using System.Windows.Input;
-using System.Security.Principal;
-using System.Security.Cryptography.X509Certificates;
 
 using System.IO;
-using Microsoft.Win32;
-using System.Linq;
 using System.Drawing;
-using Aid4Mail5.Model;
 using Aid4Mail5.Interfaces;
 
 using MVVM;

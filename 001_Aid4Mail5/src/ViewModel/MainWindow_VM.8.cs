@@ -1,13 +1,9 @@
 using Aid4Mail5.Interfaces;
 using MVVM;
-using Microsoft.Win32;
 using System;
-using System.Media;
-using System.Runtime.Serialization.Json;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shell;
-using System.Windows.Threading;
 
 namespace Aid4Mail5.ViewModel
 {

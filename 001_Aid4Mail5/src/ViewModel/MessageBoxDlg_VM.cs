@@ -1,4 +1,3 @@
-using System.Windows.Forms;
 using MVVM;
 
 namespace Aid4Mail5.ViewModel

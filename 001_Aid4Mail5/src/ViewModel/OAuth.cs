@@ -1,7 +1,6 @@
 using Aid4Mail5.Model;
 
 using System;
-using System.Windows;
 
 namespace Aid4Mail5.ViewModel
 {

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Windows;
 
 namespace Aid4Mail5.ViewModel
 {

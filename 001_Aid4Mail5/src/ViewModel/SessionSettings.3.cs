@@ -1,5 +1,4 @@
 using System;
-using System.Windows;
 
 
 namespace Aid4Mail5.ViewModel
