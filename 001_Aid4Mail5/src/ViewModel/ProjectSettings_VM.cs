@@ -58,6 +58,11 @@ namespace Aid4Mail5.ViewModel
         public string Name { get { return _name; } set { _Set(ref _name, value, false); } }
         public string ProjectFolderPath { get { return _projectFolderPath; } set { _Set(ref _projectFolderPath, value, false); } }
 
+        /// <summary>
+        /// The installed stemming and tokenization files the page offers.
+        /// </summary>
+        public A4MFileManager A4MFileManager { get { return A4MFileManager.Get(); } }
+
         int _startNumber = 1;
         public int StartNumber { get { return _startNumber; } set { _Set(ref _startNumber, value); } }
 
