@@ -5,17 +5,12 @@ using Aid4Mail5.Tools;
 using Aid4Mail5.View;
 
 using System;
-using System.Runtime.InteropServices;
 using System.IO;
-using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using System.Linq;
 using System.Windows.Input;
-using System.Windows.Media;
 using Microsoft.Win32;
 
-using A4MLocalization;
 
 namespace Aid4Mail5.ViewModel
 {
@@ -35,7 +30,7 @@ namespace Aid4Mail5.ViewModel
 			{
 				// The console is created hidden. If Run fails, or no signature arguments come
 				// back, the method ends without a message and only restores opacity.
-				A4MQueryConsoleModel console = A4MQueryConsoleModel.Get(showConsole: false);
+				A4MQueryConsoleModel console = A4MQueryConsoleModel.Get(false);
 				if (console.Run())
 				{
 					HardwareSigArgs hardwareSigArgs = console.GetHardwareSig(selectTypeMachineSig.Type, selectTypeMachineSig.Drive);
@@ -331,7 +326,7 @@ namespace Aid4Mail5.ViewModel
 				{
 					SelectedSession.CloseSourceFolderTreeConsole(ClosingMode.BackgroundQuit);
 					SelectedSession.IsSourceFolderTreeLoaded = false;
-					SelectedSession.ResetSourceFolderTree(treeViewIsCollapsed: false);
+					SelectedSession.ResetSourceFolderTree(false);
 
 					// Update source folder tree
 					if (SelectedSession.SessionSettings.IsChecked_SelectInFolderTree)

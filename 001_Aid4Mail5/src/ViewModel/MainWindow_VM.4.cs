@@ -1,22 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using System.Windows.Input;
-using System.Security.Principal;
-using System.Security.Cryptography.X509Certificates;
 
 using System.IO;
-using Microsoft.Win32;
-using System.Linq;
 using System.Drawing;
-using Aid4Mail5.Model;
-using Aid4Mail5.Lib;
 using Aid4Mail5.Interfaces;
 
 using MVVM;
-using MimeKit;
 using System.ComponentModel;
 
 namespace Aid4Mail5.ViewModel

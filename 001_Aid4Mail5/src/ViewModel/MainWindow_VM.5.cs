@@ -1,14 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Windows;
-using System.Windows.Controls;
 using Aid4Mail5.Interfaces;
-using Aid4Mail5.Model;
 using Aid4Mail5.Tools;
-using ExtractHelper;
-using Microsoft.Win32;
-using MVVM;
-using LicenseManager;
 
 namespace Aid4Mail5.ViewModel
 {

@@ -1,15 +1,9 @@
-using Aid4Mail5.AttachmentManager;
 using Aid4Mail5.Interfaces;
-using Aid4Mail5.MVVM;
-using MailArchiver;
-using Microsoft.Win32;
+using MVVM;
 using System;
-using System.Media;
-using System.Runtime.Serialization.Json;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shell;
-using System.Windows.Threading;
 
 namespace Aid4Mail5.ViewModel
 {
@@ -229,7 +223,7 @@ namespace Aid4Mail5.ViewModel
                                 _DispatcherTimer_BuildSourceFolderTree_Stop();
 
                                 // Clear SourceFolderTree
-                                SelectedSession.ClearSourceFolderTree(clearFolderList: true, clearBackup: false);
+                                SelectedSession.ClearSourceFolderTree(true, true);
                                 SelectedSession.IsSourceFolderTreeLoaded = false;
                                 SelectedSession.Update_ExportSourceFolderTreeLink();
                                 SelectedSession.Update_ReloadSourceFolderTreeLink();

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Windows;
 
 namespace Aid4Mail5.ViewModel
 {
@@ -929,9 +928,9 @@ namespace Aid4Mail5.ViewModel
                     iniFileReaderWriter.ModifyValue(index, _session.Progress.FolderName, true);
                 }
 
-                if ((index = iniFileReaderWriter.FindFullKey("progress.folderiize", sectionIndex)) < 0)
+                if ((index = iniFileReaderWriter.FindFullKey("progress.foldersize", sectionIndex)) < 0)
                 {
-                    iniFileReaderWriter.InsertLine(++insertIndex, "progress.folderiize", "FolderSize", _session.Progress.FolderSize);
+                    iniFileReaderWriter.InsertLine(++insertIndex, "progress.foldersize", "FolderSize", _session.Progress.FolderSize);
                 }
                 else
                 {

@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using System.IO;
 using System.Windows.Media;
 using MVVM;
 using Aid4Mail5.Tools;
 using Aid4Mail5.Model;
-using System.Windows.Controls;
 using System.Collections;
-using System.Windows.Shapes;
-using System.Windows.Input;
-using static Aid4Mail5.ViewModel.Session;
 
 namespace Aid4Mail5.ViewModel
 {
@@ -430,11 +425,11 @@ namespace Aid4Mail5.ViewModel
 					// states.
 					if (SessionSettings.FilterFolderList.Contains(sourceFolderTreeViewNew[0].Path))
 					{
-						sourceFolderTreeViewNew[0].SetIsChecked(!sourceSkipSelectedFolders);
+						sourceFolderTreeViewNew[0].SetIsChecked(!sourceSkipSelectedFolders, false, false);
 					}
 					else
 					{
-						sourceFolderTreeViewNew[0].SetIsChecked(sourceSkipSelectedFolders);
+						sourceFolderTreeViewNew[0].SetIsChecked(sourceSkipSelectedFolders, false, false);
 					}
 					ManageFolderTree.CheckFolderTreeItems(sourceFolderTreeViewNew[0], SessionSettings.FilterFolderList, sourceSkipSelectedFolders);
 					ManageFolderTree.SetVisibilityInFolderTree(sourceFolderTreeViewNew[0], HideEmptyFolders, ref CounterHiddenEmptyFolderTreeItems);
@@ -466,7 +461,7 @@ namespace Aid4Mail5.ViewModel
 			}
 		}
 
-		public void ClearSourceFolderTree(bool backgroundQuit, bool resetFilterFolderList = false)
+		public void ClearSourceFolderTree(bool backgroundQuit = false, bool resetFilterFolderList = false)
 		{
 			SelectedFoldersLabel = "";
 
@@ -655,7 +650,7 @@ namespace Aid4Mail5.ViewModel
 		private void _BuildTargetFolderTree(ref ExBackgroundWorker exBackgroundWorker)
 		{
 			// Check if outlook is installed
-			bool useOutlook = MailFormatHelper.IsMapiFormat(_sessionSettings.TargetMailFormat, useOutlook: true);
+			bool useOutlook = MailFormatHelper.IsMapiFormat(_sessionSettings.TargetMailFormat, _sessionSettings.TargetHasOutlookOption);
 			if (useOutlook && App.IsOutlookInstalled == false)
 			{
 				try

@@ -1,10 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Windows;
-using System.Windows.Controls;
 using Aid4Mail5.Model;
-using Aid4Mail5.ViewModel.Helpers;
 
 namespace Aid4Mail5.ViewModel
 {
@@ -1302,11 +1299,10 @@ namespace Aid4Mail5.ViewModel
                 if ((insertPos = iniFileReaderWriter.FindFullKey("modify.usefoldermapping", sectionLinePos)) < 0)
                 {
                     // Folder mapping is written only when it is allowed, enabled, and the path
-                    // format is MirrorSource, None or FirstLevel.
+                    // format is MirrorSource or FirstLevel.
                     if (Aid4MailSettings_VM.Get().CanUseFolderMapping
                         && Aid4MailSettings_VM.Get().UseFolderMapping
                         && (TargetFolderPathFormat == TargetFolderPathFormat.MirrorSource
-                        || TargetFolderPathFormat == TargetFolderPathFormat.None
                         || TargetFolderPathFormat == TargetFolderPathFormat.FirstLevel))
                     {
                         iniFileReaderWriter.InsertLine(insertionOrderLine = insertionOrderLine + 1, "modify.usefoldermapping", "UseFolderMapping", Aid4MailSettings_VM.Get().UseFolderMapping);
@@ -1315,7 +1311,6 @@ namespace Aid4Mail5.ViewModel
                 else if (!Aid4MailSettings_VM.Get().CanUseFolderMapping
                     || !Aid4MailSettings_VM.Get().UseFolderMapping
                     || (TargetFolderPathFormat != TargetFolderPathFormat.MirrorSource
-                    && TargetFolderPathFormat != TargetFolderPathFormat.None
                     && TargetFolderPathFormat != TargetFolderPathFormat.FirstLevel))
                 {
                     iniFileReaderWriter.ModifyType(insertPos, LINE_TYPE.SKIP);
