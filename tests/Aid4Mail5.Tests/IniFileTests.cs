@@ -210,10 +210,15 @@ namespace Aid4Mail5.Tests
             Assert.Equal(preambleLength, encoding.GetPreamble().Length);
         }
 
+        // ANSI text (not valid UTF-8) is read through the Windows ANSI code page, so its accents survive
         [Fact]
-        public void GetFileEncoding_GivesDefaultForAnsiText_AndNullForBinaryOrTruncatedText()
+        public void GetFileEncoding_GivesTheAnsiCodePageForAnsiText_AndNullForBinaryOrTruncatedText()
         {
-            Assert.Same(Encoding.Default, DetectEncoding(new byte[] { 0x41, 0xE9, 0x42 }));
+            File.WriteAllBytes(WriteText("Ansi.ini"), new byte[] { 0x5B, 0x41, 0x5D, 0x0A, 0x4E, 0x3D, 0x4D, 0xFC, 0x6C, 0x6C, 0x65, 0x72, 0xE9 });
+            var ansi = new IniFileReader(PathOf("Ansi.ini"));
+            Assert.Equal(0, ansi.ReadIniFile());
+            Assert.True(ansi.Read("A", "N", out string name));
+            Assert.Equal("Mülleré", name);
             Assert.Null(DetectEncoding(new byte[] { 0x41, 0x00, 0x42 }));
             Assert.Null(DetectEncoding(new byte[] { 0x41, 0xE2, 0x82 }));
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -15,6 +16,13 @@ namespace Aid4Mail5.ViewModel
 
 		protected IOBase()
 		{
+		}
+
+		// Encoding.Default is UTF-8 on .NET, so ANSI text is read through the Windows ANSI code page
+		private static Encoding _AnsiEncoding()
+		{
+			Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+			return Encoding.GetEncoding(CultureInfo.CurrentCulture.TextInfo.ANSICodePage);
 		}
 
 		/// <summary>
@@ -123,7 +131,7 @@ namespace Aid4Mail5.ViewModel
 								else
 								{
 									// Not UTF8
-									encoding = Encoding.Default;
+									encoding = _AnsiEncoding();
 									break;
 								}
 
@@ -140,7 +148,7 @@ namespace Aid4Mail5.ViewModel
 										else
 										{
 											// Not UTF8
-											encoding = Encoding.Default;
+											encoding = _AnsiEncoding();
 											isValidSequence = false;
 											break;
 										}
