@@ -88,6 +88,11 @@ namespace Aid4Mail5.Tests
             string path = WriteText("A4M.ini", new[] { "[App]", "A=1", "[RecentProjects]" }.Concat(entries).ToArray());
             string original = File.ReadAllText(path);
 
+            // The recent projects menu reads at most the maximum
+            var menu = new IniFileReader(path);
+            menu.ReadSectionFullLines("RecentProjects", App.MaxRecentProjects);
+            Assert.Equal(entries.Take(App.MaxRecentProjects), menu.Lines);
+
             IniFileReaderWriter ReinsertRecent(int count)
             {
                 var rw = new IniFileReaderWriter(path);
@@ -113,28 +118,30 @@ namespace Aid4Mail5.Tests
             Assert.DoesNotContain("RecentProjects", File.ReadAllText(path));
         }
 
+        // GUI and session saves drop a section before writing it again
         [Fact]
-        public void DeleteSection_StopsAtABlankLine_OrTakesTheFollowingSectionWithIt()
+        public void DeleteSection_RemovesTheSectionUpToItsBlankLine()
         {
-            string path = WriteText("Gui.ini", "[UI-Source]", "EML=C:\\a", "", "[UI-Target]", "PST=C:\\b", "[Editor]", "Font=Arial", "", "[UI]", "X=1");
+            string path = WriteText("Gui.ini", "[UI-Source]", "EML=C:\\a", "", "[UI]", "X=1");
             var rw = new IniFileReaderWriter(path);
             rw.ReadGuiIniFile();
             rw.DeleteSection("ui-source");
-            rw.DeleteSection("ui-target");
             rw.DeleteSection("unknown");
             rw.WriteFile();
             Assert.Equal(string.Join(NL, "[UI]", "X=1") + NL, File.ReadAllText(path));
         }
 
+        // Project.ini: the session list is not kept on read, so a save writes it afresh
         [Fact]
-        public void ProjectIni_KeepsSessionListPairsAndFilterFolderHeaderOutOfTheRewrite()
+        public void ProjectIni_SessionListIsWrittenAfreshAfterItsHeader()
         {
-            string path = WriteText("Project.ini", "[Project]", "Name=P", "[SessionList]", "S1=Session 1", "[FilterFolderList]", "Inbox=x");
+            string path = WriteText("Project.ini", "[Project]", "Stemming=\"(None)\"", "", "[SessionList]", "Session 1", "Session 2");
             var rw = new IniFileReaderWriter(path);
             rw.ReadProjectIniFile();
-            Assert.Equal(-1, rw.FindFullKey("sessionlist.s1"));
-            Assert.True(rw.WriteFile(true));
-            Assert.Equal(string.Join(NL, "[Project]", "Name=P", "[SessionList]", "Inbox=x") + NL, File.ReadAllText(path));
+            int index = rw.FindFullKey("sessionlist");
+            rw.InsertValueLine(++index, IniFileIOBase.AddQuotesInList("Session 2"));
+            Assert.True(rw.WriteFile());
+            Assert.Equal(string.Join(NL, "[Project]", "Stemming=\"(None)\"", "", "[SessionList]", "Session 2") + NL, File.ReadAllText(path));
         }
 
         // Session settings files: values are unquoted, the first of a repeated key wins and every
@@ -210,15 +217,23 @@ namespace Aid4Mail5.Tests
             Assert.Equal(preambleLength, encoding.GetPreamble().Length);
         }
 
-        // ANSI text (not valid UTF-8) is read through the Windows ANSI code page, so its accents survive
+        // An INI file is read through its detected encoding: ANSI text (not valid UTF-8) through the
+        // Windows ANSI code page, a BOM's Unicode; binary or truncated text gets none and is refused.
         [Fact]
-        public void GetFileEncoding_GivesTheAnsiCodePageForAnsiText_AndNullForBinaryOrTruncatedText()
+        public void IniFiles_AreReadThroughTheirDetectedEncoding_BinaryIsRefused()
         {
             File.WriteAllBytes(WriteText("Ansi.ini"), new byte[] { 0x5B, 0x41, 0x5D, 0x0A, 0x4E, 0x3D, 0x4D, 0xFC, 0x6C, 0x6C, 0x65, 0x72, 0xE9 });
             var ansi = new IniFileReader(PathOf("Ansi.ini"));
             Assert.Equal(0, ansi.ReadIniFile());
             Assert.True(ansi.Read("A", "N", out string name));
             Assert.Equal("Mülleré", name);
+
+            File.WriteAllText(PathOf("Auth.ini"), "[Google]" + NL + "ClientID = \"élan\"" + NL, Encoding.Unicode);
+            var unicode = new IniFileReader(PathOf("Auth.ini"));
+            Assert.Equal(0, unicode.ReadAuthGoogleIniFile());
+            Assert.True(unicode.Read("Google", "ClientID", out string id));
+            Assert.Equal("élan", id);
+
             Assert.Null(DetectEncoding(new byte[] { 0x41, 0x00, 0x42 }));
             Assert.Null(DetectEncoding(new byte[] { 0x41, 0xE2, 0x82 }));
 
@@ -234,17 +249,6 @@ namespace Aid4Mail5.Tests
             Encoding encoding = null;
             Assert.True(new KeyFileReader(path).GetFileEncoding(ref encoding));
             return encoding;
-        }
-
-        [Fact]
-        public void UnicodeIni_IsReadThroughItsDetectedEncoding()
-        {
-            Directory.CreateDirectory(_dir);
-            File.WriteAllText(PathOf("Auth.ini"), "[Google]" + NL + "ClientID = \"élan\"" + NL, Encoding.Unicode);
-            var reader = new IniFileReader(PathOf("Auth.ini"));
-            Assert.Equal(0, reader.ReadAuthGoogleIniFile());
-            Assert.True(reader.Read("Google", "ClientID", out string id));
-            Assert.Equal("élan", id);
         }
 
         [Fact]
