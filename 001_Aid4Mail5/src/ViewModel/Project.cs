@@ -105,6 +105,8 @@ namespace Aid4Mail5.ViewModel
                 IniFileReader ini = new IniFileReader(iniFilePath);
                 ini.ReadProjectIniFile();
                 _ReadProjectSettings(ini);
+                if (ini.Read("UI", "ShowSessionList", out bool showSessionList))
+                    _mainWindow_VM.ShowSessionList(showSessionList, false);
                 int start = ini.Lines.FindIndex(l => l.Trim().Equals("[SessionList]", StringComparison.OrdinalIgnoreCase));
                 for (int i = start + 1; start >= 0 && i < ini.Lines.Count && ini.Lines[i].Trim() != "" && !ini.Lines[i].StartsWith("["); i++)
                     names.Add(IniFileIOBase.RemoveQuotes(ini.Lines[i].Trim()));
