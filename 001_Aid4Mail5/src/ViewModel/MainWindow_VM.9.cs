@@ -772,7 +772,13 @@ namespace Aid4Mail5.ViewModel
             A4MQueryConsoleModel a4MQueryConsoleModel = A4MQueryConsoleModel.Get(false);
             if (a4MQueryConsoleModel != null && a4MQueryConsoleModel.Run())
             {
+                // The key files are kept aside while the engine activates, and put back if it fails.
+                _Save_A4MKeys();
                 licenseArgs = a4MQueryConsoleModel.SetLicense(activationCode, activationPassword);
+                if (licenseArgs != null && licenseArgs.ErrorCode == 0 && licenseArgs.Result != LicenseResult.INVALID)
+                    _Delete_A4MKeys();
+                else
+                    _Restore_A4MKeys();
             }
 
             if (licenseArgs != null && licenseArgs.ErrorCode == 0 && licenseArgs.Result != LicenseResult.INVALID)
