@@ -1070,32 +1070,25 @@ namespace Aid4Mail5.ViewModel
             }
         }
 
-        private void _OpenSettingsSection(Expander expander, Control focusedControl)
-        {
-            LoadSessionSettingsPage();
-            if (SelectedSession == null)
-            {
-                return;
-            }
-            App.DoEvents();
-            expander.IsExpanded = true;
-            expander.BringIntoView();
-            focusedControl?.Focus();
-        }
-
         public void OpenSourceSettings(bool focus)
         {
-            _OpenSettingsSection(SessionSettingsPage.expanderSourceSettings, focus ? SessionSettingsPage.cbxSourceFormat : null);
+            LoadSessionSettingsPage();
+            if (SelectedSession != null)
+                SessionSettingsPage.OpenSourceExpander(focus);
         }
 
         public void OpenTargetSettings()
         {
-            _OpenSettingsSection(SessionSettingsPage.expanderTargetSettings, null);
+            LoadSessionSettingsPage();
+            if (SelectedSession != null)
+                SessionSettingsPage.OpenTargetExpander();
         }
 
         public void OpenFilterSettings()
         {
-            _OpenSettingsSection(SessionSettingsPage.expanderFilterSettings, null);
+            LoadSessionSettingsPage();
+            if (SelectedSession != null)
+                SessionSettingsPage.OpenFilterExpander();
         }
 
         /// <summary>
