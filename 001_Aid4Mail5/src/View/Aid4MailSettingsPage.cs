@@ -143,9 +143,11 @@ namespace Aid4Mail5.View
 
         private void Aid4MailSettingsPage_Unloaded(object sender, RoutedEventArgs e)
         {
-            // Restores the session list state saved on load, then writes the application ini file.
+            // Restores the session list state saved on load, writes the application ini file, then
+            // checks the selected session against the Google API credentials.
             _mainWindow_VM.ShowSessionList(_mainWindow_VM.SavSessionListIsOpen, true);
             _mainWindow_VM.SaveAppIniFile(null, -1);
+            CheckIfSelectedSessionIsReadyToStart();
         }
 
         private bool ValidateTextInput(string textInput, string invalidCharPattern)
