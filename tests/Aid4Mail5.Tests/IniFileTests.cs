@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.Text;
 using Aid4Mail5.ViewModel;
 using Xunit;
@@ -222,6 +223,7 @@ namespace Aid4Mail5.Tests
         [Fact]
         public void IniFiles_AreReadThroughTheirDetectedEncoding_BinaryIsRefused()
         {
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;    // ANSI code page 1252
             File.WriteAllBytes(WriteText("Ansi.ini"), new byte[] { 0x5B, 0x41, 0x5D, 0x0A, 0x4E, 0x3D, 0x4D, 0xFC, 0x6C, 0x6C, 0x65, 0x72, 0xE9 });
             var ansi = new IniFileReader(PathOf("Ansi.ini"));
             Assert.Equal(0, ansi.ReadIniFile());
