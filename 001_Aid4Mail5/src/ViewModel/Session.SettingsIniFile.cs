@@ -1006,7 +1006,7 @@ namespace Aid4Mail5.ViewModel
                 }
                 else
                 {
-                    iniFileReaderWriter.ModifyValue(index, _session.Status);
+                    iniFileReaderWriter.ModifyValue(index, (int)_session.Status);
                 }
 
                 if ((index = iniFileReaderWriter.FindFullKey("progress.targetmaillocationlink", sectionIndex)) < 0)
