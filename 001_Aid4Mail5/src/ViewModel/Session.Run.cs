@@ -176,7 +176,7 @@ namespace Aid4Mail5.ViewModel
 
         /// <summary>
         /// The engine's last progress file gives the final status; an engine that ended without
-        /// one failed, or was aborted when it was force-stopped.
+        /// one failed, or was aborted when it was force-stopped. The final status is written back.
         /// </summary>
         private void _OnSessionConsoleExited(Process process)
         {
@@ -185,6 +185,9 @@ namespace Aid4Mail5.ViewModel
             _ReadProgress();
             if (IsRunning)
                 Status = IsStopping ? SessionStatus.Stopped : (exitCode == 0 ? SessionStatus.Successful : SessionStatus.Failed);
+            // The final status is kept in the progress file, so a session reopened later does not
+            // show the engine's last running state.
+            _sessionSettings.SaveProgressIniFile(true);
             ConsoleStatus = exitCode == 0 ? ConsoleStatus.Finished : ConsoleStatus.Failed;
             process.Dispose();
             _processA4MSessionConsole = null;
