@@ -172,6 +172,11 @@ namespace Aid4Mail5.View
                         _mainWindow_VM.Project.Sessions.RemoveAt(remIdx);
                     }
                 }
+                // The sessions are numbered and saved in their new order, and the dragged one stays
+                // selected.
+                _mainWindow_VM.Project.Renumber();
+                _mainWindow_VM.SelectSession(_mainWindow_VM.Project.Sessions.IndexOf(draggedSession));
+                _mainWindow_VM.Project.SaveProjectIniFile(true);
             }
         }
 

@@ -310,7 +310,7 @@ namespace Aid4Mail5.ViewModel
             copy.UpdateTargetFileNameFormatDictionary();
             copy.CheckIfReadyToStart();
             Sessions.Insert(Sessions.IndexOf(session) + 1, copy);
-            _Renumber();
+            Renumber();
             copy.SaveSessionIniFile(true, false);
             IsModified = true;
             return copy;
@@ -330,7 +330,7 @@ namespace Aid4Mail5.ViewModel
                     Directory.Delete(session.SessionFolderPath, true);
             }
             catch (Exception) { }
-            _Renumber();
+            Renumber();
             IsModified = true;
         }
 
@@ -348,7 +348,7 @@ namespace Aid4Mail5.ViewModel
             if (oldIndex < 0 || oldIndex >= Sessions.Count || newIndex < 0 || newIndex >= Sessions.Count || oldIndex == newIndex)
                 return;
             Sessions.Move(oldIndex, newIndex);
-            _Renumber();
+            Renumber();
             IsModified = true;
         }
 
@@ -362,7 +362,7 @@ namespace Aid4Mail5.ViewModel
                 || (FolderPath != "" && Directory.Exists(Path.Combine(FolderPath, name.Replace("*", App.SpecialDuplicateChar))));
         }
 
-        private void _Renumber()
+        public void Renumber()
         {
             for (int i = 0; i < Sessions.Count; i++)
                 Sessions[i].DisplayIndex = i + 1;
