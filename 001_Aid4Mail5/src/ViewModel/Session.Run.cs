@@ -23,6 +23,7 @@ namespace Aid4Mail5.ViewModel
         private Process _processA4MSessionConsole;
         private DispatcherTimer _dispatcherTimer_Progress;
         private ConsoleStatus _consoleStatus = ConsoleStatus.None;
+        private DateTime _runStartUtc;
 
         public ConsoleStatus ConsoleStatus
         {
@@ -45,6 +46,7 @@ namespace Aid4Mail5.ViewModel
             if (!CheckIfReadyToStart())
                 return false;
             Progress.Clear();
+            _runStartUtc = DateTime.UtcNow;
             Status = SessionStatus.Initializing;
             try
             {
@@ -227,7 +229,8 @@ namespace Aid4Mail5.ViewModel
         /// </summary>
         private void _ReadProgress()
         {
-            if (!File.Exists(ProgressFilePath) || !_sessionSettings.ReadProgressIniFile())
+            // A progress file not written since this run started is the last run's.
+            if (!File.Exists(ProgressFilePath) || File.GetLastWriteTimeUtc(ProgressFilePath) < _runStartUtc || !_sessionSettings.ReadProgressIniFile())
                 return;
             _ApplyProgressData();
             // A pause or stop asked for here holds until the engine reports a later state.
