@@ -1073,6 +1073,7 @@ namespace Aid4Mail5.ViewModel
         public void OpenSourceSettings(bool focus)
         {
             LoadSessionSettingsPage();
+            App.DoEvents();
             if (SelectedSession != null)
                 SessionSettingsPage.OpenSourceExpander(focus);
         }
@@ -1080,6 +1081,7 @@ namespace Aid4Mail5.ViewModel
         public void OpenTargetSettings()
         {
             LoadSessionSettingsPage();
+            App.DoEvents();
             if (SelectedSession != null)
                 SessionSettingsPage.OpenTargetExpander();
         }
@@ -1087,6 +1089,7 @@ namespace Aid4Mail5.ViewModel
         public void OpenFilterSettings()
         {
             LoadSessionSettingsPage();
+            App.DoEvents();
             if (SelectedSession != null)
                 SessionSettingsPage.OpenFilterExpander();
         }
