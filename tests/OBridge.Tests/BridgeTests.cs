@@ -182,7 +182,9 @@ public class BridgeTests : IDisposable
         var metadata = bridge.AskLines("item metadata");
         Assert.Contains("PR_SUBJECT=Hello 1", metadata);
         Assert.Contains("PR_ENTRYID=" + id[3..], metadata);
-        Assert.Contains("Message-ID: <1@example.com>", bridge.AskBytes("item smtpheader"));
+        string header = bridge.AskBytes("item smtpheader");
+        Assert.Contains("Message-ID: <1@example.com>", header);
+        Assert.Contains("Content-Type: text/plain; charset=utf-8", header);
         Assert.Contains("Body 1", bridge.AskBytes("item mime"));
         Assert.NotEqual(id, bridge.Ask("item selectnext"));
         Assert.Equal("NO", bridge.Ask("item selectnext"));

@@ -33,14 +33,14 @@ namespace Aspose.Email.Mapi
         public string Subject => _mime.Subject;
         public string MessageClass => Properties[KnownPropertyList.MessageClass]?.ToString();
 
-        /// <summary>The message's header block, less the stand-in's own X-Mapi-* headers; null if it has none.</summary>
+        /// <summary>The message's header block (MimeKit keeps the Content-* headers on the body), less the stand-in's own X-Mapi-* headers; null if it has none.</summary>
         public string TransportMessageHeaders
         {
             get
             {
                 if (!_hasTransportHeaders) return null;
                 var block = new StringBuilder();
-                foreach (var header in _mime.Headers.Where(h => !h.Field.StartsWith(OwnHeaderPrefix, StringComparison.OrdinalIgnoreCase)))
+                foreach (var header in _mime.Headers.Concat(_mime.Body?.Headers ?? Enumerable.Empty<Header>()).Where(h => !h.Field.StartsWith(OwnHeaderPrefix, StringComparison.OrdinalIgnoreCase)))
                     block.Append(header.Field).Append(':').Append(Encoding.UTF8.GetString(header.RawValue));
                 return block.Length == 0 ? null : block.ToString();
             }
