@@ -230,11 +230,16 @@ public class BridgeTests : IDisposable
     public void ListAll_ComparesCountsForEachFolder()
     {
         using var bridge = Open(MakePst());
+        Assert.Equal(["", "Inbox", "Folder item count: 2", "Calculated item count: 2",
+                      "", "Inbox\\Sub", "Folder item count: 1", "Calculated item count: 1", ""], ListAll(bridge));
+    }
+
+    static List<string> ListAll(Bridge bridge)
+    {
         bridge.WriteLine("1 file listall");
         var lines = new List<string>();
         for (string line; (line = bridge.ReadLine()) != "1 OK";) lines.Add(line);
-        Assert.Equal(["", "Inbox", "Folder item count: 2", "Calculated item count: 2",
-                      "", "Inbox\\Sub", "Folder item count: 1", "Calculated item count: 1", ""], lines);
+        return lines;
     }
 
     [Fact]
@@ -323,12 +328,8 @@ public class BridgeTests : IDisposable
     [Fact]
     public void CorruptMessage_IsReportedOnceAndPassedOver()
     {
-        using var bridge = Open(MakeOlm(("Inbox/1.eml", Eml(1)), ("Inbox/2.eml", "\0\0\0"), ("Inbox/3.eml", Eml(3))));
-        Assert.Equal(["Inbox"], bridge.AskLines("folder list"));
-        Assert.Equal("OK", bridge.Ask("folder select Inbox"));
-        var answers = Enumerable.Range(0, 4).Select(_ => bridge.Ask("item selectnext")).ToList();
-        Assert.Single(answers, a => a.StartsWith("BAD "));
-        Assert.Equal(2, answers.Count(a => a.StartsWith("OK ")));
-        Assert.Equal("NO", answers[^1]);
+        using var bridge = Open(MakeOlm(("Inbox/1.eml", "\0\0\0"), ("Inbox/2.eml", Eml(2)), ("Inbox/3.eml", Eml(3))));
+        Assert.Equal(["", "Inbox", "Folder item count: 3", "Unable to retrieve item #1 from folder: Inbox",
+                      "Calculated item count: 3", ""], ListAll(bridge));
     }
 }

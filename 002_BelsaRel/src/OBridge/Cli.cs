@@ -600,7 +600,7 @@ namespace BelsaRel.OBridge
         /// </summary>
         private int AddItemsInFolder()
         {
-            string itemId = null;
+            string itemId = ""; // not null, so an error on the first item does not end the count
             int itemCount = 0;
             do
             {
