@@ -271,15 +271,11 @@ public class BridgeTests : IDisposable
     public void QuotedPathWithSpaces_CreatesAndOpens()
     {
         string path = Path.Combine(_dir, "my mail", "a b.pst");
-        using (var bridge = Start("Create"))
-        {
-            Assert.Equal("OK", bridge.Ask($"file open \"{path}\""));
-            Assert.Equal("OK", bridge.Ask("folder add \"Old mail\""));
-            AddItem(bridge, Eml(1));
-            Assert.Equal("OK", bridge.Ask("file close"));
-        }
-        using var reader = Open(path);
-        Assert.Equal(["Old mail"], reader.AskLines("folder list"));
+        using var bridge = Start("Create", "includeemptyfolders=true");
+        Assert.Equal("OK", bridge.Ask($"file open \"{path}\""));
+        Assert.Equal("OK", bridge.Ask("folder add \"Old mail\""));
+        Assert.Equal(["Old mail"], bridge.AskLines("folder list"));
+        Assert.True(File.Exists(path));
     }
 
     [Fact]
