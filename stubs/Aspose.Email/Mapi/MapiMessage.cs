@@ -113,6 +113,7 @@ namespace Aspose.Email.Mapi
         public void SetProperty(PropertyDescriptor descriptor, object value)
         {
             var normalized = MapiProperty.Normalize(descriptor.DataType, value);
+            if (descriptor == KnownPropertyList.Keywords) _mime.Headers.RemoveAll(HeaderId.Keywords); // read back as all Keywords headers joined
             if (descriptor == KnownPropertyList.ReadReceiptRequested)
             {
                 if ((bool)normalized) _mime.Headers[descriptor.Header] = _mime.From.Count > 0 ? _mime.From.ToString() : _mime.Sender?.ToString() ?? "";
