@@ -198,7 +198,7 @@ public class BridgeTests : IDisposable
         {
             Assert.Equal("OK", bridge.Ask($"file open {path}"));
             Assert.Equal("OK", bridge.Ask("folder add Inbox\\Sub\\Deeper"));
-            AddItem(bridge, Eml(5), "PR_MESSAGE_FLAGS=1", "PR_FLAG_STATUS=2");
+            AddItem(bridge, Eml(5), "PR_MESSAGE_FLAGS=1", "PR_CREATION_TIME=2023-05-06 07:08:09");
             Assert.Equal("OK", bridge.Ask("folder select Inbox\\Sub\\Deeper")); // listed once it holds an item
             Assert.Equal("OK", bridge.Ask("file close"));
         }
@@ -209,7 +209,7 @@ public class BridgeTests : IDisposable
         var metadata = reader.AskLines("item metadata");
         Assert.Contains("PR_SUBJECT=Hello 5", metadata);
         Assert.Contains("PR_MESSAGE_FLAGS=1", metadata);
-        Assert.Contains("PR_FLAG_STATUS=2", metadata);
+        Assert.Contains("PR_CREATION_TIME=2023-05-06 07:08:09", metadata);
     }
 
     [Fact]
