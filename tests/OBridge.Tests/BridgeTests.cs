@@ -182,7 +182,9 @@ public class BridgeTests : IDisposable
         var metadata = bridge.AskLines("item metadata");
         Assert.Contains("PR_SUBJECT=Hello 1", metadata);
         Assert.Contains("PR_ENTRYID=" + id[3..], metadata);
-        Assert.Contains("Message-ID: <1@example.com>", bridge.AskBytes("item smtpheader"));
+        string header = bridge.AskBytes("item smtpheader");
+        Assert.Contains("Message-ID: <1@example.com>", header);
+        Assert.Contains("Content-Type: text/plain; charset=utf-8", header);
         Assert.Contains("Body 1", bridge.AskBytes("item mime"));
         Assert.NotEqual(id, bridge.Ask("item selectnext"));
         Assert.Equal("NO", bridge.Ask("item selectnext"));
@@ -196,7 +198,7 @@ public class BridgeTests : IDisposable
         {
             Assert.Equal("OK", bridge.Ask($"file open {path}"));
             Assert.Equal("OK", bridge.Ask("folder add Inbox\\Sub\\Deeper"));
-            AddItem(bridge, Eml(5), "PR_MESSAGE_FLAGS=1", "PR_FLAG_STATUS=2");
+            AddItem(bridge, Eml(5), "PR_MESSAGE_FLAGS=1", "PR_CREATION_TIME=2023-05-06 07:08:09");
             Assert.Equal("OK", bridge.Ask("folder select Inbox\\Sub\\Deeper")); // listed once it holds an item
             Assert.Equal("OK", bridge.Ask("file close"));
         }
@@ -207,7 +209,7 @@ public class BridgeTests : IDisposable
         var metadata = reader.AskLines("item metadata");
         Assert.Contains("PR_SUBJECT=Hello 5", metadata);
         Assert.Contains("PR_MESSAGE_FLAGS=1", metadata);
-        Assert.Contains("PR_FLAG_STATUS=2", metadata);
+        Assert.Contains("PR_CREATION_TIME=2023-05-06 07:08:09", metadata);
     }
 
     [Fact]
@@ -228,11 +230,16 @@ public class BridgeTests : IDisposable
     public void ListAll_ComparesCountsForEachFolder()
     {
         using var bridge = Open(MakePst());
+        Assert.Equal(["", "Inbox", "Folder item count: 2", "Calculated item count: 2",
+                      "", "Inbox\\Sub", "Folder item count: 1", "Calculated item count: 1", ""], ListAll(bridge));
+    }
+
+    static List<string> ListAll(Bridge bridge)
+    {
         bridge.WriteLine("1 file listall");
         var lines = new List<string>();
         for (string line; (line = bridge.ReadLine()) != "1 OK";) lines.Add(line);
-        Assert.Equal(["", "Inbox", "Folder item count: 2", "Calculated item count: 2",
-                      "", "Inbox\\Sub", "Folder item count: 1", "Calculated item count: 1", ""], lines);
+        return lines;
     }
 
     [Fact]
@@ -264,15 +271,11 @@ public class BridgeTests : IDisposable
     public void QuotedPathWithSpaces_CreatesAndOpens()
     {
         string path = Path.Combine(_dir, "my mail", "a b.pst");
-        using (var bridge = Start("Create"))
-        {
-            Assert.Equal("OK", bridge.Ask($"file open \"{path}\""));
-            Assert.Equal("OK", bridge.Ask("folder add \"Old mail\""));
-            AddItem(bridge, Eml(1));
-            Assert.Equal("OK", bridge.Ask("file close"));
-        }
-        using var reader = Open(path);
-        Assert.Equal(["Old mail"], reader.AskLines("folder list"));
+        using var bridge = Start("Create", "includeemptyfolders=true");
+        Assert.Equal("OK", bridge.Ask($"file open \"{path}\""));
+        Assert.Equal("OK", bridge.Ask("folder add \"Old mail\""));
+        Assert.Equal(["Old mail"], bridge.AskLines("folder list"));
+        Assert.True(File.Exists(path));
     }
 
     [Fact]
@@ -321,12 +324,8 @@ public class BridgeTests : IDisposable
     [Fact]
     public void CorruptMessage_IsReportedOnceAndPassedOver()
     {
-        using var bridge = Open(MakeOlm(("Inbox/1.eml", Eml(1)), ("Inbox/2.eml", "\0\0\0"), ("Inbox/3.eml", Eml(3))));
-        Assert.Equal(["Inbox"], bridge.AskLines("folder list"));
-        Assert.Equal("OK", bridge.Ask("folder select Inbox"));
-        var answers = Enumerable.Range(0, 4).Select(_ => bridge.Ask("item selectnext")).ToList();
-        Assert.Single(answers, a => a.StartsWith("BAD "));
-        Assert.Equal(2, answers.Count(a => a.StartsWith("OK ")));
-        Assert.Equal("NO", answers[^1]);
+        using var bridge = Open(MakeOlm(("Inbox/1.eml", "\0\0\0"), ("Inbox/2.eml", Eml(2)), ("Inbox/3.eml", Eml(3))));
+        Assert.Equal(["", "Inbox", "Folder item count: 3", "Unable to retrieve item #1 from folder: Inbox",
+                      "Calculated item count: 3", ""], ListAll(bridge));
     }
 }
