@@ -133,7 +133,17 @@ namespace Aid4Mail5.Model
         public List<NewsItem> Result { get; set; }
     }
     public class GetConfigPathArgs : QueryArgs { }
-    public class GetOutlookInfoArgs : QueryArgs { }
+    public class GetOutlookInfoArgs : QueryArgs
+    {
+        public OutlookInfo Result { get; set; }
+        public class OutlookInfo
+        {
+            public string Location { get; set; }
+            public string Version { get; set; }
+            public string Bitness { get; set; }
+            public string PstMaxSize { get; set; }
+        }
+    }
     public class GetWindowsInfoArgs : QueryArgs { }
     public class GetOutlookSetupArgs : QueryArgs { }
     public class SetCacheTempRootArgs : QueryArgs { }

@@ -146,6 +146,7 @@ namespace Aid4Mail5.View
         private void CreateLicenseSignature_Click(object sender, RoutedEventArgs e) { _mainWindow_VM.CreateLicenseSignature(); }
         private void Website_Click(object sender, RoutedEventArgs e) { _mainWindow_VM.OpenURL(App.Aid4MailWebsite); }
         private void CheckLatestNews_Click(object sender, RoutedEventArgs e) { _mainWindow_VM.ApplyAppAndProjectSettings(); _mainWindow_VM.CheckLatestNews(); }
+        private void MSOutlookInfo_Click(object sender, RoutedEventArgs e) { _mainWindow_VM.ShowMSOutlookInfo_Click(); }
 
         private void NewProject_Click(object sender, RoutedEventArgs e) { _mainWindow_VM.NewProject_Click(); }
         private void OpenProject_Click(object sender, RoutedEventArgs e) { _mainWindow_VM.OpenProject_Click(); }

@@ -891,6 +891,32 @@ namespace Aid4Mail5.ViewModel
         }
 
         /// <summary>
+        /// Asks the engine what it knows of the installed Microsoft Outlook and shows it; an error
+        /// is shown as a message.
+        /// </summary>
+        public void ShowMSOutlookInfo_Click()
+        {
+            A4MQueryConsoleModel a4MQueryConsoleModel = A4MQueryConsoleModel.Get(false);
+            GetOutlookInfoArgs getOutlookInfoArgs = a4MQueryConsoleModel.Run() ? a4MQueryConsoleModel.GetOutlookInfo() : null;
+            if (getOutlookInfoArgs == null || getOutlookInfoArgs.ErrorCode != 0 || getOutlookInfoArgs.Result == null)
+            {
+                MainWindow.ShowMessage(getOutlookInfoArgs?.ErrorMsg ?? App.Localized["msgNoDescriptionError"] ?? "", "Microsoft Outlook",
+                    MessageBoxDlgButtons.OK, System.Drawing.SystemIcons.Warning);
+                return;
+            }
+            MSOutlookInfoDlg_VM msOutlookInfoDlg_VM = new MSOutlookInfoDlg_VM(this)
+            {
+                Location = getOutlookInfoArgs.Result.Location,
+                Version = getOutlookInfoArgs.Result.Version,
+                Bitness = getOutlookInfoArgs.Result.Bitness,
+                PstMaxSize = getOutlookInfoArgs.Result.PstMaxSize
+            };
+            MainWindow.Opacity = 0.5;
+            new MSOutlookInfoDlg(MainWindow, msOutlookInfoDlg_VM).ShowDialog();
+            MainWindow.Opacity = 1;
+        }
+
+        /// <summary>
         /// Fills the news and blog inserts from the last GetAppNews reply: Blog items go to the
         /// blog insert, the others to the news insert; an error or no reply is shown on both.
         /// </summary>
