@@ -1,6 +1,6 @@
 namespace Aid4Mail5
 {
-    // The App members the linked files read (App.xaml.cs needs WPF).
+    // Test stand-in for Aid4Mail5.App: the App members the linked files read (App.xaml.cs needs WPF).
     public static class App
     {
         public const int MaxRecentProjects = 10;
