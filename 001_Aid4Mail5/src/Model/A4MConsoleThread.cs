@@ -6,9 +6,10 @@ using System.Threading;
 namespace Aid4Mail5.Model
 {
     /// <summary>
-    /// Starts the helper process and reads its output on background threads for the namespace
-    /// and update-check models; it reads the same way as the folder tree and MAPI threads and
-    /// hands each line to the model's ProcessConsoleEvent.
+    /// Starts the helper process and reads its output on background threads, the same way as the
+    /// folder tree and MAPI threads, handing each line to the model's ProcessConsoleEvent. It
+    /// serves the namespace and update-check models; A4MQueryConsoleThread points it at the query
+    /// model's own process field.
     /// </summary>
     class A4MConsoleThread : BaseThread
     {
@@ -20,12 +21,22 @@ namespace Aid4Mail5.Model
             _a4MConsoleModel = a4MConsoleModel;
             _processConsoleEvent = processConsoleEvent;
         }
+
+        /// <summary>
+        /// The model's helper process, set by Init.
+        /// </summary>
+        protected virtual Process ConsoleProcess
+        {
+            get { return _a4MConsoleModel._processA4MConsole; }
+            set { _a4MConsoleModel._processA4MConsole = value; }
+        }
+
         /// <summary>
         /// Returns false when a process is already attached or the executable cannot be started.
         /// </summary>
         public Boolean Init(bool use64)
         {
-            if (_a4MConsoleModel._processA4MConsole != null)
+            if (ConsoleProcess != null)
                 return false;
 
             ProcessStartInfo startInfo = new ProcessStartInfo
@@ -41,7 +52,7 @@ namespace Aid4Mail5.Model
             };
             try
             {
-                _a4MConsoleModel._processA4MConsole = Process.Start(startInfo);
+                ConsoleProcess = Process.Start(startInfo);
                 _processConsoleEvent(null, A4MCommandValues.CommandA4MConsoleProcessStarted, 0);
             }
             catch (Win32Exception)
@@ -57,7 +68,7 @@ namespace Aid4Mail5.Model
         /// </summary>
         public override void RunThreadError()
         {
-            Process process = _a4MConsoleModel._processA4MConsole;
+            Process process = ConsoleProcess;
             while (!process.HasExited)
             {
                 while (process.StandardError.ReadLine() != null)
@@ -66,6 +77,7 @@ namespace Aid4Mail5.Model
                 }
                 Thread.Sleep(10);
             }
+            // Reads whatever is left in the pipe once the process has exited.
             while (process.StandardError.ReadLine() != null)
             {
                 // Do nothing.
@@ -80,9 +92,11 @@ namespace Aid4Mail5.Model
             try
             {
                 string result;
-                while (!_a4MConsoleModel._processA4MConsole.HasExited
-                    && (result = _a4MConsoleModel._processA4MConsole.StandardOutput.ReadLine()) != null)
+                while (!ConsoleProcess.HasExited
+                    && (result = ConsoleProcess.StandardOutput.ReadLine()) != null)
                 {
+                    // Lines are matched by fixed offsets; the command name is expected at
+                    // character 17, and the length test keeps Substring in range.
                     if (result.Length > 29
                         && result.Substring(17, 12) == A4MCommandValues.CommandInitializing)
                     {
@@ -90,40 +104,57 @@ namespace Aid4Mail5.Model
                         break;
                     }
                 }
-                bool finalizing = false;
-                while (!_a4MConsoleModel._processA4MConsole.HasExited
-                    && (result = _a4MConsoleModel._processA4MConsole.StandardOutput.ReadLine()) != null)
+                while (!ConsoleProcess.HasExited
+                    && (result = ConsoleProcess.StandardOutput.ReadLine()) != null)
                 {
                     if (result.Length > 7
                         && result.Substring(2, 5) == A4MCommandValues.CommandReady)
                     {
                         // Ignore when A4M console process is ready.
                     }
-                    else if (!finalizing && result.Length > 27
+                    else if (result.Length > 27
                             && result.Substring(17, 10) == A4MCommandValues.CommandFinalizing)
                     {
-                        finalizing = true;
                         _processConsoleEvent(result, A4MCommandValues.CommandFinalizing, 0);
+                        break;
                     }
                     else
                     {
+                        // Parses only the Command field to route the line; ProcessConsoleEvent
+                        // parses the full reply again.
                         object c = new QueryArgs();
                         Tools.Json.NetJsonReader.ReadObject(result, ref c);
                         _processConsoleEvent(result, ((QueryArgs)c).Command, 0);
+                        Thread.Sleep(10);
+                    }
+                }
+                while (!ConsoleProcess.HasExited
+                    && (result = ConsoleProcess.StandardOutput.ReadLine()) != null)
+                {
+                    if (result.Length > 7
+                        && result.Substring(2, 5) == A4MCommandValues.CommandReady)
+                    {
+                        // Ignore when A4M console process is ready.
+                    }
+                    else
+                    {
+                        object c = new LicenseArgs();
+                        Tools.Json.NetJsonReader.ReadObject(result, ref c);
+                        _processConsoleEvent(result, ((LicenseArgs)c).Command, 0);
                     }
                 }
             }
             catch (NullReferenceException)
             {
                 // This may happen if A4M console process is killed with task manager.
-                _a4MConsoleModel._processA4MConsole = null;
+                ConsoleProcess = null;
             }
 
-            // Reports the exit with its code so waiting callers are released.
-            if (_a4MConsoleModel._processA4MConsole != null
-                && _a4MConsoleModel._processA4MConsole.HasExited)
+            // Reports exit only when the process is still known, passing its exit code so waiting
+            // callers are released.
+            if (ConsoleProcess != null && ConsoleProcess.HasExited)
             {
-                _processConsoleEvent(null, A4MCommandValues.CommandA4MConsoleProcessExited, _a4MConsoleModel._processA4MConsole.ExitCode);
+                _processConsoleEvent(null, A4MCommandValues.CommandA4MConsoleProcessExited, ConsoleProcess.ExitCode);
             }
         }
     }
