@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-using System.Text;
 using System.Threading;
 using Aid4Mail5.Tools;
 using Aid4Mail5.Tools.Json;
@@ -11,109 +8,38 @@ namespace Aid4Mail5.Model
     /// Drives one helper console process that lists the namespaces of an IMAP account; it follows
     /// the same protocol as the folder tree model.
     /// </summary>
-    public class A4MNamespaceConsoleModel : A4MConsoleModel
+    public class A4MNamespaceConsoleModel : A4MSimpleConsoleModel
     {
-        readonly object _lockRunningFlags = new object();
-        A4MConsoleThread _a4MNamespaceConsoleThread;
         public GetNamespaceArgs _getNamespaceArgs = new GetNamespaceArgs();
         bool _gotNamespace;
         bool _gotSetCacheTempRoot;
         public SetCacheTempRootArgs _setCacheTempRootArgs = new SetCacheTempRootArgs();
 
-        public A4MNamespaceConsoleModel()
+        protected override void OnReply(string json, string command)
         {
-            _CreateA4MNamespaceConsoleThread();
-        }
-        /// <summary>
-        /// Resets the model for a fresh process: a new reader thread object, no process, and both
-        /// flags cleared so Run can start again after an exit.
-        /// </summary>
-        private void _CreateA4MNamespaceConsoleThread()
-        {
-            _a4MNamespaceConsoleThread = new A4MConsoleThread(this, ProcessConsoleEvent);
-            _processA4MConsole = null;
-
-            lock (_lockRunningFlags)
+            switch (command)
             {
-                _isA4MConsoleProcessRunning = false;
-                _isA4MConsoleProcessExited = false;
-            }
-        }
-        /// <summary>
-        /// Called from the output reader thread; any exception is swallowed so one bad message does
-        /// not stop the reader loop.
-        /// </summary>
-        public void ProcessConsoleEvent(string json, string command, int exitCode = 0)
-        {
-            try
-            {
-                switch (command)
-                {
-                    case A4MCommandValues.CommandInitializing:
-                        IsInitialized = true;
-                        lock (_lockRunningFlags)
-                        {
-                            // Running only if the process did not die in between.
-                            _isA4MConsoleProcessRunning = !_processA4MConsole.HasExited;
-                        }
-                        break;
-                    case A4MCommandValues.CommandGetNamespace:
-                        object getNamespaceArgs = new GetNamespaceArgs();
-                        // A reply that fails to parse still ends the wait, and the caller receives
-                        // null.
-                        _getNamespaceArgs = NetJsonReader.ReadObject(json, ref getNamespaceArgs) ? getNamespaceArgs as GetNamespaceArgs : null;
-                        _gotNamespace = true;
-                        break;
-                    case A4MCommandValues.CommandSetCacheTempRoot:
-                        object setCacheTempRootArgs = new SetCacheTempRootArgs();
-                        NetJsonReader.ReadObject(json, ref setCacheTempRootArgs);
-                        _setCacheTempRootArgs = setCacheTempRootArgs as SetCacheTempRootArgs;
-                        _gotSetCacheTempRoot = true;
-                        break;
-                    case A4MCommandValues.CommandA4MConsoleProcessExited:
-                        lock (_lockRunningFlags)
-                        {
-                            IsBusy = false;
-                            _isA4MConsoleProcessRunning = false;
-                            _isA4MConsoleProcessExited = true;
-                            ExitCode = exitCode;
-                        }
-                        // Also releases a GetNamespace caller, since no reply comes after the
-                        // exit.
-                        _gotNamespace = true;
-                        break;
-                    default:
-                        break;
-                }
-            }
-            catch (Exception)
-            {
+                case A4MCommandValues.CommandGetNamespace:
+                    object getNamespaceArgs = new GetNamespaceArgs();
+                    // A reply that fails to parse still ends the wait, and the caller receives
+                    // null.
+                    _getNamespaceArgs = NetJsonReader.ReadObject(json, ref getNamespaceArgs) ? getNamespaceArgs as GetNamespaceArgs : null;
+                    _gotNamespace = true;
+                    break;
+                case A4MCommandValues.CommandSetCacheTempRoot:
+                    object setCacheTempRootArgs = new SetCacheTempRootArgs();
+                    NetJsonReader.ReadObject(json, ref setCacheTempRootArgs);
+                    _setCacheTempRootArgs = setCacheTempRootArgs as SetCacheTempRootArgs;
+                    _gotSetCacheTempRoot = true;
+                    break;
             }
         }
         /// <summary>
-        /// Starts the helper if needed and blocks until it reports Initializing or exits; returns
-        /// false when the process exited or never started. IMAP needs no Outlook, so the 32-bit
-        /// helper is used.
+        /// Also releases a GetNamespace caller, since no reply comes after the exit.
         /// </summary>
-        public bool Run()
+        protected override void OnExited()
         {
-            if (_isA4MConsoleProcessRunning) return true;
-            if (_isA4MConsoleProcessExited)
-            {
-                _CreateA4MNamespaceConsoleThread();
-            }
-            if (!_a4MNamespaceConsoleThread.Init(false))
-                return false;
-
-            _UTF8StandardInput = new StreamWriter(_processA4MConsole.StandardInput.BaseStream, new UTF8Encoding(false));
-            _a4MNamespaceConsoleThread.StartThreadError();
-            _a4MNamespaceConsoleThread.StartThreadOutput();
-
-            while (!_isA4MConsoleProcessRunning && !_isA4MConsoleProcessExited)
-            {
-                Thread.Sleep(10);
-            }
-            return !_isA4MConsoleProcessExited;
+            _gotNamespace = true;
         }
         /// <summary>
         /// Sends one namespace request for the IMAP account file and blocks until a reply or the
