@@ -82,8 +82,9 @@ namespace Aid4Mail5
 
         public static string CurrentProjectsFolderPath { get; set; } = ProjectsFolderPath;
 
-        public static readonly bool IsOutlookInstalled = _GetOutlookBitness() != null;
-        public static readonly bool IsOutlook64Installed = _GetOutlookBitness() == "x64";
+        static readonly string _outlookBitness = _GetOutlookBitness();
+        public static readonly bool IsOutlookInstalled = _outlookBitness != null;
+        public static readonly bool IsOutlook64Installed = _outlookBitness == "x64";
         public static bool IsGuiSectionExistsIntoA4MIniFile { get; private set; }
         public static bool HasRestarted { get; set; }
         public static bool IsInitialized { get; set; }
