@@ -216,10 +216,13 @@ namespace Aid4Mail5.ViewModel
         {
             Update_StatusLinks(true, true);
             _mainWindow_VM.UpdateTaskbarItemInfo(this);
+            // A log is read only while its page shows it; the page reads it again when it opens.
             if (_mainWindow_VM.SelectedSession == this)
             {
-                _mainWindow_VM.ReloadProgressLog();
-                _mainWindow_VM.ReloadErrorLog();
+                if (_mainWindow_VM.IsSessionProgressLogPageSelected)
+                    _mainWindow_VM.ReloadProgressLog();
+                if (_mainWindow_VM.IsSessionErrorLogPageSelected)
+                    _mainWindow_VM.ReloadErrorLog();
             }
         }
 
