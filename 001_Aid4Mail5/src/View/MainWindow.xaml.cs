@@ -112,7 +112,6 @@ namespace Aid4Mail5.View
                 _mainWindow_VM.StopAllSessions(StopMode.Immediate);
             }
 
-            _mainWindow_VM.ApplyAppAndProjectSettings();
             App.IsClosed = true;
 
             if (_mainWindow_VM.SessionListIsOpen)
