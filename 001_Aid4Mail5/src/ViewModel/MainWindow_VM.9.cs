@@ -1398,7 +1398,6 @@ namespace Aid4Mail5.ViewModel
             LastProjectPath = projectFolderPath;
             HasLastProjectPath = true;
             App.CurrentProjectsFolderPath = Directory.GetParent(projectFolderPath)?.FullName ?? App.CurrentProjectsFolderPath;
-            ProjectSettings_VM.Get().SetProject(Project);
             _AddRecentProject(projectFolderPath);
 
             SelectedSessionIndex = Project.Sessions.Count > 0 ? 0 : -1;

@@ -22,7 +22,6 @@ namespace Aid4Mail5.ViewModel
         public Project(MainWindow_VM viewModel)
         {
             _mainWindow_VM = viewModel;
-            ProjectSettings_VM.Get().SetProject(this);
         }
 
         public ObservableCollection<Session> Sessions { get; } = new ObservableCollection<Session>();
