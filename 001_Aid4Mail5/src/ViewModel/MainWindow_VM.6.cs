@@ -421,11 +421,11 @@ namespace Aid4Mail5.ViewModel
                     Aid4MailSettings_VM.Get().FontName = FontName.Verdana;   // default
                 }
 
-                if (rdrIni.Read("PDF", "FontSize", typeof(FontSize), out enumVal))
+                if (rdrIni.Read("PDF", "FontSize", out string pdfFontSize))
                 {
-                    // The enum's string form gets a "_" prefix to match FontSize member names, so
-                    // a read value of 9 maps to FontSize._9. A null enumVal yields "_" alone.
-                    Aid4MailSettings_VM.Get().FontSize = _ConvertStringToFontSize("_" + enumVal?.ToString());
+                    // The ini holds the point size; the "_" prefix makes it the FontSize member
+                    // name, so a read value of 9 maps to FontSize._9.
+                    Aid4MailSettings_VM.Get().FontSize = _ConvertStringToFontSize("_" + pdfFontSize);
                 }
                 else
                 {
