@@ -190,8 +190,8 @@ namespace BelsaRel.OBridge
         {
             var pstFile = File as PstFile;
             if (pstFile == null || !pstFile.IsEditable) return false;
-            _ = Folders; // building the list marks the tree root, so new paths start below it
             var folder = (PstFolder)(FolderTreeOptions.HiddenFoldersIncluded ? pstFile.MessageStoreRootFolder : pstFile.VisibleRootFolder);
+            folder.IsTreeRoot = true; // as a folder list marks it, so new paths start below it
             foreach (string folderName in folderPath.Split('\\', '\t'))
             {
                 var subfolder = folder.GetSubfolders()?.FirstOrDefault(f => f.UniqueName == folderName) as PstFolder;
