@@ -20,6 +20,7 @@ namespace Aspose.Email.Mapi
     {
         private const string OwnHeaderPrefix = "X-Mapi-";
         private MimeMessage _mime;
+        private MapiPropertyCollection _properties;
         private readonly bool _hasTransportHeaders;
 
         static MapiMessage() => Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
@@ -46,17 +47,19 @@ namespace Aspose.Email.Mapi
             }
         }
 
+        /// <summary>Read from the headers once, and again after SetProperty.</summary>
         public MapiPropertyCollection Properties
         {
             get
             {
+                if (_properties != null) return _properties;
                 var properties = new MapiPropertyCollection();
                 foreach (var descriptor in KnownPropertyList.Values.All)
                 {
                     var value = ReadValue(descriptor);
                     if (value != null) properties.Add(new MapiProperty(descriptor, value));
                 }
-                return properties;
+                return _properties = properties;
             }
         }
 
@@ -113,6 +116,7 @@ namespace Aspose.Email.Mapi
         public void SetProperty(PropertyDescriptor descriptor, object value)
         {
             var normalized = MapiProperty.Normalize(descriptor.DataType, value);
+            _properties = null;
             if (descriptor == KnownPropertyList.Keywords) _mime.Headers.RemoveAll(HeaderId.Keywords); // read back as all Keywords headers joined
             if (descriptor == KnownPropertyList.ReadReceiptRequested)
             {
@@ -159,6 +163,7 @@ namespace Aspose.Email.Mapi
         {
             _mime?.Dispose();
             _mime = null;
+            _properties = null;
         }
 
         private object ReadValue(PropertyDescriptor descriptor)
