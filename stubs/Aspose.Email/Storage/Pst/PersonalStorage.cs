@@ -89,12 +89,13 @@ namespace Aspose.Email.Storage.Pst
             Store = new MessageStore(null);
             try
             {
-                using var archive = ZipFile.OpenRead(path);
-                return Index(archive);
+                return Index(Reader); // the archive stays open for reading the messages
             }
-            catch (InvalidDataException)
+            catch (Exception e)
             {
-                return false;
+                CloseReader();
+                if (e is InvalidDataException) return false;
+                throw;
             }
         }
 
