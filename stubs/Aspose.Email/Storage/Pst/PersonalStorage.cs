@@ -41,7 +41,6 @@ namespace Aspose.Email.Storage.Pst
         private const uint FirstMessageNid = 0x200024, NidStep = 32;
         private readonly TraversalExceptionsCallback _callback;
         private readonly Dictionary<uint, FolderInfo> _folders = new();
-        private readonly HashSet<uint> _messageNids = new();
         private string _path;
         private ZipArchive _reader;
         private byte[] _recordKey;
@@ -84,7 +83,6 @@ namespace Aspose.Email.Storage.Pst
             CloseReader();
             _path = path;
             _folders.Clear();
-            _messageNids.Clear();
             _recordKey = null;
             Store = new MessageStore(null);
             try
@@ -183,16 +181,17 @@ namespace Aspose.Email.Storage.Pst
 
             _nextFolderNid = Math.Max(_folders.Keys.Max(), VisibleRootNid) + NidStep;
             var unnamed = new List<(FolderInfo, string)>();
+            var messageNids = new HashSet<uint>();
             foreach (var entry in archive.Entries.Where(e => ArchiveMessages.IsMessage(e.FullName)))
             {
                 string directory = entry.FullName[..(entry.FullName.LastIndexOf('/') + 1)];
                 if (!byDirectory.TryGetValue(directory, out var folder)) continue;
-                if (uint.TryParse(Path.GetFileNameWithoutExtension(entry.Name), out uint nid) && _messageNids.Add(nid))
+                if (uint.TryParse(Path.GetFileNameWithoutExtension(entry.Name), out uint nid) && messageNids.Add(nid))
                     folder.Messages.Add(new MessageInfo(this, nid, entry.FullName));
                 else
                     unnamed.Add((folder, entry.FullName));
             }
-            _nextMessageNid = _messageNids.Count == 0 ? FirstMessageNid : _messageNids.Max() + NidStep;
+            _nextMessageNid = messageNids.Count == 0 ? FirstMessageNid : messageNids.Max() + NidStep;
             foreach (var (folder, entryName) in unnamed)
                 folder.Messages.Add(new MessageInfo(this, NewMessageNid(), entryName));
             return intact;
@@ -200,8 +199,8 @@ namespace Aspose.Email.Storage.Pst
 
         private uint NewMessageNid()
         {
-            while (!_messageNids.Add(_nextMessageNid)) _nextMessageNid += NidStep;
-            return _nextMessageNid;
+            _nextMessageNid += NidStep;
+            return _nextMessageNid - NidStep;
         }
 
         private void Write(string entryName, byte[] content)
