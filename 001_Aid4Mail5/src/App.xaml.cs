@@ -127,6 +127,10 @@ namespace Aid4Mail5
             // Older versions kept the GUI settings in a [GUI] section of A4M.ini instead of Gui.ini
             IsGuiSectionExistsIntoA4MIniFile = File.Exists(A4MIniPath)
                 && File.ReadLines(A4MIniPath).Any(l => l.Trim().Equals("[GUI]", StringComparison.OrdinalIgnoreCase));
+
+            // The main window's start hands the settings to the engine and reads the Google
+            // credentials through it, so the query console is started before the window opens
+            Model.A4MQueryConsoleModel.Get(false).Run();
         }
 
         private void Application_Exit(object sender, ExitEventArgs e)
