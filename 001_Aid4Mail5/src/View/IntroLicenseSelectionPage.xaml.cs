@@ -19,7 +19,9 @@ namespace Aid4Mail5.View
 
         private void ContinueTrial_Click(object sender, RoutedEventArgs e)
         {
-            _mainWindow_VM.LoadMainPage(false);
+            // Only a valid licence or trial reported by the engine lets the user through
+            if (_mainWindow_VM.ShowSkipButton)
+                _mainWindow_VM.LoadMainPage(false);
         }
 
         private void ActivateLicense_Click(object sender, RoutedEventArgs e)
