@@ -5,6 +5,8 @@ using System.Windows.Data;
 
 using System.IO;
 using System.Drawing;
+using Microsoft.Win32;
+using Aid4Mail5.Model;
 using Aid4Mail5.Interfaces;
 
 using MVVM;
@@ -722,6 +724,68 @@ namespace Aid4Mail5.ViewModel
         #endregion
 
         #region A4M key management
+        /// <summary>
+        /// Imports a licence key file picked by the user through the engine. The current key is set
+        /// aside as the full key while the engine imports: on success its edition is read as the
+        /// previous one and it is deleted, on failure it is put back. Only an answer with no error
+        /// and a valid result is loaded, as in SetLicense.
+        /// </summary>
+        public void ImportLicenseKey()
+        {
+            OpenFileDialog openFileDialog = new OpenFileDialog
+            {
+                CheckFileExists = true,
+                CheckPathExists = true,
+                Filter = "Licence key (*.key)|*.key|All files (*.*)|*.*",
+                InitialDirectory = _initialDirectory_SelectImportKeyFile
+            };
+            if (openFileDialog.ShowDialog() != true)
+            {
+                return;
+            }
+            _initialDirectory_SelectImportKeyFile = Path.GetDirectoryName(openFileDialog.FileName);
+
+            LicenseArgs licenseArgs = null;
+            A4MQueryConsoleModel a4MQueryConsoleModel = A4MQueryConsoleModel.Get(false);
+            if (a4MQueryConsoleModel != null && a4MQueryConsoleModel.Run())
+            {
+                _Move_A4MKey_To_A4MKeyFull();
+                licenseArgs = a4MQueryConsoleModel.ImportKey(openFileDialog.FileName);
+                if (licenseArgs != null && licenseArgs.ErrorCode == 0 && licenseArgs.Result != LicenseResult.INVALID)
+                {
+                    A4MLicense.ReadPreviousKeyFile();
+                    _Delete_A4MKeyFull();
+                }
+                else
+                {
+                    _Move_A4MKeyFull_To_A4MKey();
+                }
+            }
+
+            if (licenseArgs != null && licenseArgs.ErrorCode == 0 && licenseArgs.Result != LicenseResult.INVALID)
+            {
+                A4MLicense.LoadLicenseInfo(licenseArgs);
+                A4MLicense.LoadConfigDictionary(a4MQueryConsoleModel.GetConfigInfo(A4MLicense.EditionContractedName));
+                _LoadAllDictionaries();
+                A4MLicense.LoadSettingsFromConfigInfo();
+                _PrepareUIAccordingToLicense(licenseArgs, onlyTabs: true, initMainWindow: false);
+
+                if (_isInIntroPage)
+                {
+                    LoadMainPage(true);
+                }
+                else
+                {
+                    ShowMsgActivationSuccessful = true;
+                }
+            }
+            else
+            {
+                string msg = (licenseArgs == null || String.IsNullOrEmpty(licenseArgs.ErrorMsg)) ? App.Localized["msgNoDescriptionError"] ?? "" : licenseArgs.ErrorMsg;
+                MainWindow.ShowMessage(msg, "Import licence key", MessageBoxDlgButtons.OK, System.Drawing.SystemIcons.Warning, MessageBoxDefaultButton.Button1, false);
+            }
+        }
+
         /// <summary>
         /// This copies both key files to their temporary names. File.Copy without overwrite throws
         /// when the destination exists, which is why each old temporary copy is deleted first. If
