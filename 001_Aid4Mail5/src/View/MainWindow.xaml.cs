@@ -96,11 +96,25 @@ namespace Aid4Mail5.View
         }
 
         /// <summary>
-        /// Running sessions are stopped only when the user agrees; then the engine consoles are
-        /// told to quit and the settings are saved.
+        /// Running sessions are stopped only when the user agrees; then the settings are saved, the
+        /// sessions' engine consoles are told to quit and the engine clears its temporary resources
+        /// behind the cleaning-up overlay. The window stays open until that completes and closes
+        /// it again; only then is the query console told to quit.
         /// </summary>
         private void MainWindow_Closing(object sender, CancelEventArgs e)
         {
+            // Closed again by the cleaning-up worker, or by the user while it runs: the sessions
+            // were stopped and the settings saved on the first close
+            if (App.IsClosed)
+            {
+                e.Cancel = _mainWindow_VM.Run_BackgroundWorker_CleaningUp();
+                if (!e.Cancel)
+                {
+                    A4MQueryConsoleModel.Get(false)?.Quit();
+                }
+                return;
+            }
+
             if (_mainWindow_VM.HasSessionActive)
             {
                 if (ShowMessage("Sessions are still running. Do you want to stop them and quit?", App.Aid4Mail, MessageBoxDlgButtons.YesNo,
@@ -135,7 +149,7 @@ namespace Aid4Mail5.View
                     session.CloseSourceMapiStoreConsole(ClosingMode.Quit);
                 }
             }
-            A4MQueryConsoleModel.Get(false)?.Quit();
+            e.Cancel = _mainWindow_VM.Run_BackgroundWorker_CleaningUp();
         }
 
         #region Menu

@@ -707,6 +707,33 @@ namespace Aid4Mail5.ViewModel
             this.CheckAppUpdate();
         }
 
+        /// <summary>
+        /// On closing, once the sessions are stopped: the cleaning-up overlay is shown while the
+        /// engine clears its temporary resources in the background, and the main window is closed
+        /// again when that completes. True while the cleaning up runs, so the close waits for it.
+        /// </summary>
+        public bool Run_BackgroundWorker_CleaningUp()
+        {
+            if (_BackgroundWorker_CleaningUp == null)
+            {
+                this.CleaningUpPanelZIndex = 1;
+                this.CleaningUpEnable = true;
+                _BackgroundWorker_CleaningUp = new BackgroundWorker();
+                _BackgroundWorker_CleaningUp.DoWork += _BackgroundWorker_CleaningUp_DoWork;
+                _BackgroundWorker_CleaningUp.RunWorkerCompleted += _BackgroundWorker_CleaningUp_RunWorkerCompleted;
+                _BackgroundWorker_CleaningUp.RunWorkerAsync();
+            }
+            return _BackgroundWorker_CleaningUp.IsBusy;
+        }
+        private void _BackgroundWorker_CleaningUp_DoWork(object sender, DoWorkEventArgs e)
+        {
+            A4MQueryConsoleModel.Get(false)?.ClearTempResources();
+        }
+        private void _BackgroundWorker_CleaningUp_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            this.MainWindow.Close();
+        }
+
 
 
         /// <summary>
