@@ -873,6 +873,8 @@ namespace Aid4Mail5.ViewModel
             }
 
             UpdateMainWindowTitle();
+            // Leaving the intro pages shows the session commands even if the shown page stays.
+            UpdateUI_SessionsItems();
         }
 
         public void LoadHomePage()
