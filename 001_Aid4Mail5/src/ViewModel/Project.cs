@@ -167,8 +167,7 @@ namespace Aid4Mail5.ViewModel
                 _SetValue(ini, "PDF", "PasswordOwner", IniFileIOBase.AddQuotes(ps.PasswordOwner ?? ""));
                 _SetValue(ini, "PDF", "PasswordUser", IniFileIOBase.AddQuotes(ps.PasswordUser ?? ""));
                 // The reader keeps the [SessionList] header but not its lines, so the list is
-                // written afresh after it. It names the session folders: a session renamed since
-                // keeps its folder until its settings file is read again (ReadSessionIniFile).
+                // written afresh after it. It names the session folders.
                 int index = _FindOrAddSection(ini, "SessionList");
                 foreach (Session session in Sessions)
                     ini.InsertValueLine(++index, IniFileIOBase.AddQuotesInList(Path.GetFileName(session.SessionFolderPath)));
@@ -352,8 +351,7 @@ namespace Aid4Mail5.ViewModel
         }
 
         /// <summary>
-        /// A new name may be neither a session's name nor a folder of the project, since a renamed
-        /// session keeps its folder until it is read again.
+        /// A new name may be neither a session's name nor a folder of the project.
         /// </summary>
         private bool _IsNameTaken(string name)
         {

@@ -134,7 +134,8 @@ namespace Aid4Mail5.ViewModel
         }
 
         #region Links
-        public string Name { get { return _name; } set { _Set(ref _name, value); } }
+        // A rename moves the session folder and its paths along; Project.ini lists the new folder when saved.
+        public string Name { get { return _name; } set { if (_name != value) { RenameSessionFolder(value); UpdateSessionPaths(value); _mainWindow_VM.Project.IsModified = true; } _Set(ref _name, value); } }
         public string ValidatedName { get { return _validatedName; } set { _Set(ref _validatedName, value); } }
         public string UID { get; set; }
         public int DisplayIndex { get { return _displayIndex; } set { _Set(ref _displayIndex, value); } }
