@@ -116,7 +116,8 @@ namespace Aid4Mail5.ViewModel
                     .Where(n => File.Exists(Path.Combine(projectFolderPath, n, n + App.SettingsIniExt))).OrderBy(n => n).ToList();
             foreach (string name in names)
             {
-                Session session = new Session(_mainWindow_VM, name, Sessions.Count + 1);
+                // A duplicated name's "*" is kept in the folder name as App.SpecialDuplicateChar.
+                Session session = new Session(_mainWindow_VM, name.Replace(App.SpecialDuplicateChar, "*"), Sessions.Count + 1);
                 session.SessionSettings.Reset();
                 if (session.SessionSettings.ReadSessionIniFile())
                     session.SaveSessionIniFile(true, false);
