@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using MVVM;
+using Aid4Mail5.Model;
 
 namespace Aid4Mail5.ViewModel
 {
@@ -289,6 +290,10 @@ namespace Aid4Mail5.ViewModel
             session.SessionSettings.CanChange_IsModified_Flag = true;
             session.UpdateTargetFileNameFormatDictionary();
             session.CheckIfReadyToStart();
+            // Its UID comes from the engine, as an opened session's does when none is saved.
+            A4MQueryConsoleModel m = A4MQueryConsoleModel.Get(false);
+            SessionUIDArgs response = m != null && m.Run() ? m.GetSessionUID() : null;
+            session.UID = response != null && response.ErrorCode == (int)ErrorCode.Ok ? response.Result : "";
             Sessions.Add(session);
             session.SaveSessionIniFile(true, false);
             IsModified = true;
@@ -308,6 +313,9 @@ namespace Aid4Mail5.ViewModel
             copy.SessionSettings = session.SessionSettings.Duplicate(copy);
             copy.UpdateTargetFileNameFormatDictionary();
             copy.CheckIfReadyToStart();
+            A4MQueryConsoleModel m = A4MQueryConsoleModel.Get(false);
+            SessionUIDArgs response = m != null && m.Run() ? m.GetSessionUID() : null;
+            copy.UID = response != null && response.ErrorCode == (int)ErrorCode.Ok ? response.Result : "";
             Sessions.Insert(Sessions.IndexOf(session) + 1, copy);
             Renumber();
             copy.SaveSessionIniFile(true, false);
