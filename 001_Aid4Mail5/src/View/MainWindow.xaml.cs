@@ -122,7 +122,7 @@ namespace Aid4Mail5.View
             Gui.Get().SaveGuiIniFile();
             if (_mainWindow_VM.HasProjectOpened)
             {
-                _mainWindow_VM.Project.SaveProjectIniFile(true);
+                _mainWindow_VM.SaveProject_Click();
             }
 
             if (_mainWindow_VM.Project != null)

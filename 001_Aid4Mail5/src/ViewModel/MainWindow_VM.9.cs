@@ -1334,7 +1334,7 @@ namespace Aid4Mail5.ViewModel
             {
                 if (HasProjectOpened)
                 {
-                    Project.SaveProjectIniFile(true);
+                    SaveProject_Click();
                 }
                 if (!Project.Create(projectFolderPath))
                 {
@@ -1374,7 +1374,7 @@ namespace Aid4Mail5.ViewModel
 
             if (saveCurrentProject && HasProjectOpened)
             {
-                Project.SaveProjectIniFile(true);
+                SaveProject_Click();
             }
 
             IsLoadingProject = true;
@@ -1427,10 +1427,17 @@ namespace Aid4Mail5.ViewModel
             }
         }
 
+        /// <summary>
+        /// Saves Project.ini and every session whose settings are modified, with the edits still
+        /// being typed on the session settings page.
+        /// </summary>
         public void SaveProject_Click()
         {
             if (HasProjectOpened)
             {
+                SessionSettingsPage?.UpdateBoundSources();
+                foreach (Session session in Project.Sessions)
+                    session.SaveSessionIniFile(false, false);
                 Project.SaveProjectIniFile(true);
             }
         }
