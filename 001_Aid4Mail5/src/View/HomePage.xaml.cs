@@ -42,6 +42,8 @@ namespace Aid4Mail5.View
 
         private void HomePage_Unloaded(object sender, RoutedEventArgs e)
         {
+            // The project messages are shown on one visit only.
+            _homePage_VM.MainWindow_VM.ShowMsgNewProjectCreated = _homePage_VM.MainWindow_VM.ShowMsgLastProjectNotFound = _homePage_VM.MainWindow_VM.ShowMsgInvalidLastProject = false;
             _homePage_VM.MainWindow_VM.ShowSessionList(_homePage_VM.MainWindow_VM.SavSessionListIsOpen, sessionSwapIfNeeded: true);
         }
 

@@ -106,7 +106,11 @@ namespace Aid4Mail5.ViewModel
                 ini.ReadProjectIniFile();
                 _ReadProjectSettings(ini);
                 if (ini.Read("UI", "ShowSessionList", out bool showSessionList))
+                {
+                    // Also the state a page that hides the list (the home page) restores on leaving.
+                    _mainWindow_VM.SavSessionListIsOpen = showSessionList;
                     _mainWindow_VM.ShowSessionList(showSessionList, false);
+                }
                 int start = ini.Lines.FindIndex(l => l.Trim().Equals("[SessionList]", StringComparison.OrdinalIgnoreCase));
                 for (int i = start + 1; start >= 0 && i < ini.Lines.Count && ini.Lines[i].Trim() != "" && !ini.Lines[i].StartsWith("["); i++)
                     names.Add(IniFileIOBase.RemoveQuotes(ini.Lines[i].Trim()));
