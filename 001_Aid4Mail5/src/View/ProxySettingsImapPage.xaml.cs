@@ -133,7 +133,8 @@ namespace Aid4Mail5.View
             rbtnUseProxy.IsChecked = _proxy_VM.Enabled && !_proxy_VM.UseRegistry;
             textboxServer.Text = _proxy_VM.Server;
             textboxPort.Text = _proxy_VM.Port;
-            cmbxProtocol.SelectedValue = _proxy_VM.Protocol;
+            // No protocol ("" by default or from the engine) is the combo's "(None)" entry.
+            cmbxProtocol.SelectedValue = _proxy_VM.Protocol == "" ? "(None)" : _proxy_VM.Protocol;
             textboxUsername.Text = _proxy_VM.UserName;
             passwordbox.Password = _proxy_VM.Password;
 
