@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Aid4Mail5.Model;
 using Aid4Mail5.Tools;
 using Aid4Mail5.ViewModel;
 
@@ -45,11 +46,13 @@ namespace Aid4Mail5.View
 
          private void SaveProxySettingsImap_Click(object sender, RoutedEventArgs e)
         {
-            _SaveProxySettingsImap();
+            ProxyArgs proxyArgs = _SaveProxySettingsImap();
+            if (proxyArgs.ErrorCode != 0)
+                _mainWindow_VM.MainWindow.ShowMessage(proxyArgs.ErrorMsg, App.Aid4Mail, MessageBoxDlgButtons.OK, System.Drawing.SystemIcons.Warning);
             _mainWindow_VM.BackwardNav();
         }
 
-        void _SaveProxySettingsImap()
+        ProxyArgs _SaveProxySettingsImap()
         {
             // Both "system proxy" and "manual proxy" count as enabled; only "No proxy" leaves
             // Enabled false.
@@ -61,12 +64,12 @@ namespace Aid4Mail5.View
             {
                 _proxy_VM.Server = textboxServer.Text;
                 _proxy_VM.Port = textboxPort.Text;
-                // Assumes the combo box has a selection; a null SelectedValue would throw here.
+                // Loaded gives the combo a selection, "(None)" for no protocol.
                 _proxy_VM.Protocol = cmbxProtocol.SelectedValue.ToString();
                 _proxy_VM.UserName = textboxUsername.Text;
                 _proxy_VM.Password = passwordbox.Password;
             }
-            _proxy_VM.SaveProxySettings();
+            return _proxy_VM.SaveProxySettings();
         }
 
         void HandleCheck(object sender, RoutedEventArgs e)

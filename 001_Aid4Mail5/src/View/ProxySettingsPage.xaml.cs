@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Aid4Mail5.Model;
 using Aid4Mail5.Tools;
 using Aid4Mail5.ViewModel;
 
@@ -35,11 +36,13 @@ namespace Aid4Mail5.View
 
         private void SaveProxySettings_Click(object sender, RoutedEventArgs e)
         {
-            _SaveProxySettings();
+            ProxyArgs proxyArgs = _SaveProxySettings();
+            if (proxyArgs.ErrorCode != 0)
+                _mainWindow_VM.MainWindow.ShowMessage(proxyArgs.ErrorMsg, App.Aid4Mail, MessageBoxDlgButtons.OK, System.Drawing.SystemIcons.Warning);
             _mainWindow_VM.BackwardNav();
         }
 
-        void _SaveProxySettings()
+        ProxyArgs _SaveProxySettings()
         {
             // Enabled covers both the system proxy and the manual proxy; only "No proxy" clears
             // it.
@@ -54,7 +57,7 @@ namespace Aid4Mail5.View
                 _proxy_VM.UserName = textboxUsername.Text;
                 _proxy_VM.Password = passwordbox.Password;
             }
-            _proxy_VM.SaveProxySettings();
+            return _proxy_VM.SaveProxySettings();
         }
 
         void TestProxySettings_Click(object sender, RoutedEventArgs e)

@@ -47,11 +47,14 @@ public partial class ProxySettings_IntroPage : Page
         ProxyArgs proxyArgs        = _proxy_VM.CheckProxySettings();
 
         // An error code of zero is the only success case; otherwise nothing is saved and the user
-        // stays on this page.
+        // stays on this page, as when the save fails.
         if (proxyArgs.ErrorCode == 0)
         {
-            _proxy_VM.SaveProxySettings();
-            _mainWindow_VM.LoadIntroActivationLicensePage();
+            proxyArgs = _proxy_VM.SaveProxySettings();
+            if (proxyArgs.ErrorCode == 0)
+                _mainWindow_VM.LoadIntroActivationLicensePage();
+            else
+                _mainWindow_VM.MainWindow.ShowMessage(proxyArgs.ErrorMsg, App.Aid4Mail, MessageBoxDlgButtons.OK, SystemIcons.Warning, MessageBoxDefaultButton.Button1);
         }
         else
         {

@@ -42,9 +42,13 @@ namespace Aid4Mail5.ViewModel
             Password = proxyArgs.Result.Password ?? "";
         }
 
-        public void SaveProxySettings()
+        /// <summary>
+        /// Saves the settings and gives the engine's reply. No reply counts as a failure.
+        /// </summary>
+        public ProxyArgs SaveProxySettings()
         {
-            A4MQueryConsoleModel.Get(false)?.SetProxy(_proxyType.ToString(), Enabled, UseRegistry, Server, _PortNumber(), Protocol, UserName, Password);
+            return A4MQueryConsoleModel.Get(false)?.SetProxy(_proxyType.ToString(), Enabled, UseRegistry, Server, _PortNumber(), Protocol, UserName, Password)
+                ?? new ProxyArgs { ErrorCode = -1, ErrorMsg = "No reply from the helper engine." };
         }
 
         /// <summary>
