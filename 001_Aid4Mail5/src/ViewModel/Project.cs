@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using MVVM;
+using Aid4Mail5.Model;
 
 namespace Aid4Mail5.ViewModel
 {
@@ -105,7 +106,11 @@ namespace Aid4Mail5.ViewModel
                 ini.ReadProjectIniFile();
                 _ReadProjectSettings(ini);
                 if (ini.Read("UI", "ShowSessionList", out bool showSessionList))
+                {
+                    // Also the state a page that hides the list (the home page) restores on leaving.
+                    _mainWindow_VM.SavSessionListIsOpen = showSessionList;
                     _mainWindow_VM.ShowSessionList(showSessionList, false);
+                }
                 int start = ini.Lines.FindIndex(l => l.Trim().Equals("[SessionList]", StringComparison.OrdinalIgnoreCase));
                 for (int i = start + 1; start >= 0 && i < ini.Lines.Count && ini.Lines[i].Trim() != "" && !ini.Lines[i].StartsWith("["); i++)
                     names.Add(IniFileIOBase.RemoveQuotes(ini.Lines[i].Trim()));
@@ -116,7 +121,8 @@ namespace Aid4Mail5.ViewModel
                     .Where(n => File.Exists(Path.Combine(projectFolderPath, n, n + App.SettingsIniExt))).OrderBy(n => n).ToList();
             foreach (string name in names)
             {
-                Session session = new Session(_mainWindow_VM, name, Sessions.Count + 1);
+                // A duplicated name's "*" is kept in the folder name as App.SpecialDuplicateChar.
+                Session session = new Session(_mainWindow_VM, name.Replace(App.SpecialDuplicateChar, "*"), Sessions.Count + 1);
                 session.SessionSettings.Reset();
                 if (session.SessionSettings.ReadSessionIniFile())
                     session.SaveSessionIniFile(true, false);
@@ -167,8 +173,7 @@ namespace Aid4Mail5.ViewModel
                 _SetValue(ini, "PDF", "PasswordOwner", IniFileIOBase.AddQuotes(ps.PasswordOwner ?? ""));
                 _SetValue(ini, "PDF", "PasswordUser", IniFileIOBase.AddQuotes(ps.PasswordUser ?? ""));
                 // The reader keeps the [SessionList] header but not its lines, so the list is
-                // written afresh after it. It names the session folders: a session renamed since
-                // keeps its folder until its settings file is read again (ReadSessionIniFile).
+                // written afresh after it. It names the session folders.
                 int index = _FindOrAddSection(ini, "SessionList");
                 foreach (Session session in Sessions)
                     ini.InsertValueLine(++index, IniFileIOBase.AddQuotesInList(Path.GetFileName(session.SessionFolderPath)));
@@ -289,6 +294,10 @@ namespace Aid4Mail5.ViewModel
             session.SessionSettings.CanChange_IsModified_Flag = true;
             session.UpdateTargetFileNameFormatDictionary();
             session.CheckIfReadyToStart();
+            // Its UID comes from the engine, as an opened session's does when none is saved.
+            A4MQueryConsoleModel m = A4MQueryConsoleModel.Get(false);
+            SessionUIDArgs response = m != null && m.Run() ? m.GetSessionUID() : null;
+            session.UID = response != null && response.ErrorCode == (int)ErrorCode.Ok ? response.Result : "";
             Sessions.Add(session);
             session.SaveSessionIniFile(true, false);
             IsModified = true;
@@ -308,6 +317,9 @@ namespace Aid4Mail5.ViewModel
             copy.SessionSettings = session.SessionSettings.Duplicate(copy);
             copy.UpdateTargetFileNameFormatDictionary();
             copy.CheckIfReadyToStart();
+            A4MQueryConsoleModel m = A4MQueryConsoleModel.Get(false);
+            SessionUIDArgs response = m != null && m.Run() ? m.GetSessionUID() : null;
+            copy.UID = response != null && response.ErrorCode == (int)ErrorCode.Ok ? response.Result : "";
             Sessions.Insert(Sessions.IndexOf(session) + 1, copy);
             Renumber();
             copy.SaveSessionIniFile(true, false);
@@ -352,8 +364,7 @@ namespace Aid4Mail5.ViewModel
         }
 
         /// <summary>
-        /// A new name may be neither a session's name nor a folder of the project, since a renamed
-        /// session keeps its folder until it is read again.
+        /// A new name may be neither a session's name nor a folder of the project.
         /// </summary>
         private bool _IsNameTaken(string name)
         {
