@@ -40,7 +40,8 @@ namespace Aid4Mail5.ViewModel
         private ExBackgroundWorker _BackgroundWorker_BuildTargetNamespaceList;
         private ExBackgroundWorker _BackgroundWorker_BuildSourceMapiProfileList;
         private ExBackgroundWorker _BackgroundWorker_BuildSourceMapiStoreList;
-        private ExBackgroundWorker _BackgroundWorker_BuildTargetMapiList;
+        private ExBackgroundWorker _BackgroundWorker_BuildTargetMapiProfileList;
+        private ExBackgroundWorker _BackgroundWorker_BuildTargetMapiStoreList;
         private ExBackgroundWorker _BackgroundWorker_SaveSessionIniFile;
 
         private int _backgroundWorker_BuildSourceFolderTree_Counter;
@@ -448,7 +449,7 @@ namespace Aid4Mail5.ViewModel
         {
             foreach (ExBackgroundWorker worker in new[] { _BackgroundWorker_BuildSourceFolderTree, _BackgroundWorker_BuildTargetFolderTree,
                 _BackgroundWorker_BuildSourceNamespaceList, _BackgroundWorker_BuildTargetNamespaceList, _BackgroundWorker_BuildSourceMapiProfileList,
-                _BackgroundWorker_BuildSourceMapiStoreList, _BackgroundWorker_BuildTargetMapiList })
+                _BackgroundWorker_BuildSourceMapiStoreList, _BackgroundWorker_BuildTargetMapiProfileList, _BackgroundWorker_BuildTargetMapiStoreList })
             {
                 if (worker != null)
                     worker.StopProcess = true;

@@ -308,6 +308,13 @@ namespace Aid4Mail5.ViewModel
         {
             if (IsTargetMapiProfilesLoaded || _sessionSettings.TargetMailFormat != MailFormat.MAPI)
                 return;
+            // Seeded like InitSourceMapiProfiles: the remembered profile is listed and selected
+            // (and so saved) before the console's list arrives.
+            List<string> profiles = new List<string> { App.Localized["strDefaultMapiProfile"] ?? "" };
+            if (!profiles.Contains(_sessionSettings.DelayedTargetMapiProfile))
+                profiles.Add(_sessionSettings.DelayedTargetMapiProfile);
+            TargetMapiProfiles = profiles;
+            _sessionSettings.TargetMapiProfile = _sessionSettings.DelayedTargetMapiProfile;
             _RunTargetMapiList(false, killConsole);
         }
 
@@ -339,6 +346,7 @@ namespace Aid4Mail5.ViewModel
                 if (mapiStore != null && !stores.Contains(mapiStore))
                     stores.Add(mapiStore);
                 TargetMapiStores = stores;
+                _sessionSettings.TargetMapiStore = mapiStore ?? stores[0];
             }
             if (mapiStore != null)
                 _sessionSettings.DelayedTargetMapiStore = mapiStore;
@@ -348,12 +356,13 @@ namespace Aid4Mail5.ViewModel
 
         private void _RunTargetMapiList(bool stores, bool killConsole)
         {
+            // Each list has its own worker and console, so loading one does not stop the other.
             if (killConsole)
-            {
-                _CloseConsole(A4MTargetMapiProfileConsoleModel, ClosingMode.Kill);
-                _CloseConsole(A4MTargetMapiStoreConsoleModel, ClosingMode.Kill);
-            }
-            _BackgroundWorker_BuildTargetMapiList = _RestartWorker(_BackgroundWorker_BuildTargetMapiList, (s, e) => _BuildTargetMapiList((ExBackgroundWorker)s, stores));
+                _CloseConsole(stores ? A4MTargetMapiStoreConsoleModel : A4MTargetMapiProfileConsoleModel, ClosingMode.Kill);
+            if (stores)
+                _BackgroundWorker_BuildTargetMapiStoreList = _RestartWorker(_BackgroundWorker_BuildTargetMapiStoreList, (s, e) => _BuildTargetMapiList((ExBackgroundWorker)s, true));
+            else
+                _BackgroundWorker_BuildTargetMapiProfileList = _RestartWorker(_BackgroundWorker_BuildTargetMapiProfileList, (s, e) => _BuildTargetMapiList((ExBackgroundWorker)s, false));
         }
 
         /// <summary>
