@@ -542,9 +542,9 @@ namespace Aid4Mail5.View
             // search box in its parent.
             TextBlock itemSearchCriteriaText = FindSiblingAfter<TextBlock>(tbxItemSearchCriteria);
             if (itemSearchCriteriaText is not null)
-                itemSearchCriteriaText.MouseLeftButtonDown += FolderSearchCriteriaImage_MouseLeftButtonDown;
+                itemSearchCriteriaText.MouseLeftButtonDown += ItemSearchCriteriaImage_MouseLeftButtonDown;
 
-            // The image next to the item search box gets its own handler.
+            // The image next to the item search box gets the same item handler.
             Image itemSearchCriteriaImage = FindSiblingAfter<Image>(tbxItemSearchCriteria);
             if (itemSearchCriteriaImage is not null)
                 itemSearchCriteriaImage.MouseLeftButtonDown += ItemSearchCriteriaImage_MouseLeftButtonDown;
