@@ -24,7 +24,11 @@ namespace Aid4Mail5.ViewModel
 
         #region Properties: Main
 
-        public double Zoom { get; set; }
+        public double Zoom
+        {
+            get { return _zoom; }
+            set { if (_zoom != value) { _zoom = value; NotifyPropertyChanged("Zoom"); } }
+        }
 
 
         /******************************************************************
@@ -539,6 +543,9 @@ namespace Aid4Mail5.ViewModel
                 process.FileName = App.A4MAuthenticatorExeName;
                 process.Arguments = arguments;
                 process.UseShellExecute = false;
+                // The token files present before the run: the one the authenticator adds is the
+                // new account's.
+                List<string> tokenFiles = new List<string>(Directory.GetFiles(App.OAuthTokensFolderPath, "*" + A4MFileManager.OAuthTokenFileExt));
                 try
                 {
                     ProcessA4MAuthenticator = System.Diagnostics.Process.Start(process);
@@ -565,10 +572,11 @@ namespace Aid4Mail5.ViewModel
                 // Cleared right after reading the exit code, so code that interrupts the
                 // authenticator on application close only sees a process that is still running.
                 ProcessA4MAuthenticator = null;
-                // On success the token file name comes from TmpOAuthTokenFilePath, not from the
-                // process, so the UI is only updated when something else has set that path.
+                // On success TmpOAuthTokenFilePath is the token file added during the run; a
+                // revalidation adds none and leaves the lists as they are.
                 if (exitCode == 1)
                 {
+                    TmpOAuthTokenFilePath = new List<string>(Directory.GetFiles(App.OAuthTokensFolderPath, "*" + A4MFileManager.OAuthTokenFileExt)).Find(f => !tokenFiles.Contains(f));
                     if (TmpOAuthTokenFilePath != null)
                     {
                         UpdateUI_OAuthTokens(Path.GetFileName(TmpOAuthTokenFilePath), isSource);
