@@ -235,6 +235,9 @@ namespace Aid4Mail5.ViewModel
 
         public bool SaveFile()
         {
+            // A stock script (opened from the installation folder) is saved as the user's copy.
+            if (_editor.Document.FilePath != null && Path.GetDirectoryName(_editor.Document.FilePath) == App.ScriptsFolderPath)
+                _editor.Document.FilePath = Path.Combine(_FolderPath, _editor.Document.FileName);
             return _editor.Document.FilePath == null ? SaveFileAs() : _Save(_editor.Document.FilePath);
         }
 
