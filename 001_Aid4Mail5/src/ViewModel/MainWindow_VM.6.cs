@@ -906,12 +906,15 @@ namespace Aid4Mail5.ViewModel
             lock (_lockProgressLog)
             {
                 _progressLogFile_Lines.Clear();
+                // The bound lines are cleared too, so a page with no log to show keeps no lines of
+                // another session or of a reset run.
+                ProgressLogLines.Clear();
+                ProgressLogLines_NotifyCollectionChanged();
 
                 // if there is no session, it's the initial state
                 if (SelectedSession == null)
                 {
-                    // With no session, the list holds a single empty line so the view has one row
-                    // to show.
+                    // With no session, the list holds a single empty line.
                     _progressLogFile_Lines.Add(string.Empty);
                     return;   // do nothing
                 }
@@ -1064,6 +1067,8 @@ namespace Aid4Mail5.ViewModel
             lock (_lockErrorLog)
             {
                 _errorLogFile_Lines.Clear();
+                ErrorLogLines.Clear();
+                ErrorLogLines_NotifyCollectionChanged();
 
                 // if there is no session selected, it's the initial state
                 if (SelectedSession == null)

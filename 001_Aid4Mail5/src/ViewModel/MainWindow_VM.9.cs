@@ -1554,6 +1554,8 @@ namespace Aid4Mail5.ViewModel
                 System.Drawing.SystemIcons.Question, MessageBoxDefaultButton.Button2) == MessageBoxDlgResult.Yes)
             {
                 Project.ResetSession(SelectedSession);
+                SetProgressLog();
+                SetErrorLog();
                 UpdateMainSessionFlags();
             }
         }
