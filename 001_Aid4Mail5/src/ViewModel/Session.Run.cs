@@ -48,9 +48,13 @@ namespace Aid4Mail5.ViewModel
             Progress.Clear();
             _runStartUtc = DateTime.UtcNow;
             Status = SessionStatus.Initializing;
+            // As for the folder-tree and MAPI consoles: the 64-bit engine only for an Outlook
+            // format (source or target) with 64-bit Outlook.
+            bool use64 = (MailFormatHelper.IsMapiFormat(_sessionSettings.SourceMailFormat, _sessionSettings.SourceHasOutlookOption)
+                || MailFormatHelper.IsMapiFormat(_sessionSettings.TargetMailFormat, _sessionSettings.TargetHasOutlookOption)) && App.IsOutlook64Installed;
             try
             {
-                ProcessStartInfo startInfo = new ProcessStartInfo(_mainWindow_VM.Is64BitOS ? App.A4M64ExeName : App.A4M32ExeName)
+                ProcessStartInfo startInfo = new ProcessStartInfo(use64 ? App.A4M64ExeName : App.A4M32ExeName)
                 {
                     UseShellExecute = false,
                     CreateNoWindow = true,
