@@ -259,6 +259,10 @@ namespace Aid4Mail5.ViewModel
             _ApplyProgressData();
             if (!_IsDefaultStatus(Progress.ProgressData.SessionStatus))
                 Status = Progress.ProgressData.SessionStatus;
+            // A run that did not end through the exit handler left a running status; with no
+            // engine it is over: stopped when it was stopping, aborted otherwise.
+            if (IsRunning && _processA4MSessionConsole == null)
+                Status = IsStopping ? SessionStatus.Stopped : SessionStatus.Aborted;
         }
 
         private void _ApplyProgressData()
