@@ -28,7 +28,18 @@ namespace Aid4Mail5.ViewModel
         public ConsoleStatus ConsoleStatus
         {
             get { return _consoleStatus; }
-            private set { if (_consoleStatus != value) { _consoleStatus = value; NotifyPropertyChanged(nameof(ConsoleStatus)); NotifyPropertyChanged(nameof(IsConsoleRunning)); } }
+            private set
+            {
+                if (_consoleStatus != value)
+                {
+                    _consoleStatus = value;
+                    NotifyPropertyChanged(nameof(ConsoleStatus));
+                    NotifyPropertyChanged(nameof(IsConsoleRunning));
+                    // The main window's flags and the settings page follow the engine's state.
+                    _OnUIThread(() => _mainWindow_VM.UpdateMainSessionFlags());
+                    _OnPage(p => p.EnablePage(!IsConsoleRunning));
+                }
+            }
         }
 
         public bool IsConsoleRunning { get { return _consoleStatus == ConsoleStatus.Running; } }
