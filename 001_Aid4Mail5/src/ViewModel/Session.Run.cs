@@ -76,7 +76,7 @@ namespace Aid4Mail5.ViewModel
                     StandardOutputEncoding = Encoding.UTF8
                 };
                 _processA4MSessionConsole = new Process { StartInfo = startInfo, EnableRaisingEvents = true };
-                _processA4MSessionConsole.OutputDataReceived += (s, e) => { };
+                _processA4MSessionConsole.OutputDataReceived += (s, e) => _OnSessionConsoleReply(e.Data);
                 _processA4MSessionConsole.ErrorDataReceived += (s, e) => { };
                 _processA4MSessionConsole.Exited += _ProcessA4MSessionConsole_Exited;
                 _processA4MSessionConsole.Start();
@@ -180,6 +180,25 @@ namespace Aid4Mail5.ViewModel
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Reads a reply line of the engine into QueryArgs, as the console threads do. An error
+        /// reply fails the session (at start while it is still initializing), shows its message
+        /// and asks the engine to quit, so the exit handler ends the run.
+        /// </summary>
+        private void _OnSessionConsoleReply(string json)
+        {
+            object reply = new QueryArgs();
+            NetJsonReader.ReadObject(json, ref reply);
+            if (((QueryArgs)reply).ErrorCode == 0)
+                return;
+            _OnUIThread(() =>
+            {
+                Status = Status == SessionStatus.Initializing ? SessionStatus.FailedAtStart : SessionStatus.Failed;
+                ShowSessionNameErrorDescription(((QueryArgs)reply).ErrorMsg);
+                _WriteCommand(new A4MCommand { Command = A4MCommandValues.CommandQuit });
+            });
         }
 
         private void _ProcessA4MSessionConsole_Exited(object sender, EventArgs e)
