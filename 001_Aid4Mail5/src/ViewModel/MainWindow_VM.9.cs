@@ -1671,13 +1671,38 @@ namespace Aid4Mail5.ViewModel
             HasQueryPauseAll = false;
             foreach (Session session in Project.Sessions.ToList())
             {
+                // Past the concurrency limit, a ready session waits its turn; StartWaitingSessions
+                // starts it when a running one ends.
                 if (!session.IsPaused && !_CanStartAnotherSession())
                 {
-                    break;
+                    if (!session.IsRunning && !session.IsWaiting && session.CheckIfReadyToStart())
+                    {
+                        session.Status = SessionStatus.Waiting;
+                        _sessionsWaiting.Add(session);
+                    }
+                    continue;
                 }
                 _StartSession(session);
             }
             _AfterSessionCommand();
+        }
+
+        /// <summary>
+        /// Starts the waiting sessions, first queued first, while the concurrency limit allows. A
+        /// session no longer waiting (stopped) is dropped; one that cannot start is stopped, which
+        /// gives it back its last status.
+        /// </summary>
+        public void StartWaitingSessions()
+        {
+            while (_sessionsWaiting.Count > 0 && _CanStartAnotherSession())
+            {
+                Session session = _sessionsWaiting[0];
+                _sessionsWaiting.RemoveAt(0);
+                if (session.IsWaiting && !session.Run())
+                {
+                    session.Stop();
+                }
+            }
         }
 
         public void PauseAllSessions()

@@ -125,11 +125,18 @@ namespace Aid4Mail5.ViewModel
         }
 
         /// <summary>
-        /// Asks the engine to stop; it ends the session in its own time according to the mode.
+        /// Asks the engine to stop; it ends the session in its own time according to the mode. A
+        /// session waiting its turn has not started: it takes back the status of its last run.
         /// </summary>
         public void Stop(StopMode stopMode = StopMode.Orderly)
         {
-            if (IsRunning && !IsStopping && _WriteCommand(new Dictionary<string, object> { { "Command", "Stop" }, { "Mode", stopMode.ToString() } }))
+            if (IsWaiting)
+            {
+                Status = SessionStatus.NotReady;
+                ReadProgress();
+                CheckIfReadyToStart();
+            }
+            else if (IsRunning && !IsStopping && _WriteCommand(new Dictionary<string, object> { { "Command", "Stop" }, { "Mode", stopMode.ToString() } }))
                 Status = SessionStatus.Stopping;
         }
 
@@ -230,6 +237,7 @@ namespace Aid4Mail5.ViewModel
             _AfterProgressRead();
             ConsoleStatus = ConsoleStatus.Finalized;
             _mainWindow_VM.ResetTaskbarItemInfo();
+            _mainWindow_VM.StartWaitingSessions();
         }
 
         private void _StartProgressTimer()
