@@ -24,6 +24,7 @@ namespace Aid4Mail5.ViewModel
         private DispatcherTimer _dispatcherTimer_Progress;
         private ConsoleStatus _consoleStatus = ConsoleStatus.None;
         private DateTime _runStartUtc;
+        private string _exitCodeMessage;
 
         public ConsoleStatus ConsoleStatus
         {
@@ -44,6 +45,15 @@ namespace Aid4Mail5.ViewModel
 
         public bool IsConsoleRunning { get { return _consoleStatus == ConsoleStatus.Running; } }
 
+        /// <summary>
+        /// The engine's text for the exit code of the last run, shown on the progress page.
+        /// </summary>
+        public string ExitCodeMessage
+        {
+            get { return _exitCodeMessage; }
+            private set { if (_exitCodeMessage != value) { _exitCodeMessage = value; NotifyPropertyChanged("ExitCodeMessage"); } }
+        }
+
         #region Run, pause, resume, stop
         /// <summary>
         /// Saves the settings, clears the progress and starts the engine on this session. Returns
@@ -57,6 +67,7 @@ namespace Aid4Mail5.ViewModel
             if (!CheckIfReadyToStart())
                 return false;
             Progress.Clear();
+            ExitCodeMessage = null;
             _runStartUtc = DateTime.UtcNow;
             Status = SessionStatus.Initializing;
             // As for the folder-tree and MAPI consoles: the 64-bit engine only for an Outlook
@@ -164,6 +175,7 @@ namespace Aid4Mail5.ViewModel
             if (IsConsoleRunning)
                 return;
             Progress.Clear();
+            ExitCodeMessage = null;
             foreach (string path in new[] { ProgressFilePath, ProgressLogFilePath, ErrorLogFilePath })
             {
                 try { if (File.Exists(path)) File.Delete(path); } catch (Exception) { }
@@ -225,6 +237,7 @@ namespace Aid4Mail5.ViewModel
         {
             _dispatcherTimer_Progress?.Stop();
             int exitCode = process.ExitCode;
+            ExitCodeMessage = A4MQueryConsoleModel.Get(false)?.GetExitCodeMessage(exitCode)?.Result;
             _ReadProgress();
             if (IsRunning)
                 Status = IsStopping ? SessionStatus.Stopped : (exitCode == 0 ? SessionStatus.Successful : SessionStatus.Failed);
