@@ -24,14 +24,35 @@ namespace Aid4Mail5.ViewModel
         private DispatcherTimer _dispatcherTimer_Progress;
         private ConsoleStatus _consoleStatus = ConsoleStatus.None;
         private DateTime _runStartUtc;
+        private string _exitCodeMessage;
 
         public ConsoleStatus ConsoleStatus
         {
             get { return _consoleStatus; }
-            private set { if (_consoleStatus != value) { _consoleStatus = value; NotifyPropertyChanged(nameof(ConsoleStatus)); NotifyPropertyChanged(nameof(IsConsoleRunning)); } }
+            private set
+            {
+                if (_consoleStatus != value)
+                {
+                    _consoleStatus = value;
+                    NotifyPropertyChanged(nameof(ConsoleStatus));
+                    NotifyPropertyChanged(nameof(IsConsoleRunning));
+                    // The main window's flags and the settings page follow the engine's state.
+                    _OnUIThread(() => _mainWindow_VM.UpdateMainSessionFlags());
+                    _OnPage(p => p.EnablePage(!IsConsoleRunning));
+                }
+            }
         }
 
         public bool IsConsoleRunning { get { return _consoleStatus == ConsoleStatus.Running; } }
+
+        /// <summary>
+        /// The engine's text for the exit code of the last run, shown on the progress page.
+        /// </summary>
+        public string ExitCodeMessage
+        {
+            get { return _exitCodeMessage; }
+            private set { if (_exitCodeMessage != value) { _exitCodeMessage = value; NotifyPropertyChanged("ExitCodeMessage"); } }
+        }
 
         #region Run, pause, resume, stop
         /// <summary>
@@ -46,11 +67,16 @@ namespace Aid4Mail5.ViewModel
             if (!CheckIfReadyToStart())
                 return false;
             Progress.Clear();
+            ExitCodeMessage = null;
             _runStartUtc = DateTime.UtcNow;
             Status = SessionStatus.Initializing;
+            // As for the folder-tree and MAPI consoles: the 64-bit engine only for an Outlook
+            // format (source or target) with 64-bit Outlook.
+            bool use64 = (MailFormatHelper.IsMapiFormat(_sessionSettings.SourceMailFormat, _sessionSettings.SourceHasOutlookOption)
+                || MailFormatHelper.IsMapiFormat(_sessionSettings.TargetMailFormat, _sessionSettings.TargetHasOutlookOption)) && App.IsOutlook64Installed;
             try
             {
-                ProcessStartInfo startInfo = new ProcessStartInfo(_mainWindow_VM.Is64BitOS ? App.A4M64ExeName : App.A4M32ExeName)
+                ProcessStartInfo startInfo = new ProcessStartInfo(use64 ? App.A4M64ExeName : App.A4M32ExeName)
                 {
                     UseShellExecute = false,
                     CreateNoWindow = true,
@@ -61,7 +87,7 @@ namespace Aid4Mail5.ViewModel
                     StandardOutputEncoding = Encoding.UTF8
                 };
                 _processA4MSessionConsole = new Process { StartInfo = startInfo, EnableRaisingEvents = true };
-                _processA4MSessionConsole.OutputDataReceived += (s, e) => { };
+                _processA4MSessionConsole.OutputDataReceived += (s, e) => _OnSessionConsoleReply(e.Data);
                 _processA4MSessionConsole.ErrorDataReceived += (s, e) => { };
                 _processA4MSessionConsole.Exited += _ProcessA4MSessionConsole_Exited;
                 _processA4MSessionConsole.Start();
@@ -110,11 +136,18 @@ namespace Aid4Mail5.ViewModel
         }
 
         /// <summary>
-        /// Asks the engine to stop; it ends the session in its own time according to the mode.
+        /// Asks the engine to stop; it ends the session in its own time according to the mode. A
+        /// session waiting its turn has not started: it takes back the status of its last run.
         /// </summary>
         public void Stop(StopMode stopMode = StopMode.Orderly)
         {
-            if (IsRunning && !IsStopping && _WriteCommand(new Dictionary<string, object> { { "Command", "Stop" }, { "Mode", stopMode.ToString() } }))
+            if (IsWaiting)
+            {
+                Status = SessionStatus.NotReady;
+                ReadProgress();
+                CheckIfReadyToStart();
+            }
+            else if (IsRunning && !IsStopping && _WriteCommand(new Dictionary<string, object> { { "Command", "Stop" }, { "Mode", stopMode.ToString() } }))
                 Status = SessionStatus.Stopping;
         }
 
@@ -142,6 +175,7 @@ namespace Aid4Mail5.ViewModel
             if (IsConsoleRunning)
                 return;
             Progress.Clear();
+            ExitCodeMessage = null;
             foreach (string path in new[] { ProgressFilePath, ProgressLogFilePath, ErrorLogFilePath })
             {
                 try { if (File.Exists(path)) File.Delete(path); } catch (Exception) { }
@@ -167,6 +201,25 @@ namespace Aid4Mail5.ViewModel
             }
         }
 
+        /// <summary>
+        /// Reads a reply line of the engine into QueryArgs, as the console threads do. An error
+        /// reply fails the session (at start while it is still initializing), shows its message
+        /// and asks the engine to quit, so the exit handler ends the run.
+        /// </summary>
+        private void _OnSessionConsoleReply(string json)
+        {
+            object reply = new QueryArgs();
+            NetJsonReader.ReadObject(json, ref reply);
+            if (((QueryArgs)reply).ErrorCode == 0)
+                return;
+            _OnUIThread(() =>
+            {
+                Status = Status == SessionStatus.Initializing ? SessionStatus.FailedAtStart : SessionStatus.Failed;
+                ShowSessionNameErrorDescription(((QueryArgs)reply).ErrorMsg);
+                _WriteCommand(new A4MCommand { Command = A4MCommandValues.CommandQuit });
+            });
+        }
+
         private void _ProcessA4MSessionConsole_Exited(object sender, EventArgs e)
         {
             try
@@ -184,6 +237,7 @@ namespace Aid4Mail5.ViewModel
         {
             _dispatcherTimer_Progress?.Stop();
             int exitCode = process.ExitCode;
+            ExitCodeMessage = A4MQueryConsoleModel.Get(false)?.GetExitCodeMessage(exitCode)?.Result;
             _ReadProgress();
             if (IsRunning)
                 Status = IsStopping ? SessionStatus.Stopped : (exitCode == 0 ? SessionStatus.Successful : SessionStatus.Failed);
@@ -196,6 +250,7 @@ namespace Aid4Mail5.ViewModel
             _AfterProgressRead();
             ConsoleStatus = ConsoleStatus.Finalized;
             _mainWindow_VM.ResetTaskbarItemInfo();
+            _mainWindow_VM.StartWaitingSessions();
         }
 
         private void _StartProgressTimer()
@@ -255,6 +310,10 @@ namespace Aid4Mail5.ViewModel
             _ApplyProgressData();
             if (!_IsDefaultStatus(Progress.ProgressData.SessionStatus))
                 Status = Progress.ProgressData.SessionStatus;
+            // A run that did not end through the exit handler left a running status; with no
+            // engine it is over: stopped when it was stopping, aborted otherwise.
+            if (IsRunning && _processA4MSessionConsole == null)
+                Status = IsStopping ? SessionStatus.Stopped : SessionStatus.Aborted;
         }
 
         private void _ApplyProgressData()
