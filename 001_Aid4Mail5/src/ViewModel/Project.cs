@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using Aid4Mail5.Model;
 using MVVM;
 
 namespace Aid4Mail5.ViewModel
@@ -68,7 +69,8 @@ namespace Aid4Mail5.ViewModel
         }
 
         /// <summary>
-        /// Makes the project folder with one new session and saves both.
+        /// Makes the project folder with one new session and saves both. The settings start from
+        /// their defaults, read from the new, empty Project.ini.
         /// </summary>
         public bool Create(string projectFolderPath)
         {
@@ -76,6 +78,8 @@ namespace Aid4Mail5.ViewModel
             {
                 Directory.CreateDirectory(projectFolderPath);
                 _SetFolder(projectFolderPath);
+                File.Create(IniFilePath).Close();
+                _ReadProjectSettings(new IniFileReader(IniFilePath));
                 Sessions.Clear();
                 NewSession();
                 return SaveProjectIniFile(true);
@@ -146,10 +150,28 @@ namespace Aid4Mail5.ViewModel
                 ini.ReadProjectIniFile();
                 ProjectSettings_VM ps = ProjectSettings_VM.Get();
                 _SetValue(ini, "Project", "FileVersion", "1.0");
+                _SetValue(ini, "Project", "Description", IniFileIOBase.AddQuotes(ps.Description ?? ""));
+                _SetValue(ini, "Project", "Keywords", IniFileIOBase.AddQuotes(ps.Keywords ?? ""));
                 _SetValue(ini, "Project", "Stemming", IniFileIOBase.AddQuotes(ps.Stemming ?? ""));
                 _SetValue(ini, "Project", "TokenizationFile", IniFileIOBase.AddQuotes(ps.TokenizationFile ?? ""));
                 _SetValue(ini, "UI", "ShowSessionList", _mainWindow_VM.SessionListIsOpen ? "Yes" : "No");
+                _SetValue(ini, "Case", "CaseName", IniFileIOBase.AddQuotes(ps.CaseName ?? ""));
+                _SetValue(ini, "Case", "CaseId", IniFileIOBase.AddQuotes(ps.CaseId ?? ""));
+                _SetValue(ini, "Case", "EvidenceId", IniFileIOBase.AddQuotes(ps.EvidenceId ?? ""));
+                _SetValue(ini, "Case", "CaseDate", IniFileIOBase.AddQuotes(ps.CaseDate ?? ""));
+                _SetValue(ini, "Case", "CaseLocation", IniFileIOBase.AddQuotes(ps.CaseLocation ?? ""));
+                _SetValue(ini, "Case", "CaseDescription", IniFileIOBase.AddQuotes(ps.CaseDescription ?? ""));
+                _SetValue(ini, "Case", "CustodianName", IniFileIOBase.AddQuotes(ps.CustodianName ?? ""));
+                _SetValue(ini, "Case", "CustodianInitials", IniFileIOBase.AddQuotes(ps.CustodianInitials ?? ""));
+                _SetValue(ini, "Case", "CustodianContact", IniFileIOBase.AddQuotes(ps.CustodianContact ?? ""));
+                _SetValue(ini, "Case", "InvestigatorName", IniFileIOBase.AddQuotes(ps.InvestigatorName ?? ""));
+                _SetValue(ini, "Case", "LabId", IniFileIOBase.AddQuotes(ps.LabId ?? ""));
+                _SetValue(ini, "Case", "InvestigatorContact", IniFileIOBase.AddQuotes(ps.InvestigatorContact ?? ""));
+                _SetValue(ini, "Case", "Notes", IniFileIOBase.AddQuotes(ps.Notes ?? ""));
                 _SetValue(ini, "Bates", "StartNumber", ps.StartNumber.ToString());
+                _SetValue(ini, "Bates", "NumberOfDigits", ps.NumberOfDigits ?? "");
+                _SetValue(ini, "Bates", "Prefix", IniFileIOBase.AddQuotes(ps.Prefix ?? ""));
+                _SetValue(ini, "Bates", "Suffix", IniFileIOBase.AddQuotes(ps.Suffix ?? ""));
                 if (batesCounter != -1L)
                     _SetValue(ini, "Bates", "BatesCounter", batesCounter.ToString());
                 _SetValue(ini, "PDF", "PdfAuthor", IniFileIOBase.AddQuotes(ps.PdfAuthor ?? ""));
@@ -164,8 +186,10 @@ namespace Aid4Mail5.ViewModel
                 _SetValue(ini, "PDF", "AllowEditing", ps.AllowEditing ? "Yes" : "No");
                 _SetValue(ini, "PDF", "AllowPrinting", ps.AllowPrinting ? "Yes" : "No");
                 _SetValue(ini, "PDF", "AllowRemoteContent", ps.AllowRemoteContent ? "Yes" : "No");
-                _SetValue(ini, "PDF", "PasswordOwner", IniFileIOBase.AddQuotes(ps.PasswordOwner ?? ""));
-                _SetValue(ini, "PDF", "PasswordUser", IniFileIOBase.AddQuotes(ps.PasswordUser ?? ""));
+                // The passwords are stored encrypted by the engine, as in the session settings file.
+                string Encrypted(string password) { StringEncryptDecryptArgs args = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(true, password ?? "", ""); return args?.ErrorCode == (int)ErrorCode.Ok ? args.Result : ""; }
+                _SetValue(ini, "PDF", "PasswordOwner", IniFileIOBase.AddQuotes(Encrypted(ps.PasswordOwner)));
+                _SetValue(ini, "PDF", "PasswordUser", IniFileIOBase.AddQuotes(Encrypted(ps.PasswordUser)));
                 // The reader keeps the [SessionList] header but not its lines, so the list is
                 // written afresh after it. It names the session folders: a session renamed since
                 // keeps its folder until its settings file is read again (ReadSessionIniFile).
@@ -219,15 +243,36 @@ namespace Aid4Mail5.ViewModel
             NotifyPropertyChanged(nameof(Name));
         }
 
+        /// <summary>
+        /// A missing key gives the setting's default.
+        /// </summary>
         private static void _ReadProjectSettings(IniFileReader ini)
         {
             ProjectSettings_VM ps = ProjectSettings_VM.Get();
-            string Text(string section, string key) { return ini.Read(section, key, out string value) ? IniFileIOBase.RemoveQuotes(value) : ""; }
-            bool Flag(string section, string key) { return ini.Read(section, key, out bool value) && value; }
-            ps.Stemming = Text("Project", "Stemming");
-            ps.TokenizationFile = Text("Project", "TokenizationFile");
-            if (ini.Read("Bates", "StartNumber", out int startNumber))
-                ps.StartNumber = startNumber;
+            string Text(string section, string key, string defaultValue = "") { return ini.Read(section, key, out string value) ? IniFileIOBase.RemoveQuotes(value) : defaultValue; }
+            bool Flag(string section, string key, bool defaultValue = false) { return ini.Read(section, key, out bool value) ? value : defaultValue; }
+            string Decrypted(string key) { StringEncryptDecryptArgs args = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(false, Text("PDF", key), ""); return args?.ErrorCode == (int)ErrorCode.Ok ? args.Result : ""; }
+            ps.Description = Text("Project", "Description");
+            ps.Keywords = Text("Project", "Keywords");
+            ps.Stemming = Text("Project", "Stemming", "(None)");
+            ps.TokenizationFile = Text("Project", "TokenizationFile", "(None)");
+            ps.CaseName = Text("Case", "CaseName");
+            ps.CaseId = Text("Case", "CaseId");
+            ps.EvidenceId = Text("Case", "EvidenceId");
+            ps.CaseDate = Text("Case", "CaseDate");
+            ps.CaseLocation = Text("Case", "CaseLocation");
+            ps.CaseDescription = Text("Case", "CaseDescription");
+            ps.CustodianName = Text("Case", "CustodianName");
+            ps.CustodianInitials = Text("Case", "CustodianInitials");
+            ps.CustodianContact = Text("Case", "CustodianContact");
+            ps.InvestigatorName = Text("Case", "InvestigatorName");
+            ps.LabId = Text("Case", "LabId");
+            ps.InvestigatorContact = Text("Case", "InvestigatorContact");
+            ps.Notes = Text("Case", "Notes");
+            ps.StartNumber = ini.Read("Bates", "StartNumber", out int startNumber) ? startNumber : 1;
+            ps.NumberOfDigits = Text("Bates", "NumberOfDigits");
+            ps.Prefix = Text("Bates", "Prefix");
+            ps.Suffix = Text("Bates", "Suffix");
             ps.PdfAuthor = Text("PDF", "PdfAuthor");
             ps.PdfTitle = Text("PDF", "PdfTitle");
             ps.PdfSubject = Text("PDF", "PdfSubject");
@@ -236,12 +281,12 @@ namespace Aid4Mail5.ViewModel
             ps.HeaderTextRight = Text("PDF", "HeaderTextRight");
             ps.FooterTextLeft = Text("PDF", "FooterTextLeft");
             ps.FooterTextRight = Text("PDF", "FooterTextRight");
-            ps.AllowCopying = Flag("PDF", "AllowCopying");
-            ps.AllowEditing = Flag("PDF", "AllowEditing");
-            ps.AllowPrinting = Flag("PDF", "AllowPrinting");
+            ps.AllowCopying = Flag("PDF", "AllowCopying", true);
+            ps.AllowEditing = Flag("PDF", "AllowEditing", true);
+            ps.AllowPrinting = Flag("PDF", "AllowPrinting", true);
             ps.AllowRemoteContent = Flag("PDF", "AllowRemoteContent");
-            ps.PasswordOwner = Text("PDF", "PasswordOwner");
-            ps.PasswordUser = Text("PDF", "PasswordUser");
+            ps.PasswordOwner = Decrypted("PasswordOwner");
+            ps.PasswordUser = Decrypted("PasswordUser");
         }
 
         private static void _SetValue(IniFileReaderWriter ini, string section, string key, string value)

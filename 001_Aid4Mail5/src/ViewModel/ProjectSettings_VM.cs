@@ -63,8 +63,34 @@ namespace Aid4Mail5.ViewModel
         /// </summary>
         public A4MFileManager A4MFileManager { get { return A4MFileManager.Get(); } }
 
+        string _description = "", _keywords = "";
+        public string Description { get { return _description; } set { _Set(ref _description, value); } }
+        public string Keywords { get { return _keywords; } set { _Set(ref _keywords, value); } }
+
+        // The Case tab, saved in the [Case] section of Project.ini.
+        string _caseName = "", _caseId = "", _evidenceId = "", _caseDate = "", _caseLocation = "", _caseDescription = "", _custodianName = "",
+            _custodianInitials = "", _custodianContact = "", _investigatorName = "", _labId = "", _investigatorContact = "", _notes = "";
+        public string CaseName { get { return _caseName; } set { _Set(ref _caseName, value); } }
+        public string CaseId { get { return _caseId; } set { _Set(ref _caseId, value); } }
+        public string EvidenceId { get { return _evidenceId; } set { _Set(ref _evidenceId, value); } }
+        public string CaseDate { get { return _caseDate; } set { _Set(ref _caseDate, value); } }
+        public string CaseLocation { get { return _caseLocation; } set { _Set(ref _caseLocation, value); } }
+        public string CaseDescription { get { return _caseDescription; } set { _Set(ref _caseDescription, value); } }
+        public string CustodianName { get { return _custodianName; } set { _Set(ref _custodianName, value); } }
+        public string CustodianInitials { get { return _custodianInitials; } set { _Set(ref _custodianInitials, value); } }
+        public string CustodianContact { get { return _custodianContact; } set { _Set(ref _custodianContact, value); } }
+        public string InvestigatorName { get { return _investigatorName; } set { _Set(ref _investigatorName, value); } }
+        public string LabId { get { return _labId; } set { _Set(ref _labId, value); } }
+        public string InvestigatorContact { get { return _investigatorContact; } set { _Set(ref _investigatorContact, value); } }
+        public string Notes { get { return _notes; } set { _Set(ref _notes, value); } }
+
         int _startNumber = 1;
         public int StartNumber { get { return _startNumber; } set { _Set(ref _startNumber, value); } }
+
+        string _numberOfDigits = "", _prefix = "", _suffix = "";
+        public string NumberOfDigits { get { return _numberOfDigits; } set { _Set(ref _numberOfDigits, value); } }
+        public string Prefix { get { return _prefix; } set { _Set(ref _prefix, value); } }
+        public string Suffix { get { return _suffix; } set { _Set(ref _suffix, value); } }
 
         string _stemming = "(None)", _tokenizationFile = "(None)";
         public string Stemming { get { return _stemming; } set { _Set(ref _stemming, value); } }
