@@ -1313,18 +1313,19 @@ namespace Aid4Mail5.ViewModel
 
         #region Project commands
         /// <summary>
-        /// Creates a project in the current projects folder, named after the default project, and
-        /// opens it. useDefaultName reopens the default project when it is already there; otherwise
-        /// a free numbered name is taken.
+        /// Creates a project in the projects folder of the settings, where a project is also
+        /// renamed, and opens it. useDefaultName reopens the default project when it is already
+        /// there; otherwise the name comes from the project name template with the first free
+        /// number from the project counter.
         /// </summary>
         public void CreateProject(bool useDefaultName, bool showMsgNewProjectCreated)
         {
-            string projectFolderPath = Path.Combine(App.CurrentProjectsFolderPath, App.A4MDefaultProjectName);
+            string projectFolderPath = Path.Combine(Aid4MailSettings_VM.Get().ProjectsFolderPath, App.A4MDefaultProjectName);
             if (!useDefaultName)
             {
-                for (int i = 2; Directory.Exists(projectFolderPath); i++)
+                for (int i = Aid4MailSettings_VM.Get().ProjectCounterStart; i == Aid4MailSettings_VM.Get().ProjectCounterStart || Directory.Exists(projectFolderPath); i++)
                 {
-                    projectFolderPath = Path.Combine(App.CurrentProjectsFolderPath, App.A4MDefaultProjectName + " " + i);
+                    projectFolderPath = Path.Combine(Aid4MailSettings_VM.Get().ProjectsFolderPath, Project.NameFromTemplate(Aid4MailSettings_VM.Get().ProjectNameTemplate, i));
                 }
             }
 

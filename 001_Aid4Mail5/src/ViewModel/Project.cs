@@ -318,17 +318,23 @@ namespace Aid4Mail5.ViewModel
         #region Sessions
         /// <summary>
         /// Appends a session with default settings, named from the session name template with the
-        /// first free number.
+        /// first free number from the session counter. Unless the counter is reset for each
+        /// project, it runs on across projects: it moves past the number taken.
         /// </summary>
         public Session NewSession()
         {
             string template = Aid4MailSettings_VM.Get().SessionNameTemplate;
             if (string.IsNullOrWhiteSpace(template))
                 template = "Session";
-            int number = 1;
-            while (_IsNameTaken(template + " " + number))
+            int number = Aid4MailSettings_VM.Get().SessionCounterStart;
+            while (_IsNameTaken(NameFromTemplate(template, number)))
                 number++;
-            Session session = new Session(_mainWindow_VM, template + " " + number, Sessions.Count + 1);
+            if (!Aid4MailSettings_VM.Get().ResetSessionCounter)
+            {
+                Aid4MailSettings_VM.Get().SessionCounterStart = number + 1;
+                _mainWindow_VM.IsAppSettingsModified = true;
+            }
+            Session session = new Session(_mainWindow_VM, NameFromTemplate(template, number), Sessions.Count + 1);
             session.SessionSettings.CanChange_IsModified_Flag = false;
             session.SessionSettings.Reset();
             session.SessionSettings.CanChange_IsModified_Flag = true;
@@ -338,6 +344,15 @@ namespace Aid4Mail5.ViewModel
             session.SaveSessionIniFile(true, false);
             IsModified = true;
             return session;
+        }
+
+        /// <summary>
+        /// A project or session name from its template in the settings: the "*" in the template
+        /// becomes the number; a template without one gets the number after a space.
+        /// </summary>
+        public static string NameFromTemplate(string template, int number)
+        {
+            return template.Contains('*') ? template.Replace("*", number.ToString()) : template + " " + number;
         }
 
         /// <summary>
