@@ -209,7 +209,9 @@ namespace Aid4Mail5.ViewModel
 
         /// <summary>
         /// Renames the project folder (or makes it, for a project not saved yet) and moves every
-        /// session path along. Refused while a session runs or when the folder exists.
+        /// session path along. Refused while a session runs or when the folder exists. The renamed
+        /// folder takes the old one's place in the recent projects, whose first entry is the
+        /// project reopened on start.
         /// </summary>
         public bool CreateOrUpdateProjectName(string newName)
         {
@@ -217,6 +219,7 @@ namespace Aid4Mail5.ViewModel
                 return false;
             try
             {
+                string oldFolderPath = FolderPath;
                 string newFolderPath = Path.Combine(Aid4MailSettings_VM.Get().ProjectsFolderPath, newName);
                 if (Directory.Exists(newFolderPath))
                     return false;
@@ -227,6 +230,11 @@ namespace Aid4Mail5.ViewModel
                 _SetFolder(newFolderPath);
                 foreach (Session session in Sessions)
                     session.UpdateSessionPaths(Path.GetFileName(session.SessionFolderPath));
+                List<string> recentProjectPaths = _mainWindow_VM.MenuItem_RecentProjects?.RecentProjectPaths ?? new List<string>();
+                recentProjectPaths.RemoveAll(p => string.Equals(p, oldFolderPath, StringComparison.OrdinalIgnoreCase));
+                recentProjectPaths.Insert(0, newFolderPath);
+                _mainWindow_VM.LastProjectPath = newFolderPath;
+                _mainWindow_VM.SaveAppIniFile(recentProjectPaths);
                 return SaveProjectIniFile(true);
             }
             catch (Exception)
