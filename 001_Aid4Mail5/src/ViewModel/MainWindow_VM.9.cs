@@ -1376,14 +1376,13 @@ namespace Aid4Mail5.ViewModel
                 Project.SaveProjectIniFile(true);
             }
 
+            // Project.Open changes nothing when the folder holds no project: the open project stays.
             IsLoadingProject = true;
-            Navigator.Get().Clear();
             bool isOpened = Project.Open(projectFolderPath);
             IsLoadingProject = false;
 
             if (!isOpened)
             {
-                HasProjectOpened = false;
                 if (isLastProject)
                 {
                     ShowMsgInvalidLastProject = true;
@@ -1395,6 +1394,7 @@ namespace Aid4Mail5.ViewModel
                 return;
             }
 
+            Navigator.Get().Clear();
             HasProjectOpened = true;
             LastProjectPath = projectFolderPath;
             HasLastProjectPath = true;
