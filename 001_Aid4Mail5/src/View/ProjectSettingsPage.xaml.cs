@@ -394,10 +394,13 @@ namespace Aid4Mail5.View
         }
 
         /// <summary>
-        /// Maintains the text in the project name textbox after first UpdateSource()
+        /// Maintains the text in the project name textbox after first UpdateSource(). The other
+        /// box being typed in, which pushes its text only on losing the focus, pushes it now.
         /// </summary>
         public void UpdateBoundSources()
         {
+            if (Keyboard.FocusedElement is TextBox textBox && textBox != tbxProjectName)
+                textBox.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
             tbxProjectName.Text = tbxProjectName.Text.Trim();
             if (tbxProjectName.Text != ProjectSettings_VM.Get().Name)
             {

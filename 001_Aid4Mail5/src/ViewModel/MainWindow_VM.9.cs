@@ -1080,10 +1080,16 @@ namespace Aid4Mail5.ViewModel
 
         /// <summary>
         /// Saves what the settings page being left has changed: the app ini for the Aid4Mail
-        /// settings, the project ini for the project settings.
+        /// settings, the project ini for the project settings. A menu click takes no focus from
+        /// the page, so the edit still being typed is pushed to its setting first.
         /// </summary>
         public void ApplyAppAndProjectSettings()
         {
+            if (IsAid4MailSettingsPageSelected)
+                Aid4MailSettingsPage.UpdateBoundSources();
+            if (IsProjectSettingsPageSelected)
+                ProjectSettingsPage.UpdateBoundSources();
+
             if (IsAid4MailSettingsPageSelected || IsAppSettingsModified)
             {
                 IsAppSettingsModified = false;
