@@ -437,7 +437,7 @@ namespace Aid4Mail5.ViewModel
                     Aid4MailSettings_VM.Get().PageOrientation = (PageOrientation)enumVal;
                 }
 
-                if (rdrIni.Read("PDF", "PageMargins", typeof(PageMargins), out enumVal))
+                if (rdrIni.Read("PDF", "Margins", typeof(PageMargins), out enumVal))
                 {
                     Aid4MailSettings_VM.Get().PageMargins = (PageMargins)enumVal;
                 }
