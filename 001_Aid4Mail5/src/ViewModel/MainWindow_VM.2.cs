@@ -105,6 +105,10 @@ namespace Aid4Mail5.ViewModel
 				A4MFileManager.LoadTargetOAuthTokenDictionary();
 			}
 
+			// Stemming and word-list files, offered by the project settings
+			A4MFileManager.LoadStemmingFileDictionary();
+			A4MFileManager.LoadTokenizationFileDictionary();
+
 			// Tokens
 			A4MTokens.Get().LoadTokenDictonaries(A4MLicense);
 			SessionSettingsPage?.UpdateTokenPopupMenus();
