@@ -282,13 +282,11 @@ namespace Aid4Mail5.ViewModel
                 { FontSize._20, "20" }
             };
 
-            // Keys run from 0 to 15 and each label is one higher, so the labels read "1" to "16".
-            // For example, key 3 shows "4". Code that reads a key from this list must account for
-            // that offset of one.
+            // Each key is the count it shows, "1" to "16".
             ConcurrentSessionOptions = new Dictionary<int, string>();
-            for (int i = 0; i < 16; ++i)
+            for (int i = 1; i <= 16; ++i)
             {
-                ConcurrentSessionOptions.Add(i, (i + 1).ToString());
+                ConcurrentSessionOptions.Add(i, i.ToString());
             }
         }
 
