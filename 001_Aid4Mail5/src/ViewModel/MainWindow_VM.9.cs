@@ -1082,10 +1082,16 @@ namespace Aid4Mail5.ViewModel
 
         /// <summary>
         /// Saves what the settings page being left has changed: the app ini for the Aid4Mail
-        /// settings, the project ini for the project settings.
+        /// settings, the project ini for the project settings. A menu click takes no focus from
+        /// the page, so the edit still being typed is pushed to its setting first.
         /// </summary>
         public void ApplyAppAndProjectSettings()
         {
+            if (IsAid4MailSettingsPageSelected)
+                Aid4MailSettingsPage.UpdateBoundSources();
+            if (IsProjectSettingsPageSelected)
+                ProjectSettingsPage.UpdateBoundSources();
+
             if (IsAid4MailSettingsPageSelected || IsAppSettingsModified)
             {
                 IsAppSettingsModified = false;
@@ -1315,18 +1321,19 @@ namespace Aid4Mail5.ViewModel
 
         #region Project commands
         /// <summary>
-        /// Creates a project in the current projects folder, named after the default project, and
-        /// opens it. useDefaultName reopens the default project when it is already there; otherwise
-        /// a free numbered name is taken.
+        /// Creates a project in the projects folder of the settings, where a project is also
+        /// renamed, and opens it. useDefaultName reopens the default project when it is already
+        /// there; otherwise the name comes from the project name template with the first free
+        /// number from the project counter.
         /// </summary>
         public void CreateProject(bool useDefaultName, bool showMsgNewProjectCreated)
         {
-            string projectFolderPath = Path.Combine(App.CurrentProjectsFolderPath, App.A4MDefaultProjectName);
+            string projectFolderPath = Path.Combine(Aid4MailSettings_VM.Get().ProjectsFolderPath, App.A4MDefaultProjectName);
             if (!useDefaultName)
             {
-                for (int i = 2; Directory.Exists(projectFolderPath); i++)
+                for (int i = Aid4MailSettings_VM.Get().ProjectCounterStart; i == Aid4MailSettings_VM.Get().ProjectCounterStart || Directory.Exists(projectFolderPath); i++)
                 {
-                    projectFolderPath = Path.Combine(App.CurrentProjectsFolderPath, App.A4MDefaultProjectName + " " + i);
+                    projectFolderPath = Path.Combine(Aid4MailSettings_VM.Get().ProjectsFolderPath, Project.NameFromTemplate(Aid4MailSettings_VM.Get().ProjectNameTemplate, i));
                 }
             }
 
@@ -1377,14 +1384,13 @@ namespace Aid4Mail5.ViewModel
                 SaveProject_Click();
             }
 
+            // Project.Open changes nothing when the folder holds no project: the open project stays.
             IsLoadingProject = true;
-            Navigator.Get().Clear();
             bool isOpened = Project.Open(projectFolderPath);
             IsLoadingProject = false;
 
             if (!isOpened)
             {
-                HasProjectOpened = false;
                 if (isLastProject)
                 {
                     ShowMsgInvalidLastProject = true;
@@ -1396,6 +1402,7 @@ namespace Aid4Mail5.ViewModel
                 return;
             }
 
+            Navigator.Get().Clear();
             HasProjectOpened = true;
             LastProjectPath = projectFolderPath;
             HasLastProjectPath = true;

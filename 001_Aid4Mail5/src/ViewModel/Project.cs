@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using Aid4Mail5.Model;
 using MVVM;
 using Aid4Mail5.Model;
 
@@ -69,7 +70,8 @@ namespace Aid4Mail5.ViewModel
         }
 
         /// <summary>
-        /// Makes the project folder with one new session and saves both.
+        /// Makes the project folder with one new session and saves both. The settings start from
+        /// their defaults, read from the new, empty Project.ini.
         /// </summary>
         public bool Create(string projectFolderPath)
         {
@@ -77,6 +79,8 @@ namespace Aid4Mail5.ViewModel
             {
                 Directory.CreateDirectory(projectFolderPath);
                 _SetFolder(projectFolderPath);
+                File.Create(IniFilePath).Close();
+                _ReadProjectSettings(new IniFileReader(IniFilePath));
                 Sessions.Clear();
                 NewSession();
                 return SaveProjectIniFile(true);
@@ -152,10 +156,28 @@ namespace Aid4Mail5.ViewModel
                 ini.ReadProjectIniFile();
                 ProjectSettings_VM ps = ProjectSettings_VM.Get();
                 _SetValue(ini, "Project", "FileVersion", "1.0");
+                _SetValue(ini, "Project", "Description", IniFileIOBase.AddQuotes(ps.Description ?? ""));
+                _SetValue(ini, "Project", "Keywords", IniFileIOBase.AddQuotes(ps.Keywords ?? ""));
                 _SetValue(ini, "Project", "Stemming", IniFileIOBase.AddQuotes(ps.Stemming ?? ""));
                 _SetValue(ini, "Project", "TokenizationFile", IniFileIOBase.AddQuotes(ps.TokenizationFile ?? ""));
                 _SetValue(ini, "UI", "ShowSessionList", _mainWindow_VM.SessionListIsOpen ? "Yes" : "No");
+                _SetValue(ini, "Case", "CaseName", IniFileIOBase.AddQuotes(ps.CaseName ?? ""));
+                _SetValue(ini, "Case", "CaseId", IniFileIOBase.AddQuotes(ps.CaseId ?? ""));
+                _SetValue(ini, "Case", "EvidenceId", IniFileIOBase.AddQuotes(ps.EvidenceId ?? ""));
+                _SetValue(ini, "Case", "CaseDate", IniFileIOBase.AddQuotes(ps.CaseDate ?? ""));
+                _SetValue(ini, "Case", "CaseLocation", IniFileIOBase.AddQuotes(ps.CaseLocation ?? ""));
+                _SetValue(ini, "Case", "CaseDescription", IniFileIOBase.AddQuotes(ps.CaseDescription ?? ""));
+                _SetValue(ini, "Case", "CustodianName", IniFileIOBase.AddQuotes(ps.CustodianName ?? ""));
+                _SetValue(ini, "Case", "CustodianInitials", IniFileIOBase.AddQuotes(ps.CustodianInitials ?? ""));
+                _SetValue(ini, "Case", "CustodianContact", IniFileIOBase.AddQuotes(ps.CustodianContact ?? ""));
+                _SetValue(ini, "Case", "InvestigatorName", IniFileIOBase.AddQuotes(ps.InvestigatorName ?? ""));
+                _SetValue(ini, "Case", "LabId", IniFileIOBase.AddQuotes(ps.LabId ?? ""));
+                _SetValue(ini, "Case", "InvestigatorContact", IniFileIOBase.AddQuotes(ps.InvestigatorContact ?? ""));
+                _SetValue(ini, "Case", "Notes", IniFileIOBase.AddQuotes(ps.Notes ?? ""));
                 _SetValue(ini, "Bates", "StartNumber", ps.StartNumber.ToString());
+                _SetValue(ini, "Bates", "NumberOfDigits", ps.NumberOfDigits ?? "");
+                _SetValue(ini, "Bates", "Prefix", IniFileIOBase.AddQuotes(ps.Prefix ?? ""));
+                _SetValue(ini, "Bates", "Suffix", IniFileIOBase.AddQuotes(ps.Suffix ?? ""));
                 if (batesCounter != -1L)
                     _SetValue(ini, "Bates", "BatesCounter", batesCounter.ToString());
                 _SetValue(ini, "PDF", "PdfAuthor", IniFileIOBase.AddQuotes(ps.PdfAuthor ?? ""));
@@ -170,8 +192,10 @@ namespace Aid4Mail5.ViewModel
                 _SetValue(ini, "PDF", "AllowEditing", ps.AllowEditing ? "Yes" : "No");
                 _SetValue(ini, "PDF", "AllowPrinting", ps.AllowPrinting ? "Yes" : "No");
                 _SetValue(ini, "PDF", "AllowRemoteContent", ps.AllowRemoteContent ? "Yes" : "No");
-                _SetValue(ini, "PDF", "PasswordOwner", IniFileIOBase.AddQuotes(ps.PasswordOwner ?? ""));
-                _SetValue(ini, "PDF", "PasswordUser", IniFileIOBase.AddQuotes(ps.PasswordUser ?? ""));
+                // The passwords are stored encrypted by the engine, as in the session settings file.
+                string Encrypted(string password) { StringEncryptDecryptArgs args = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(true, password ?? "", ""); return args?.ErrorCode == (int)ErrorCode.Ok ? args.Result : ""; }
+                _SetValue(ini, "PDF", "PasswordOwner", IniFileIOBase.AddQuotes(Encrypted(ps.PasswordOwner)));
+                _SetValue(ini, "PDF", "PasswordUser", IniFileIOBase.AddQuotes(Encrypted(ps.PasswordUser)));
                 // The reader keeps the [SessionList] header but not its lines, so the list is
                 // written afresh after it. It names the session folders.
                 int index = _FindOrAddSection(ini, "SessionList");
@@ -190,7 +214,9 @@ namespace Aid4Mail5.ViewModel
 
         /// <summary>
         /// Renames the project folder (or makes it, for a project not saved yet) and moves every
-        /// session path along. Refused while a session runs or when the folder exists.
+        /// session path along. Refused while a session runs or when the folder exists. The renamed
+        /// folder takes the old one's place in the recent projects, whose first entry is the
+        /// project reopened on start.
         /// </summary>
         public bool CreateOrUpdateProjectName(string newName)
         {
@@ -198,6 +224,7 @@ namespace Aid4Mail5.ViewModel
                 return false;
             try
             {
+                string oldFolderPath = FolderPath;
                 string newFolderPath = Path.Combine(Aid4MailSettings_VM.Get().ProjectsFolderPath, newName);
                 if (Directory.Exists(newFolderPath))
                     return false;
@@ -208,6 +235,11 @@ namespace Aid4Mail5.ViewModel
                 _SetFolder(newFolderPath);
                 foreach (Session session in Sessions)
                     session.UpdateSessionPaths(Path.GetFileName(session.SessionFolderPath));
+                List<string> recentProjectPaths = _mainWindow_VM.MenuItem_RecentProjects?.RecentProjectPaths ?? new List<string>();
+                recentProjectPaths.RemoveAll(p => string.Equals(p, oldFolderPath, StringComparison.OrdinalIgnoreCase));
+                recentProjectPaths.Insert(0, newFolderPath);
+                _mainWindow_VM.LastProjectPath = newFolderPath;
+                _mainWindow_VM.SaveAppIniFile(recentProjectPaths);
                 return SaveProjectIniFile(true);
             }
             catch (Exception)
@@ -224,15 +256,36 @@ namespace Aid4Mail5.ViewModel
             NotifyPropertyChanged(nameof(Name));
         }
 
+        /// <summary>
+        /// A missing key gives the setting's default.
+        /// </summary>
         private static void _ReadProjectSettings(IniFileReader ini)
         {
             ProjectSettings_VM ps = ProjectSettings_VM.Get();
-            string Text(string section, string key) { return ini.Read(section, key, out string value) ? IniFileIOBase.RemoveQuotes(value) : ""; }
-            bool Flag(string section, string key) { return ini.Read(section, key, out bool value) && value; }
-            ps.Stemming = Text("Project", "Stemming");
-            ps.TokenizationFile = Text("Project", "TokenizationFile");
-            if (ini.Read("Bates", "StartNumber", out int startNumber))
-                ps.StartNumber = startNumber;
+            string Text(string section, string key, string defaultValue = "") { return ini.Read(section, key, out string value) ? IniFileIOBase.RemoveQuotes(value) : defaultValue; }
+            bool Flag(string section, string key, bool defaultValue = false) { return ini.Read(section, key, out bool value) ? value : defaultValue; }
+            string Decrypted(string key) { StringEncryptDecryptArgs args = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(false, Text("PDF", key), ""); return args?.ErrorCode == (int)ErrorCode.Ok ? args.Result : ""; }
+            ps.Description = Text("Project", "Description");
+            ps.Keywords = Text("Project", "Keywords");
+            ps.Stemming = Text("Project", "Stemming", "(None)");
+            ps.TokenizationFile = Text("Project", "TokenizationFile", "(None)");
+            ps.CaseName = Text("Case", "CaseName");
+            ps.CaseId = Text("Case", "CaseId");
+            ps.EvidenceId = Text("Case", "EvidenceId");
+            ps.CaseDate = Text("Case", "CaseDate");
+            ps.CaseLocation = Text("Case", "CaseLocation");
+            ps.CaseDescription = Text("Case", "CaseDescription");
+            ps.CustodianName = Text("Case", "CustodianName");
+            ps.CustodianInitials = Text("Case", "CustodianInitials");
+            ps.CustodianContact = Text("Case", "CustodianContact");
+            ps.InvestigatorName = Text("Case", "InvestigatorName");
+            ps.LabId = Text("Case", "LabId");
+            ps.InvestigatorContact = Text("Case", "InvestigatorContact");
+            ps.Notes = Text("Case", "Notes");
+            ps.StartNumber = ini.Read("Bates", "StartNumber", out int startNumber) ? startNumber : 1;
+            ps.NumberOfDigits = Text("Bates", "NumberOfDigits");
+            ps.Prefix = Text("Bates", "Prefix");
+            ps.Suffix = Text("Bates", "Suffix");
             ps.PdfAuthor = Text("PDF", "PdfAuthor");
             ps.PdfTitle = Text("PDF", "PdfTitle");
             ps.PdfSubject = Text("PDF", "PdfSubject");
@@ -241,12 +294,12 @@ namespace Aid4Mail5.ViewModel
             ps.HeaderTextRight = Text("PDF", "HeaderTextRight");
             ps.FooterTextLeft = Text("PDF", "FooterTextLeft");
             ps.FooterTextRight = Text("PDF", "FooterTextRight");
-            ps.AllowCopying = Flag("PDF", "AllowCopying");
-            ps.AllowEditing = Flag("PDF", "AllowEditing");
-            ps.AllowPrinting = Flag("PDF", "AllowPrinting");
+            ps.AllowCopying = Flag("PDF", "AllowCopying", true);
+            ps.AllowEditing = Flag("PDF", "AllowEditing", true);
+            ps.AllowPrinting = Flag("PDF", "AllowPrinting", true);
             ps.AllowRemoteContent = Flag("PDF", "AllowRemoteContent");
-            ps.PasswordOwner = Text("PDF", "PasswordOwner");
-            ps.PasswordUser = Text("PDF", "PasswordUser");
+            ps.PasswordOwner = Decrypted("PasswordOwner");
+            ps.PasswordUser = Decrypted("PasswordUser");
         }
 
         private static void _SetValue(IniFileReaderWriter ini, string section, string key, string value)
@@ -278,17 +331,23 @@ namespace Aid4Mail5.ViewModel
         #region Sessions
         /// <summary>
         /// Appends a session with default settings, named from the session name template with the
-        /// first free number.
+        /// first free number from the session counter. Unless the counter is reset for each
+        /// project, it runs on across projects: it moves past the number taken.
         /// </summary>
         public Session NewSession()
         {
             string template = Aid4MailSettings_VM.Get().SessionNameTemplate;
             if (string.IsNullOrWhiteSpace(template))
                 template = "Session";
-            int number = 1;
-            while (_IsNameTaken(template + " " + number))
+            int number = Aid4MailSettings_VM.Get().SessionCounterStart;
+            while (_IsNameTaken(NameFromTemplate(template, number)))
                 number++;
-            Session session = new Session(_mainWindow_VM, template + " " + number, Sessions.Count + 1);
+            if (!Aid4MailSettings_VM.Get().ResetSessionCounter)
+            {
+                Aid4MailSettings_VM.Get().SessionCounterStart = number + 1;
+                _mainWindow_VM.IsAppSettingsModified = true;
+            }
+            Session session = new Session(_mainWindow_VM, NameFromTemplate(template, number), Sessions.Count + 1);
             session.SessionSettings.CanChange_IsModified_Flag = false;
             session.SessionSettings.Reset();
             session.SessionSettings.CanChange_IsModified_Flag = true;
@@ -302,6 +361,15 @@ namespace Aid4Mail5.ViewModel
             session.SaveSessionIniFile(true, false);
             IsModified = true;
             return session;
+        }
+
+        /// <summary>
+        /// A project or session name from its template in the settings: the "*" in the template
+        /// becomes the number; a template without one gets the number after a space.
+        /// </summary>
+        public static string NameFromTemplate(string template, int number)
+        {
+            return template.Contains('*') ? template.Replace("*", number.ToString()) : template + " " + number;
         }
 
         /// <summary>
