@@ -1,3 +1,6 @@
+using Aid4Mail5.Controls;
+using Aid4Mail5.ViewModel;
+
 namespace Aid4Mail5.Controls
 {
     /// <summary>

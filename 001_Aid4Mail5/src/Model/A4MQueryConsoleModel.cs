@@ -2,6 +2,7 @@ namespace Aid4Mail5.Model
 {
     using System;
     using System.Diagnostics;
+    using System.Windows;
     using Aid4Mail5.Tools.Json;
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization.Json;
  
 namespace Aid4Mail5.Singletons
 {

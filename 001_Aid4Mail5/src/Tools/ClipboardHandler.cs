@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Windows;
 
 namespace Aid4Mail5.Tools
