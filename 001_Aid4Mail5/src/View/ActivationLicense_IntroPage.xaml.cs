@@ -1,5 +1,6 @@
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media;
 using Aid4Mail5.ViewModel;
 using System.Windows;
 

@@ -8,6 +8,7 @@ using System.Windows.Input;
 using Aid4Mail5.Controls;
 using Aid4Mail5.Tools;
 using Aid4Mail5.ViewModel;
+using Microsoft.Win32;
 using static Aid4Mail5.ViewModel.A4MFileManager;
 
 namespace Aid4Mail5.View

@@ -1,10 +1,13 @@
 namespace Aid4Mail5.View
 {
+	using Aid4Mail5.Controls;
 	using Aid4Mail5.ViewModel;
 	using System;
 	using System.Collections.Generic;
+	using System.ComponentModel;
 	using System.Diagnostics;
 	using System.IO;
+	using System.Linq;
 	using System.Text.RegularExpressions;
 	using System.Windows;
 	using System.Windows.Controls;

@@ -1,5 +1,6 @@
 namespace Aid4Mail5.View {
 	using System;
+	using System.Diagnostics;
 	using System.Windows.Input;
 	using System.Collections.Generic;
 	using System.Windows;

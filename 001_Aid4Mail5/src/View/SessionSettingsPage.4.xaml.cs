@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Windows;
 using System.Windows.Data;
@@ -10,6 +11,7 @@ using System.Windows.Controls.Primitives;
 using Aid4Mail5.ViewModel;
 using Aid4Mail5.Tools;
 using System.Diagnostics;
+using Microsoft.Win32;
 
 namespace Aid4Mail5.View
 {

@@ -1,7 +1,10 @@
+using Aid4Mail5.Controls;
+using Aid4Mail5.Model;
 using Aid4Mail5.Tools;
 using Aid4Mail5.ViewModel;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

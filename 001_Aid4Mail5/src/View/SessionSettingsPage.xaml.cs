@@ -1,3 +1,4 @@
+using Aid4Mail5.Controls;
 using Aid4Mail5.Tools;
 using Aid4Mail5.ViewModel;
 using System;

@@ -4,8 +4,11 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Control = System.Windows.Controls.Control;
+using System.Windows.Interop;
 using Aid4Mail5.ViewModel;
 using Aid4Mail5.Tools;
+using Aid4Mail5.Model;
 
 public partial class SessionErrorLogPage : Page
 {

@@ -1,9 +1,14 @@
 namespace Aid4Mail5.View;
 
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Control = System.Windows.Controls.Control;
+using System.Windows.Interop;
 using Aid4Mail5.ViewModel;
+using Aid4Mail5.Tools;
+using Aid4Mail5.Model;
 
 public partial class SessionProgressLogPage : Page
 {
