@@ -1,6 +1,14 @@
 using MVVM;
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Security.Permissions;
+using System.Security.Policy;
+using System.Security.Principal;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Shapes;
 
 namespace Aid4Mail5.ViewModel
 {

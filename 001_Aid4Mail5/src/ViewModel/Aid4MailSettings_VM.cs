@@ -1,5 +1,6 @@
 using MVVM;
 using System.Collections.Generic;
+using System.Linq.Expressions;
 
 namespace Aid4Mail5.ViewModel
 {

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 
 namespace Aid4Mail5.ViewModel
 {

@@ -1,3 +1,4 @@
+using System;
 
 namespace Aid4Mail5.ViewModel
 {

@@ -1,3 +1,4 @@
+using System.Windows;
 
 namespace Aid4Mail5.ViewModel
 {

@@ -1,3 +1,4 @@
+using Aid4Mail5.Tools;
 using MVVM;
 using System;
 using System.Collections.ObjectModel;

@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using Aid4Mail5.Model;
+using Aid4Mail5.Tools;
 using MVVM;
 
 namespace Aid4Mail5.ViewModel {

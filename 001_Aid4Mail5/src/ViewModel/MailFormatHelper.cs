@@ -1,3 +1,4 @@
+using Aid4Mail5.Model;
 
 namespace Aid4Mail5.ViewModel
 {

@@ -5,10 +5,14 @@ using Aid4Mail5.Tools;
 using Aid4Mail5.View;
 
 using System;
+using System.Runtime.InteropServices;
 using System.IO;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using System.Linq;
 using System.Windows.Input;
+using System.Windows.Media;
 using Microsoft.Win32;
 
 

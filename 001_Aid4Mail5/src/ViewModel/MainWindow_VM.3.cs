@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Windows.Controls;
+using System.Windows.Forms;
 
 namespace Aid4Mail5.ViewModel
 {

@@ -1,11 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using System.Windows.Input;
+using System.Security.Principal;
+using System.Security.Cryptography.X509Certificates;
 
 using System.IO;
 using System.Drawing;
 using Microsoft.Win32;
+using System.Linq;
 using Aid4Mail5.Model;
 using Aid4Mail5.Interfaces;
 

@@ -1,7 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
 using Aid4Mail5.Interfaces;
+using Aid4Mail5.Model;
 using Aid4Mail5.Tools;
+using Microsoft.Win32;
+using MVVM;
 
 namespace Aid4Mail5.ViewModel
 {

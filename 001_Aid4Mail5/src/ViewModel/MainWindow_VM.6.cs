@@ -4,6 +4,7 @@ using System.Linq;
 using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
+using Aid4Mail5.Model;
 using Aid4Mail5.Interfaces;
 using Aid4Mail5.Tools;
 

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Net.Mail;
 using System.Windows;
 using System.Windows.Input;
 
@@ -10,6 +12,7 @@ using Microsoft.Win32;
 using Aid4Mail5.Interfaces;
 
 using Aid4Mail5.View;
+using WinForms = System.Windows.Forms;
 
 namespace Aid4Mail5.ViewModel
 {

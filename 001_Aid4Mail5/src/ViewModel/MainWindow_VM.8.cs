@@ -1,9 +1,13 @@
 using Aid4Mail5.Interfaces;
+using Microsoft.Win32;
 using MVVM;
 using System;
+using System.Media;
+using System.Runtime.Serialization.Json;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shell;
+using System.Windows.Threading;
 
 namespace Aid4Mail5.ViewModel
 {

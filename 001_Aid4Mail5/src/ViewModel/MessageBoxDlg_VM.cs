@@ -1,3 +1,4 @@
+using System.Windows.Forms;
 using MVVM;
 
 namespace Aid4Mail5.ViewModel

@@ -1,6 +1,7 @@
 using Aid4Mail5.Model;
 
 using System;
+using System.Windows;
 
 namespace Aid4Mail5.ViewModel
 {

@@ -1,11 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
+using System.IO;
 using System.Windows.Media;
 using MVVM;
 using Aid4Mail5.Tools;
 using Aid4Mail5.Model;
+using System.Windows.Controls;
 using System.Collections;
+using System.Windows.Shapes;
+using System.Windows.Input;
+using static Aid4Mail5.ViewModel.Session;
 
 namespace Aid4Mail5.ViewModel
 {

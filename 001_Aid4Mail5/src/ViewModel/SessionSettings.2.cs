@@ -1,7 +1,14 @@
 using MVVM;
 using System;
+using System.Collections.Generic;
+using System.Windows;
+using Aid4Mail5.View;
 using Aid4Mail5.Model;
 using System.IO;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using System.Security.Policy;
+using System.Security.Cryptography;
 
 namespace Aid4Mail5.ViewModel
 {

@@ -1,6 +1,11 @@
 using Aid4Mail5.Model;
+using System.Windows;
 using System.Collections;
+using Aid4Mail5.View;
+using System.Windows.Threading;
 using System.Collections.Generic;
+using System.IO;
+using System.Timers;
 
 namespace Aid4Mail5.ViewModel
 {

@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Windows;
+using System.Windows.Controls;
 using Aid4Mail5.Model;
 
 namespace Aid4Mail5.ViewModel
