@@ -42,21 +42,9 @@ namespace Aid4Mail5.ViewModel
             NotifyPropertyChanged(nameof(Project));
         }
 
-        // Sets the field and notifies only when the value differs; the settings saved with the
-        // project also mark it modified.
-        private void _Set<T>(ref T field, T value, bool isSaved = true, [CallerMemberName] string propertyName = null)
-        {
-            if (EqualityComparer<T>.Default.Equals(field, value))
-                return;
-            field = value;
-            NotifyPropertyChanged(propertyName);
-            if (isSaved && _project != null)
-                _project.IsModified = true;
-        }
-
         string _name = "", _projectFolderPath = "";
-        public string Name { get { return _name; } set { _Set(ref _name, value, false); } }
-        public string ProjectFolderPath { get { return _projectFolderPath; } set { _Set(ref _projectFolderPath, value, false); } }
+        public string Name { get { return _name; } set { if (_name != value) { _name = value; NotifyPropertyChanged("Name"); } } }
+        public string ProjectFolderPath { get { return _projectFolderPath; } set { if (_projectFolderPath != value) { _projectFolderPath = value; NotifyPropertyChanged("ProjectFolderPath"); } } }
 
         /// <summary>
         /// The installed stemming and tokenization files the page offers.
@@ -64,67 +52,67 @@ namespace Aid4Mail5.ViewModel
         public A4MFileManager A4MFileManager { get { return A4MFileManager.Get(); } }
 
         string _description = "", _keywords = "";
-        public string Description { get { return _description; } set { _Set(ref _description, value); } }
-        public string Keywords { get { return _keywords; } set { _Set(ref _keywords, value); } }
+        public string Description { get { return _description; } set { if (_description != value) { _description = value; NotifyPropertyChanged("Description"); if (_project != null) _project.IsModified = true; } } }
+        public string Keywords { get { return _keywords; } set { if (_keywords != value) { _keywords = value; NotifyPropertyChanged("Keywords"); if (_project != null) _project.IsModified = true; } } }
 
         // The Case tab, saved in the [Case] section of Project.ini.
         string _caseName = "", _caseId = "", _evidenceId = "", _caseDate = "", _caseLocation = "", _caseDescription = "", _custodianName = "",
             _custodianInitials = "", _custodianContact = "", _investigatorName = "", _labId = "", _investigatorContact = "", _notes = "";
-        public string CaseName { get { return _caseName; } set { _Set(ref _caseName, value); } }
-        public string CaseId { get { return _caseId; } set { _Set(ref _caseId, value); } }
-        public string EvidenceId { get { return _evidenceId; } set { _Set(ref _evidenceId, value); } }
-        public string CaseDate { get { return _caseDate; } set { _Set(ref _caseDate, value); } }
-        public string CaseLocation { get { return _caseLocation; } set { _Set(ref _caseLocation, value); } }
-        public string CaseDescription { get { return _caseDescription; } set { _Set(ref _caseDescription, value); } }
-        public string CustodianName { get { return _custodianName; } set { _Set(ref _custodianName, value); } }
-        public string CustodianInitials { get { return _custodianInitials; } set { _Set(ref _custodianInitials, value); } }
-        public string CustodianContact { get { return _custodianContact; } set { _Set(ref _custodianContact, value); } }
-        public string InvestigatorName { get { return _investigatorName; } set { _Set(ref _investigatorName, value); } }
-        public string LabId { get { return _labId; } set { _Set(ref _labId, value); } }
-        public string InvestigatorContact { get { return _investigatorContact; } set { _Set(ref _investigatorContact, value); } }
-        public string Notes { get { return _notes; } set { _Set(ref _notes, value); } }
+        public string CaseName { get { return _caseName; } set { if (_caseName != value) { _caseName = value; NotifyPropertyChanged("CaseName"); if (_project != null) _project.IsModified = true; } } }
+        public string CaseId { get { return _caseId; } set { if (_caseId != value) { _caseId = value; NotifyPropertyChanged("CaseId"); if (_project != null) _project.IsModified = true; } } }
+        public string EvidenceId { get { return _evidenceId; } set { if (_evidenceId != value) { _evidenceId = value; NotifyPropertyChanged("EvidenceId"); if (_project != null) _project.IsModified = true; } } }
+        public string CaseDate { get { return _caseDate; } set { if (_caseDate != value) { _caseDate = value; NotifyPropertyChanged("CaseDate"); if (_project != null) _project.IsModified = true; } } }
+        public string CaseLocation { get { return _caseLocation; } set { if (_caseLocation != value) { _caseLocation = value; NotifyPropertyChanged("CaseLocation"); if (_project != null) _project.IsModified = true; } } }
+        public string CaseDescription { get { return _caseDescription; } set { if (_caseDescription != value) { _caseDescription = value; NotifyPropertyChanged("CaseDescription"); if (_project != null) _project.IsModified = true; } } }
+        public string CustodianName { get { return _custodianName; } set { if (_custodianName != value) { _custodianName = value; NotifyPropertyChanged("CustodianName"); if (_project != null) _project.IsModified = true; } } }
+        public string CustodianInitials { get { return _custodianInitials; } set { if (_custodianInitials != value) { _custodianInitials = value; NotifyPropertyChanged("CustodianInitials"); if (_project != null) _project.IsModified = true; } } }
+        public string CustodianContact { get { return _custodianContact; } set { if (_custodianContact != value) { _custodianContact = value; NotifyPropertyChanged("CustodianContact"); if (_project != null) _project.IsModified = true; } } }
+        public string InvestigatorName { get { return _investigatorName; } set { if (_investigatorName != value) { _investigatorName = value; NotifyPropertyChanged("InvestigatorName"); if (_project != null) _project.IsModified = true; } } }
+        public string LabId { get { return _labId; } set { if (_labId != value) { _labId = value; NotifyPropertyChanged("LabId"); if (_project != null) _project.IsModified = true; } } }
+        public string InvestigatorContact { get { return _investigatorContact; } set { if (_investigatorContact != value) { _investigatorContact = value; NotifyPropertyChanged("InvestigatorContact"); if (_project != null) _project.IsModified = true; } } }
+        public string Notes { get { return _notes; } set { if (_notes != value) { _notes = value; NotifyPropertyChanged("Notes"); if (_project != null) _project.IsModified = true; } } }
 
         int _startNumber = 1;
-        public int StartNumber { get { return _startNumber; } set { _Set(ref _startNumber, value); } }
+        public int StartNumber { get { return _startNumber; } set { if (_startNumber != value) { _startNumber = value; NotifyPropertyChanged("StartNumber"); if (_project != null) _project.IsModified = true; } } }
 
         string _numberOfDigits = "", _prefix = "", _suffix = "";
-        public string NumberOfDigits { get { return _numberOfDigits; } set { _Set(ref _numberOfDigits, value); } }
-        public string Prefix { get { return _prefix; } set { _Set(ref _prefix, value); } }
-        public string Suffix { get { return _suffix; } set { _Set(ref _suffix, value); } }
+        public string NumberOfDigits { get { return _numberOfDigits; } set { if (_numberOfDigits != value) { _numberOfDigits = value; NotifyPropertyChanged("NumberOfDigits"); if (_project != null) _project.IsModified = true; } } }
+        public string Prefix { get { return _prefix; } set { if (_prefix != value) { _prefix = value; NotifyPropertyChanged("Prefix"); if (_project != null) _project.IsModified = true; } } }
+        public string Suffix { get { return _suffix; } set { if (_suffix != value) { _suffix = value; NotifyPropertyChanged("Suffix"); if (_project != null) _project.IsModified = true; } } }
 
         string _stemming = "(None)", _tokenizationFile = "(None)";
-        public string Stemming { get { return _stemming; } set { _Set(ref _stemming, value); } }
-        public string TokenizationFile { get { return _tokenizationFile; } set { _Set(ref _tokenizationFile, value); } }
+        public string Stemming { get { return _stemming; } set { if (_stemming != value) { _stemming = value; NotifyPropertyChanged("Stemming"); if (_project != null) _project.IsModified = true; } } }
+        public string TokenizationFile { get { return _tokenizationFile; } set { if (_tokenizationFile != value) { _tokenizationFile = value; NotifyPropertyChanged("TokenizationFile"); if (_project != null) _project.IsModified = true; } } }
 
         string _pdfAuthor = "", _pdfTitle = "", _pdfSubject = "", _pdfKeywords = "";
-        public string PdfAuthor { get { return _pdfAuthor; } set { _Set(ref _pdfAuthor, value); } }
-        public string PdfTitle { get { return _pdfTitle; } set { _Set(ref _pdfTitle, value); } }
-        public string PdfSubject { get { return _pdfSubject; } set { _Set(ref _pdfSubject, value); } }
-        public string PdfKeywords { get { return _pdfKeywords; } set { _Set(ref _pdfKeywords, value); } }
+        public string PdfAuthor { get { return _pdfAuthor; } set { if (_pdfAuthor != value) { _pdfAuthor = value; NotifyPropertyChanged("PdfAuthor"); if (_project != null) _project.IsModified = true; } } }
+        public string PdfTitle { get { return _pdfTitle; } set { if (_pdfTitle != value) { _pdfTitle = value; NotifyPropertyChanged("PdfTitle"); if (_project != null) _project.IsModified = true; } } }
+        public string PdfSubject { get { return _pdfSubject; } set { if (_pdfSubject != value) { _pdfSubject = value; NotifyPropertyChanged("PdfSubject"); if (_project != null) _project.IsModified = true; } } }
+        public string PdfKeywords { get { return _pdfKeywords; } set { if (_pdfKeywords != value) { _pdfKeywords = value; NotifyPropertyChanged("PdfKeywords"); if (_project != null) _project.IsModified = true; } } }
 
         string _headerTextLeft = "", _headerTextRight = "", _footerTextLeft = "", _footerTextRight = "";
-        public string HeaderTextLeft { get { return _headerTextLeft; } set { _Set(ref _headerTextLeft, value); } }
-        public string HeaderTextRight { get { return _headerTextRight; } set { _Set(ref _headerTextRight, value); } }
-        public string FooterTextLeft { get { return _footerTextLeft; } set { _Set(ref _footerTextLeft, value); } }
-        public string FooterTextRight { get { return _footerTextRight; } set { _Set(ref _footerTextRight, value); } }
+        public string HeaderTextLeft { get { return _headerTextLeft; } set { if (_headerTextLeft != value) { _headerTextLeft = value; NotifyPropertyChanged("HeaderTextLeft"); if (_project != null) _project.IsModified = true; } } }
+        public string HeaderTextRight { get { return _headerTextRight; } set { if (_headerTextRight != value) { _headerTextRight = value; NotifyPropertyChanged("HeaderTextRight"); if (_project != null) _project.IsModified = true; } } }
+        public string FooterTextLeft { get { return _footerTextLeft; } set { if (_footerTextLeft != value) { _footerTextLeft = value; NotifyPropertyChanged("FooterTextLeft"); if (_project != null) _project.IsModified = true; } } }
+        public string FooterTextRight { get { return _footerTextRight; } set { if (_footerTextRight != value) { _footerTextRight = value; NotifyPropertyChanged("FooterTextRight"); if (_project != null) _project.IsModified = true; } } }
 
         // Without a password no permission can be withheld (ProjectSettingsPage.Unload), so all
         // three start allowed.
         bool _allowCopying = true, _allowEditing = true, _allowPrinting = true, _allowRemoteContent;
-        public bool AllowCopying { get { return _allowCopying; } set { _Set(ref _allowCopying, value); } }
-        public bool AllowEditing { get { return _allowEditing; } set { _Set(ref _allowEditing, value); } }
-        public bool AllowPrinting { get { return _allowPrinting; } set { _Set(ref _allowPrinting, value); } }
-        public bool AllowRemoteContent { get { return _allowRemoteContent; } set { _Set(ref _allowRemoteContent, value); } }
+        public bool AllowCopying { get { return _allowCopying; } set { if (_allowCopying != value) { _allowCopying = value; NotifyPropertyChanged("AllowCopying"); if (_project != null) _project.IsModified = true; } } }
+        public bool AllowEditing { get { return _allowEditing; } set { if (_allowEditing != value) { _allowEditing = value; NotifyPropertyChanged("AllowEditing"); if (_project != null) _project.IsModified = true; } } }
+        public bool AllowPrinting { get { return _allowPrinting; } set { if (_allowPrinting != value) { _allowPrinting = value; NotifyPropertyChanged("AllowPrinting"); if (_project != null) _project.IsModified = true; } } }
+        public bool AllowRemoteContent { get { return _allowRemoteContent; } set { if (_allowRemoteContent != value) { _allowRemoteContent = value; NotifyPropertyChanged("AllowRemoteContent"); if (_project != null) _project.IsModified = true; } } }
 
         string _passwordOwner = "", _passwordUser = "";
-        public string PasswordOwner { get { return _passwordOwner; } set { _Set(ref _passwordOwner, value); } }
-        public string PasswordUser { get { return _passwordUser; } set { _Set(ref _passwordUser, value); } }
+        public string PasswordOwner { get { return _passwordOwner; } set { if (_passwordOwner != value) { _passwordOwner = value; NotifyPropertyChanged("PasswordOwner"); if (_project != null) _project.IsModified = true; } } }
+        public string PasswordUser { get { return _passwordUser; } set { if (_passwordUser != value) { _passwordUser = value; NotifyPropertyChanged("PasswordUser"); if (_project != null) _project.IsModified = true; } } }
 
         bool _canUseTokenization, _canUseBatesNumbering, _canUsePdfFormat, _showProjectSettingsForensicInfo, _showContinueButton;
-        public bool CanUseTokenization { get { return _canUseTokenization; } set { _Set(ref _canUseTokenization, value, false); } }
-        public bool CanUseBatesNumbering { get { return _canUseBatesNumbering; } set { _Set(ref _canUseBatesNumbering, value, false); } }
-        public bool CanUsePdfFormat { get { return _canUsePdfFormat; } set { _Set(ref _canUsePdfFormat, value, false); } }
-        public bool ShowProjectSettingsForensicInfo { get { return _showProjectSettingsForensicInfo; } set { _Set(ref _showProjectSettingsForensicInfo, value, false); } }
-        public bool ShowContinueButton { get { return _showContinueButton; } set { _Set(ref _showContinueButton, value, false); } }
+        public bool CanUseTokenization { get { return _canUseTokenization; } set { if (_canUseTokenization != value) { _canUseTokenization = value; NotifyPropertyChanged("CanUseTokenization"); } } }
+        public bool CanUseBatesNumbering { get { return _canUseBatesNumbering; } set { if (_canUseBatesNumbering != value) { _canUseBatesNumbering = value; NotifyPropertyChanged("CanUseBatesNumbering"); } } }
+        public bool CanUsePdfFormat { get { return _canUsePdfFormat; } set { if (_canUsePdfFormat != value) { _canUsePdfFormat = value; NotifyPropertyChanged("CanUsePdfFormat"); } } }
+        public bool ShowProjectSettingsForensicInfo { get { return _showProjectSettingsForensicInfo; } set { if (_showProjectSettingsForensicInfo != value) { _showProjectSettingsForensicInfo = value; NotifyPropertyChanged("ShowProjectSettingsForensicInfo"); } } }
+        public bool ShowContinueButton { get { return _showContinueButton; } set { if (_showContinueButton != value) { _showContinueButton = value; NotifyPropertyChanged("ShowContinueButton"); } } }
     }
 }
