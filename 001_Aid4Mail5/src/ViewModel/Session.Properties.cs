@@ -94,7 +94,6 @@ namespace Aid4Mail5.ViewModel
         private int _displayIndex;
         private SessionStatus _status = SessionStatus.NotReady;
         private string _validatedName;
-        private string _sourceFolderTreeMessage = "";
         private string _targetFolderTreeMessage = "";
         private bool _enableReloadSourceFolderTreeLink;
         private bool _enableOpenTargetLocation;
@@ -328,12 +327,10 @@ namespace Aid4Mail5.ViewModel
             }
         }
 
-        public string SourceFolderTreeMessage { get { return _sourceFolderTreeMessage; } set { _Set(ref _sourceFolderTreeMessage, value); } }
         public string TargetFolderTreeMessage { get { return _targetFolderTreeMessage; } set { _Set(ref _targetFolderTreeMessage, value); } }
 
         public void ShowSourceFolderTreeMessage(string message, bool isError)
         {
-            SourceFolderTreeMessage = message;
             _OnPage(p =>
             {
                 p.tbxSourceFolderTreeMessage.Text = message;
@@ -344,7 +341,6 @@ namespace Aid4Mail5.ViewModel
 
         public void HideSourceFolderTreeMessage()
         {
-            SourceFolderTreeMessage = "";
             _OnPage(p => p.tbxSourceFolderTreeMessage.Visibility = Visibility.Collapsed);
         }
 
