@@ -135,12 +135,12 @@ namespace Aid4Mail5.ViewModel
 
         #region Links
         // A rename moves the session folder and its paths along; Project.ini lists the new folder when saved.
-        public string Name { get { return _name; } set { if (_name != value) { RenameSessionFolder(value); UpdateSessionPaths(value); _mainWindow_VM.Project.IsModified = true; } _Set(ref _name, value); } }
-        public string ValidatedName { get { return _validatedName; } set { _Set(ref _validatedName, value); } }
+        public string Name { get { return _name; } set { if (_name != value) { RenameSessionFolder(value); UpdateSessionPaths(value); _mainWindow_VM.Project.IsModified = true; _name = value; NotifyPropertyChanged("Name"); } } }
+        public string ValidatedName { get { return _validatedName; } set { if (_validatedName != value) { _validatedName = value; NotifyPropertyChanged("ValidatedName"); } } }
         public string UID { get; set; }
-        public int DisplayIndex { get { return _displayIndex; } set { _Set(ref _displayIndex, value); } }
+        public int DisplayIndex { get { return _displayIndex; } set { if (_displayIndex != value) { _displayIndex = value; NotifyPropertyChanged("DisplayIndex"); } } }
         public MainWindow_VM MainWindow_VM { get { return _mainWindow_VM; } }
-        public SessionSettings SessionSettings { get { return _sessionSettings; } set { _Set(ref _sessionSettings, value); } }
+        public SessionSettings SessionSettings { get { return _sessionSettings; } set { if (_sessionSettings != value) { _sessionSettings = value; NotifyPropertyChanged("SessionSettings"); } } }
         public Progress Progress { get; private set; }
         public ManageFolderTree ManageFolderTree { get; private set; }
         #endregion
@@ -153,8 +153,8 @@ namespace Aid4Mail5.ViewModel
         public string ErrorLogFilePath { get; private set; }
         public string DisplayProgressLogFilePath { get { return ProgressLogFilePath; } }
         public string DisplayErrorLogFilePath { get { return ErrorLogFilePath; } }
-        public string SourceImapLogFilePath { get { return _sourceImapLogFilePath; } private set { _Set(ref _sourceImapLogFilePath, value); } }
-        public string TargetImapLogFilePath { get { return _targetImapLogFilePath; } private set { _Set(ref _targetImapLogFilePath, value); } }
+        public string SourceImapLogFilePath { get { return _sourceImapLogFilePath; } private set { if (_sourceImapLogFilePath != value) { _sourceImapLogFilePath = value; NotifyPropertyChanged("SourceImapLogFilePath"); } } }
+        public string TargetImapLogFilePath { get { return _targetImapLogFilePath; } private set { if (_targetImapLogFilePath != value) { _targetImapLogFilePath = value; NotifyPropertyChanged("TargetImapLogFilePath"); } } }
 
         /// <summary>
         /// Every file of the session sits in the session folder, named after the session; "*" (from
@@ -327,7 +327,7 @@ namespace Aid4Mail5.ViewModel
             }
         }
 
-        public string TargetFolderTreeMessage { get { return _targetFolderTreeMessage; } set { _Set(ref _targetFolderTreeMessage, value); } }
+        public string TargetFolderTreeMessage { get { return _targetFolderTreeMessage; } set { if (_targetFolderTreeMessage != value) { _targetFolderTreeMessage = value; NotifyPropertyChanged("TargetFolderTreeMessage"); } } }
 
         public void ShowSourceFolderTreeMessage(string message, bool isError)
         {
@@ -506,24 +506,24 @@ namespace Aid4Mail5.ViewModel
         #endregion
 
         #region Page state
-        public bool EnableReloadSourceFolderTreeLink { get { return _enableReloadSourceFolderTreeLink; } set { _Set(ref _enableReloadSourceFolderTreeLink, value); } }
-        public bool EnableOpenTargetLocation { get { return _enableOpenTargetLocation; } set { _Set(ref _enableOpenTargetLocation, value); } }
-        public bool ShowOpenTargetLocation { get { return _showOpenTargetLocation; } set { _Set(ref _showOpenTargetLocation, value); } }
-        public bool ShowSourceFolderOrFilePopup { get { return _showSourceFolderOrFilePopup; } set { _Set(ref _showSourceFolderOrFilePopup, value); } }
-        public bool ShowTargetFolderOrFilePopup { get { return _showTargetFolderOrFilePopup; } set { _Set(ref _showTargetFolderOrFilePopup, value); } }
-        public bool ShowHyperlinkProgressLogFilePath { get { return _showHyperlinkProgressLogFilePath; } set { _Set(ref _showHyperlinkProgressLogFilePath, value); } }
-        public bool ShowHyperlinkErrorLogFilePath { get { return _showHyperlinkErrorLogFilePath; } set { _Set(ref _showHyperlinkErrorLogFilePath, value); } }
+        public bool EnableReloadSourceFolderTreeLink { get { return _enableReloadSourceFolderTreeLink; } set { if (_enableReloadSourceFolderTreeLink != value) { _enableReloadSourceFolderTreeLink = value; NotifyPropertyChanged("EnableReloadSourceFolderTreeLink"); } } }
+        public bool EnableOpenTargetLocation { get { return _enableOpenTargetLocation; } set { if (_enableOpenTargetLocation != value) { _enableOpenTargetLocation = value; NotifyPropertyChanged("EnableOpenTargetLocation"); } } }
+        public bool ShowOpenTargetLocation { get { return _showOpenTargetLocation; } set { if (_showOpenTargetLocation != value) { _showOpenTargetLocation = value; NotifyPropertyChanged("ShowOpenTargetLocation"); } } }
+        public bool ShowSourceFolderOrFilePopup { get { return _showSourceFolderOrFilePopup; } set { if (_showSourceFolderOrFilePopup != value) { _showSourceFolderOrFilePopup = value; NotifyPropertyChanged("ShowSourceFolderOrFilePopup"); } } }
+        public bool ShowTargetFolderOrFilePopup { get { return _showTargetFolderOrFilePopup; } set { if (_showTargetFolderOrFilePopup != value) { _showTargetFolderOrFilePopup = value; NotifyPropertyChanged("ShowTargetFolderOrFilePopup"); } } }
+        public bool ShowHyperlinkProgressLogFilePath { get { return _showHyperlinkProgressLogFilePath; } set { if (_showHyperlinkProgressLogFilePath != value) { _showHyperlinkProgressLogFilePath = value; NotifyPropertyChanged("ShowHyperlinkProgressLogFilePath"); } } }
+        public bool ShowHyperlinkErrorLogFilePath { get { return _showHyperlinkErrorLogFilePath; } set { if (_showHyperlinkErrorLogFilePath != value) { _showHyperlinkErrorLogFilePath = value; NotifyPropertyChanged("ShowHyperlinkErrorLogFilePath"); } } }
 
-        public string DateErrorDescription { get { return _dateErrorDescription; } set { _Set(ref _dateErrorDescription, value); } }
-        public string DateFromErrorDescription { get { return _dateFromErrorDescription; } set { _Set(ref _dateFromErrorDescription, value); } }
-        public string DateToErrorDescription { get { return _dateToErrorDescription; } set { _Set(ref _dateToErrorDescription, value); } }
-        public string NativeDateErrorDescription { get { return _nativeDateErrorDescription; } set { _Set(ref _nativeDateErrorDescription, value); } }
-        public string NativeDateFromErrorDescription { get { return _nativeDateFromErrorDescription; } set { _Set(ref _nativeDateFromErrorDescription, value); } }
-        public string NativeDateToErrorDescription { get { return _nativeDateToErrorDescription; } set { _Set(ref _nativeDateToErrorDescription, value); } }
-        public string TargetMailLocationErrorDescription { get { return _targetMailLocationErrorDescription; } set { _Set(ref _targetMailLocationErrorDescription, value); } }
-        public Visibility TargetMailLocationErrorVisibility { get { return _targetMailLocationErrorVisibility; } set { _Set(ref _targetMailLocationErrorVisibility, value); } }
-        public string TargetCloudAttachmentLocationErrorDescription { get { return _targetCloudAttachmentLocationErrorDescription; } set { _Set(ref _targetCloudAttachmentLocationErrorDescription, value); } }
-        public Visibility TargetCloudAttachmentLocationErrorVisibility { get { return _targetCloudAttachmentLocationErrorVisibility; } set { _Set(ref _targetCloudAttachmentLocationErrorVisibility, value); } }
+        public string DateErrorDescription { get { return _dateErrorDescription; } set { if (_dateErrorDescription != value) { _dateErrorDescription = value; NotifyPropertyChanged("DateErrorDescription"); } } }
+        public string DateFromErrorDescription { get { return _dateFromErrorDescription; } set { if (_dateFromErrorDescription != value) { _dateFromErrorDescription = value; NotifyPropertyChanged("DateFromErrorDescription"); } } }
+        public string DateToErrorDescription { get { return _dateToErrorDescription; } set { if (_dateToErrorDescription != value) { _dateToErrorDescription = value; NotifyPropertyChanged("DateToErrorDescription"); } } }
+        public string NativeDateErrorDescription { get { return _nativeDateErrorDescription; } set { if (_nativeDateErrorDescription != value) { _nativeDateErrorDescription = value; NotifyPropertyChanged("NativeDateErrorDescription"); } } }
+        public string NativeDateFromErrorDescription { get { return _nativeDateFromErrorDescription; } set { if (_nativeDateFromErrorDescription != value) { _nativeDateFromErrorDescription = value; NotifyPropertyChanged("NativeDateFromErrorDescription"); } } }
+        public string NativeDateToErrorDescription { get { return _nativeDateToErrorDescription; } set { if (_nativeDateToErrorDescription != value) { _nativeDateToErrorDescription = value; NotifyPropertyChanged("NativeDateToErrorDescription"); } } }
+        public string TargetMailLocationErrorDescription { get { return _targetMailLocationErrorDescription; } set { if (_targetMailLocationErrorDescription != value) { _targetMailLocationErrorDescription = value; NotifyPropertyChanged("TargetMailLocationErrorDescription"); } } }
+        public Visibility TargetMailLocationErrorVisibility { get { return _targetMailLocationErrorVisibility; } set { if (_targetMailLocationErrorVisibility != value) { _targetMailLocationErrorVisibility = value; NotifyPropertyChanged("TargetMailLocationErrorVisibility"); } } }
+        public string TargetCloudAttachmentLocationErrorDescription { get { return _targetCloudAttachmentLocationErrorDescription; } set { if (_targetCloudAttachmentLocationErrorDescription != value) { _targetCloudAttachmentLocationErrorDescription = value; NotifyPropertyChanged("TargetCloudAttachmentLocationErrorDescription"); } } }
+        public Visibility TargetCloudAttachmentLocationErrorVisibility { get { return _targetCloudAttachmentLocationErrorVisibility; } set { if (_targetCloudAttachmentLocationErrorVisibility != value) { _targetCloudAttachmentLocationErrorVisibility = value; NotifyPropertyChanged("TargetCloudAttachmentLocationErrorVisibility"); } } }
 
         public void ShowSessionNameErrorDescription(string message) { _ShowPageLabel(p => p.lblSessionNameErrorDescription, message); }
         public void RemoveSessionNameErrorDescription() { _ShowPageLabel(p => p.lblSessionNameErrorDescription, null); }
@@ -627,14 +627,6 @@ namespace Aid4Mail5.ViewModel
         #endregion
 
         #region Helpers
-        private void _Set<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
-        {
-            if (EqualityComparer<T>.Default.Equals(field, value))
-                return;
-            field = value;
-            NotifyPropertyChanged(propertyName);
-        }
-
         /// <summary>
         /// Runs an update of the settings page on the UI thread, only while this session is the
         /// one the page shows.

@@ -359,7 +359,7 @@ namespace Aid4Mail5.ViewModel
         #endregion
 
         #region Target MAPI profiles and stores
-        public List<string> TargetMapiProfiles { get { return _targetMapiProfiles; } set { _Set(ref _targetMapiProfiles, value); } }
+        public List<string> TargetMapiProfiles { get { return _targetMapiProfiles; } set { if (_targetMapiProfiles != value) { _targetMapiProfiles = value; NotifyPropertyChanged("TargetMapiProfiles"); } } }
         public bool IsTargetMapiProfilesLoaded { get; set; }
         public bool IsTargetMapiStoresLoaded { get; set; }
 
