@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using MVVM;
 
 namespace Aid4Mail5.ViewModel
