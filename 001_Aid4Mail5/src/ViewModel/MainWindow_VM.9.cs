@@ -151,18 +151,6 @@ namespace Aid4Mail5.ViewModel
             set { if (_showStartMenu != value) { _showStartMenu = value; NotifyPropertyChanged("ShowStartMenu"); } }
         }
 
-        public bool ShowEditMenu
-        {
-            get { return _showEditMenu; }
-            set { if (_showEditMenu != value) { _showEditMenu = value; NotifyPropertyChanged("ShowEditMenu"); } }
-        }
-
-        public bool ShowHomeMenu
-        {
-            get { return _showHomeMenu; }
-            set { if (_showHomeMenu != value) { _showHomeMenu = value; NotifyPropertyChanged("ShowHomeMenu"); } }
-        }
-
         public bool ShowStandardMenu
         {
             get { return _showStandardMenu; }
@@ -199,126 +187,6 @@ namespace Aid4Mail5.ViewModel
             set { if (_showMSOutlookInfo != value) { _showMSOutlookInfo = value; NotifyPropertyChanged("ShowMSOutlookInfo"); } }
         }
 
-        public bool ShowFixRegistryForMapi
-        {
-            get { return _showFixRegistryForMapi; }
-            set { if (_showFixRegistryForMapi != value) { _showFixRegistryForMapi = value; NotifyPropertyChanged("ShowFixRegistryForMapi"); } }
-        }
-
-        public bool ShowAddButton
-        {
-            get { return _showAddButton; }
-            set { if (_showAddButton != value) { _showAddButton = value; NotifyPropertyChanged("ShowAddButton"); } }
-        }
-
-        public bool EnableAddButton
-        {
-            get { return _enableAddButton; }
-            set { if (_enableAddButton != value) { _enableAddButton = value; NotifyPropertyChanged("EnableAddButton"); } }
-        }
-
-        public bool ShowDuplicateButton
-        {
-            get { return _showDuplicateButton; }
-            set { if (_showDuplicateButton != value) { _showDuplicateButton = value; NotifyPropertyChanged("ShowDuplicateButton"); } }
-        }
-
-        public bool EnableDuplicateButton
-        {
-            get { return _enableDuplicateButton; }
-            set { if (_enableDuplicateButton != value) { _enableDuplicateButton = value; NotifyPropertyChanged("EnableDuplicateButton"); } }
-        }
-
-        public bool ShowDeleteButton
-        {
-            get { return _showDeleteButton; }
-            set { if (_showDeleteButton != value) { _showDeleteButton = value; NotifyPropertyChanged("ShowDeleteButton"); } }
-        }
-
-        public bool EnableDeleteButton
-        {
-            get { return _enableDeleteButton; }
-            set { if (_enableDeleteButton != value) { _enableDeleteButton = value; NotifyPropertyChanged("EnableDeleteButton"); } }
-        }
-
-        public bool ShowResetButton
-        {
-            get { return _showResetButton; }
-            set { if (_showResetButton != value) { _showResetButton = value; NotifyPropertyChanged("ShowResetButton"); } }
-        }
-
-        public bool EnableResetButton
-        {
-            get { return _enableResetButton; }
-            set { if (_enableResetButton != value) { _enableResetButton = value; NotifyPropertyChanged("EnableResetButton"); } }
-        }
-
-        public bool ShowRunSeparator
-        {
-            get { return _showRunSeparator; }
-            set { if (_showRunSeparator != value) { _showRunSeparator = value; NotifyPropertyChanged("ShowRunSeparator"); } }
-        }
-
-        public bool ShowRunAllSeparator
-        {
-            get { return _showRunAllSeparator; }
-            set { if (_showRunAllSeparator != value) { _showRunAllSeparator = value; NotifyPropertyChanged("ShowRunAllSeparator"); } }
-        }
-
-        public bool ShowRunAllButton
-        {
-            get { return _showRunAllButton; }
-            set { if (_showRunAllButton != value) { _showRunAllButton = value; NotifyPropertyChanged("ShowRunAllButton"); } }
-        }
-
-        public bool EnableRunAllButton
-        {
-            get { return _enableRunAllButton; }
-            set { if (_enableRunAllButton != value) { _enableRunAllButton = value; NotifyPropertyChanged("EnableRunAllButton"); } }
-        }
-
-        public bool ShowResumeAllButton
-        {
-            get { return _showResumeAllButton; }
-            set { if (_showResumeAllButton != value) { _showResumeAllButton = value; NotifyPropertyChanged("ShowResumeAllButton"); } }
-        }
-
-        public bool ShowPauseAllButton
-        {
-            get { return _showPauseAllButton; }
-            set { if (_showPauseAllButton != value) { _showPauseAllButton = value; NotifyPropertyChanged("ShowPauseAllButton"); } }
-        }
-
-        public bool ShowStopAllButton
-        {
-            get { return _showStopAllButton; }
-            set { if (_showStopAllButton != value) { _showStopAllButton = value; NotifyPropertyChanged("ShowStopAllButton"); } }
-        }
-
-        public bool EnableStopAllButton
-        {
-            get { return _enableStopAllButton; }
-            set { if (_enableStopAllButton != value) { _enableStopAllButton = value; NotifyPropertyChanged("EnableStopAllButton"); } }
-        }
-
-        public bool EnableSessionsButton
-        {
-            get { return _enableSessionsButton; }
-            set { if (_enableSessionsButton != value) { _enableSessionsButton = value; NotifyPropertyChanged("EnableSessionsButton"); } }
-        }
-
-        public bool EnableProjectButton
-        {
-            get { return _enableProjectButton; }
-            set { if (_enableProjectButton != value) { _enableProjectButton = value; NotifyPropertyChanged("EnableProjectButton"); } }
-        }
-
-        public bool EnableOptionsButton
-        {
-            get { return _enableOptionsButton; }
-            set { if (_enableOptionsButton != value) { _enableOptionsButton = value; NotifyPropertyChanged("EnableOptionsButton"); } }
-        }
-
         public bool EnableNewProjectMenu
         {
             get { return _enableNewProjectMenu; }
@@ -341,12 +209,6 @@ namespace Aid4Mail5.ViewModel
         {
             get { return _enableSaveProjectMenu; }
             set { if (_enableSaveProjectMenu != value) { _enableSaveProjectMenu = value; NotifyPropertyChanged("EnableSaveProjectMenu"); } }
-        }
-
-        public bool EnableCloseProjectMenu
-        {
-            get { return _enableCloseProjectMenu; }
-            set { if (_enableCloseProjectMenu != value) { _enableCloseProjectMenu = value; NotifyPropertyChanged("EnableCloseProjectMenu"); } }
         }
 
         public bool EnableRecentProjectsMenu
@@ -1678,7 +1540,7 @@ namespace Aid4Mail5.ViewModel
         }
 
         /// <summary>
-        /// Shows and enables the session buttons and menus from the session flags and the page
+        /// Shows and enables the session menus from the session flags and the page
         /// shown.
         /// </summary>
         public void UpdateUI_SessionsItems()
@@ -1686,34 +1548,31 @@ namespace Aid4Mail5.ViewModel
             bool isSessionPage = ShowButtonsBar && HasProjectOpened && !_isInIntroPage;
             bool isIdle = !HasConsoleRunning && !_isDuplicatingProcessRunning;
 
-            ShowAddButton = ShowAddMenu = isSessionPage;
-            EnableAddButton = EnableAddMenu = isIdle;
-            ShowDuplicateButton = ShowDuplicateMenu = isSessionPage;
-            EnableDuplicateButton = EnableDuplicateMenu = isIdle && SelectedSession != null;
-            ShowDeleteButton = ShowDeleteMenu = isSessionPage;
-            EnableDeleteButton = EnableDeleteMenu = isIdle && HasTwoOrMoreSessions;
-            ShowResetButton = ShowResetMenu = isSessionPage;
-            EnableResetButton = EnableResetMenu = SelectedSession != null && !SelectedSession.IsRunning && !SelectedSession.IsPaused && !SelectedSession.IsWaiting;
+            ShowAddMenu = isSessionPage;
+            EnableAddMenu = isIdle;
+            ShowDuplicateMenu = isSessionPage;
+            EnableDuplicateMenu = isIdle && SelectedSession != null;
+            ShowDeleteMenu = isSessionPage;
+            EnableDeleteMenu = isIdle && HasTwoOrMoreSessions;
+            ShowResetMenu = isSessionPage;
+            EnableResetMenu = SelectedSession != null && !SelectedSession.IsRunning && !SelectedSession.IsPaused && !SelectedSession.IsWaiting;
 
-            ShowRunSeparator = isSessionPage;
-            ShowRunAllSeparator = isSessionPage && HasTwoOrMoreSessions;
-            ShowRunAllButton = ShowRunAllMenu = isSessionPage && HasTwoOrMoreSessions && !HasAllSessionsPaused;
-            EnableRunAllButton = EnableRunAllMenu = HasSessionRunnable;
-            ShowPauseAllButton = ShowPauseAllMenu = isSessionPage && HasSessionRunning && !HasAllSessionsPaused;
-            ShowResumeAllButton = ShowResumeAllMenu = isSessionPage && HasSessionPaused;
-            ShowStopAllButton = ShowStopAllMenu = isSessionPage && HasTwoOrMoreSessions;
-            EnableStopAllButton = EnableStopAllMenu = HasSessionActive;
+            ShowRunAllMenu = isSessionPage && HasTwoOrMoreSessions && !HasAllSessionsPaused;
+            EnableRunAllMenu = HasSessionRunnable;
+            ShowPauseAllMenu = isSessionPage && HasSessionRunning && !HasAllSessionsPaused;
+            ShowResumeAllMenu = isSessionPage && HasSessionPaused;
+            ShowStopAllMenu = isSessionPage && HasTwoOrMoreSessions;
+            EnableStopAllMenu = HasSessionActive;
 
             ShowSelectSessionMenu = isSessionPage && HasTwoOrMoreSessions;
             ShowSessionMoveMenu = isSessionPage && HasTwoOrMoreSessions;
 
-            EnableSessionsButton = EnableSessionSettingsMenu = HasProjectOpened;
-            EnableProjectButton = EnableProjectSettingsMenu = HasProjectOpened;
-            EnableOptionsButton = EnableAid4MailSettingsMenu = true;
+            EnableSessionSettingsMenu = HasProjectOpened;
+            EnableProjectSettingsMenu = HasProjectOpened;
+            EnableAid4MailSettingsMenu = true;
             EnableNewProjectMenu = EnableOpenProjectMenu = EnableRecentProjectsMenu = !HasSessionActive;
             ShowSaveProjectMenu = HasProjectOpened;
             EnableSaveProjectMenu = HasProjectOpened;
-            EnableCloseProjectMenu = HasProjectOpened && !HasSessionActive;
         }
         #endregion Session commands
 
