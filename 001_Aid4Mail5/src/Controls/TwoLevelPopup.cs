@@ -8,8 +8,8 @@ using System.Windows.Controls.Primitives;
 namespace Aid4Mail5.Controls
 {
     /// <summary>
-    /// A popup menu of tokens in two levels. Each entry of ItemsSource is either a group,
-    /// KeyValuePair&lt;string, List&lt;string&gt;&gt; (its name, then its tokens), or a single token string.
+    /// A popup menu of tokens in two levels. Each entry of ItemsSource is a group,
+    /// KeyValuePair&lt;string, List&lt;string&gt;&gt; (its name, then its tokens).
     /// Choosing a token stores it in SelectedItem, closes the popup and raises SelectionChanged.
     /// </summary>
     public class TwoLevelPopup : Popup
@@ -49,10 +49,6 @@ namespace Aid4Mail5.Controls
                         foreach (string token in group.Value)
                             groupItem.Items.Add(_NewTokenItem(token));
                         _menu.Items.Add(groupItem);
-                    }
-                    else if (item is string token)
-                    {
-                        _menu.Items.Add(_NewTokenItem(token));
                     }
                 }
             }
