@@ -650,7 +650,7 @@ namespace Aid4Mail5.ViewModel
 		private void _BuildTargetFolderTree(ref ExBackgroundWorker exBackgroundWorker)
 		{
 			// Check if outlook is installed
-			bool useOutlook = MailFormatHelper.IsMapiFormat(_sessionSettings.TargetMailFormat, _sessionSettings.TargetHasOutlookOption);
+			bool useOutlook = MailFormatHelper.IsMapiFormat(_sessionSettings.TargetMailFormat, true);
 			if (useOutlook && App.IsOutlookInstalled == false)
 			{
 				try
