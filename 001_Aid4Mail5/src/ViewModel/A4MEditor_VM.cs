@@ -34,7 +34,7 @@ namespace Aid4Mail5.ViewModel
         public File_VM File_VM { get; }
 
         A4MDocument _document = new A4MDocument();
-        public A4MDocument Document { get { return _document; } set { _document = value; NotifyPropertyChanged(); } }
+        public A4MDocument Document { get { return _document; } set { _document = value; NotifyPropertyChanged("Document"); } }
 
         public double Zoom { get; private set; } = 1.0;
         public double Left { get; set; }
@@ -66,9 +66,9 @@ namespace Aid4Mail5.ViewModel
         public string Title => EditorName + " - " + Document.FileName + (IsTextModified ? " *" : "");
 
         string _insertEditorText = "";
-        public string InsertEditorText { get { return _insertEditorText; } set { _insertEditorText = value; NotifyPropertyChanged(); } }
+        public string InsertEditorText { get { return _insertEditorText; } set { _insertEditorText = value; NotifyPropertyChanged("InsertEditorText"); } }
         bool _isInsertEditorOpen;
-        public bool IsInsertEditorOpen { get { return _isInsertEditorOpen; } set { _isInsertEditorOpen = value; NotifyPropertyChanged(); } }
+        public bool IsInsertEditorOpen { get { return _isInsertEditorOpen; } set { _isInsertEditorOpen = value; NotifyPropertyChanged("IsInsertEditorOpen"); } }
 
         /// <summary>
         /// Prepares the editor for a file of the given type: the file at filePath, or a new one
@@ -108,10 +108,10 @@ namespace Aid4Mail5.ViewModel
         public string FilePath { get; set; }
 
         string _fileName = "";
-        public string FileName { get { return _fileName; } set { _fileName = value; NotifyPropertyChanged(); } }
+        public string FileName { get { return _fileName; } set { _fileName = value; NotifyPropertyChanged("FileName"); } }
 
         string _text = "";
-        public string Text { get { return _text; } set { _text = value; NotifyPropertyChanged(); } }
+        public string Text { get { return _text; } set { _text = value; NotifyPropertyChanged("Text"); } }
     }
 
     public class Editor_VM
@@ -125,13 +125,13 @@ namespace Aid4Mail5.ViewModel
     public class TextFormat : Base_VM
     {
         FontFamily _family = new FontFamily("Consolas");
-        public FontFamily Family { get { return _family; } set { _family = value; NotifyPropertyChanged(); } }
+        public FontFamily Family { get { return _family; } set { _family = value; NotifyPropertyChanged("Family"); } }
 
         double _size = 12.0;
-        public double Size { get { return _size; } set { _size = value; NotifyPropertyChanged(); } }
+        public double Size { get { return _size; } set { _size = value; NotifyPropertyChanged("Size"); } }
 
         TextWrapping _wrap = TextWrapping.Wrap;
-        public TextWrapping Wrap { get { return _wrap; } set { _wrap = value; NotifyPropertyChanged(); } }
+        public TextWrapping Wrap { get { return _wrap; } set { _wrap = value; NotifyPropertyChanged("Wrap"); } }
     }
 
     /// <summary>
