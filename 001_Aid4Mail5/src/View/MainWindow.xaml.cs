@@ -198,6 +198,6 @@ namespace Aid4Mail5.View
         private void ProxySettingsImap_Click(object sender, RoutedEventArgs e) { _mainWindow_VM.ApplyAppAndProjectSettings(); _mainWindow_VM.LoadProxySettingsImapPage(); }
         private void ActivateLicense_Click(object sender, RoutedEventArgs e) { _mainWindow_VM.ApplyAppAndProjectSettings(); _mainWindow_VM.LoadActivationLicensePage(); }
         private void ImportLicenseKey_Click(object sender, RoutedEventArgs e) { _mainWindow_VM.ImportLicenseKey(); }
-        #endregion Menu
+        #endregion
     }
 }

@@ -469,7 +469,7 @@ namespace Aid4Mail5.ViewModel
             set { if (_isNewsPageSelected != value) { _isNewsPageSelected = value; NotifyPropertyChanged("IsNewsPageSelected"); } }
         }
 
-        #endregion Properties
+        #endregion
 
         #region INavigatorObserver
         public void EnableBackwardNav(bool isBackwardNavEnabled)
@@ -481,7 +481,7 @@ namespace Aid4Mail5.ViewModel
         {
             IsForwardNavEnabled = isForwardNavEnabled;
         }
-        #endregion INavigatorObserver
+        #endregion
 
         #region Licence
         /// <summary>
@@ -586,7 +586,7 @@ namespace Aid4Mail5.ViewModel
             }
         }
 
-        #endregion Licence
+        #endregion
 
         #region Navigation
         private void _ShowIntroPage(Page page)
@@ -930,7 +930,7 @@ namespace Aid4Mail5.ViewModel
                 SelectSession(0);
             }
         }
-        #endregion Navigation
+        #endregion
 
         #region Logs
         public void RefreshProgressLog(Session session)
@@ -948,7 +948,7 @@ namespace Aid4Mail5.ViewModel
                 SetErrorLog();
             }
         }
-        #endregion Logs
+        #endregion
 
         #region Folders
         private string _PickFolder(string initialPath)
@@ -1043,7 +1043,7 @@ namespace Aid4Mail5.ViewModel
         {
             Application.Current?.Dispatcher.Invoke(() => Mouse.OverrideCursor = null);
         }
-        #endregion Folders
+        #endregion
 
         #region Ini file
         /// <summary>
@@ -1083,7 +1083,7 @@ namespace Aid4Mail5.ViewModel
             }
             SaveAppIniFile(recentProjectPaths);
         }
-        #endregion Ini file
+        #endregion
 
         #region Project commands
         /// <summary>
@@ -1219,7 +1219,7 @@ namespace Aid4Mail5.ViewModel
         {
             OpenProject(projectFolderPath, false, true);
         }
-        #endregion Project commands
+        #endregion
 
         #region Session commands
         /// <summary>
@@ -1574,7 +1574,7 @@ namespace Aid4Mail5.ViewModel
             ShowSaveProjectMenu = HasProjectOpened;
             EnableSaveProjectMenu = HasProjectOpened;
         }
-        #endregion Session commands
+        #endregion
 
     }
 }
