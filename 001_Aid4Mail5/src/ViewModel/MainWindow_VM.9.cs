@@ -151,18 +151,6 @@ namespace Aid4Mail5.ViewModel
             set { if (_showStartMenu != value) { _showStartMenu = value; NotifyPropertyChanged("ShowStartMenu"); } }
         }
 
-        public bool ShowEditMenu
-        {
-            get { return _showEditMenu; }
-            set { if (_showEditMenu != value) { _showEditMenu = value; NotifyPropertyChanged("ShowEditMenu"); } }
-        }
-
-        public bool ShowHomeMenu
-        {
-            get { return _showHomeMenu; }
-            set { if (_showHomeMenu != value) { _showHomeMenu = value; NotifyPropertyChanged("ShowHomeMenu"); } }
-        }
-
         public bool ShowStandardMenu
         {
             get { return _showStandardMenu; }
@@ -187,102 +175,6 @@ namespace Aid4Mail5.ViewModel
             set { if (_showStatusSessionColumn != value) { _showStatusSessionColumn = value; NotifyPropertyChanged("ShowStatusSessionColumn"); } }
         }
 
-        public bool ShowTestEnterpriseTrial
-        {
-            get { return _showTestEnterpriseTrial; }
-            set { if (_showTestEnterpriseTrial != value) { _showTestEnterpriseTrial = value; NotifyPropertyChanged("ShowTestEnterpriseTrial"); } }
-        }
-
-        public bool CheckTestEnterpriseTrial
-        {
-            get { return _checkTestEnterpriseTrial; }
-            set { if (_checkTestEnterpriseTrial != value) { _checkTestEnterpriseTrial = value; NotifyPropertyChanged("CheckTestEnterpriseTrial"); } }
-        }
-
-        public bool ShowTestEnterprise
-        {
-            get { return _showTestEnterprise; }
-            set { if (_showTestEnterprise != value) { _showTestEnterprise = value; NotifyPropertyChanged("ShowTestEnterprise"); } }
-        }
-
-        public bool CheckTestEnterprise
-        {
-            get { return _checkTestEnterprise; }
-            set { if (_checkTestEnterprise != value) { _checkTestEnterprise = value; NotifyPropertyChanged("CheckTestEnterprise"); } }
-        }
-
-        public bool ShowTestInvestigatorTrial
-        {
-            get { return _showTestInvestigatorTrial; }
-            set { if (_showTestInvestigatorTrial != value) { _showTestInvestigatorTrial = value; NotifyPropertyChanged("ShowTestInvestigatorTrial"); } }
-        }
-
-        public bool CheckTestInvestigatorTrial
-        {
-            get { return _checkTestInvestigatorTrial; }
-            set { if (_checkTestInvestigatorTrial != value) { _checkTestInvestigatorTrial = value; NotifyPropertyChanged("CheckTestInvestigatorTrial"); } }
-        }
-
-        public bool ShowTestInvestigator
-        {
-            get { return _showTestInvestigator; }
-            set { if (_showTestInvestigator != value) { _showTestInvestigator = value; NotifyPropertyChanged("ShowTestInvestigator"); } }
-        }
-
-        public bool CheckTestInvestigator
-        {
-            get { return _checkTestInvestigator; }
-            set { if (_checkTestInvestigator != value) { _checkTestInvestigator = value; NotifyPropertyChanged("CheckTestInvestigator"); } }
-        }
-
-        public bool ShowTestInvestigatorLight
-        {
-            get { return _showTestInvestigatorLight; }
-            set { if (_showTestInvestigatorLight != value) { _showTestInvestigatorLight = value; NotifyPropertyChanged("ShowTestInvestigatorLight"); } }
-        }
-
-        public bool CheckTestInvestigatorLight
-        {
-            get { return _checkTestInvestigatorLight; }
-            set { if (_checkTestInvestigatorLight != value) { _checkTestInvestigatorLight = value; NotifyPropertyChanged("CheckTestInvestigatorLight"); } }
-        }
-
-        public bool ShowTestConverterTrial
-        {
-            get { return _showTestConverterTrial; }
-            set { if (_showTestConverterTrial != value) { _showTestConverterTrial = value; NotifyPropertyChanged("ShowTestConverterTrial"); } }
-        }
-
-        public bool CheckTestConverterTrial
-        {
-            get { return _checkTestConverterTrial; }
-            set { if (_checkTestConverterTrial != value) { _checkTestConverterTrial = value; NotifyPropertyChanged("CheckTestConverterTrial"); } }
-        }
-
-        public bool ShowTestConverter
-        {
-            get { return _showTestConverter; }
-            set { if (_showTestConverter != value) { _showTestConverter = value; NotifyPropertyChanged("ShowTestConverter"); } }
-        }
-
-        public bool CheckTestConverter
-        {
-            get { return _checkTestConverter; }
-            set { if (_checkTestConverter != value) { _checkTestConverter = value; NotifyPropertyChanged("CheckTestConverter"); } }
-        }
-
-        public bool ShowTestConverterLight
-        {
-            get { return _showTestConverterLight; }
-            set { if (_showTestConverterLight != value) { _showTestConverterLight = value; NotifyPropertyChanged("ShowTestConverterLight"); } }
-        }
-
-        public bool CheckTestConverterLight
-        {
-            get { return _checkTestConverterLight; }
-            set { if (_checkTestConverterLight != value) { _checkTestConverterLight = value; NotifyPropertyChanged("CheckTestConverterLight"); } }
-        }
-
         public bool ShowProxySettings
         {
             get { return _showProxySettings; }
@@ -293,126 +185,6 @@ namespace Aid4Mail5.ViewModel
         {
             get { return _showMSOutlookInfo; }
             set { if (_showMSOutlookInfo != value) { _showMSOutlookInfo = value; NotifyPropertyChanged("ShowMSOutlookInfo"); } }
-        }
-
-        public bool ShowFixRegistryForMapi
-        {
-            get { return _showFixRegistryForMapi; }
-            set { if (_showFixRegistryForMapi != value) { _showFixRegistryForMapi = value; NotifyPropertyChanged("ShowFixRegistryForMapi"); } }
-        }
-
-        public bool ShowAddButton
-        {
-            get { return _showAddButton; }
-            set { if (_showAddButton != value) { _showAddButton = value; NotifyPropertyChanged("ShowAddButton"); } }
-        }
-
-        public bool EnableAddButton
-        {
-            get { return _enableAddButton; }
-            set { if (_enableAddButton != value) { _enableAddButton = value; NotifyPropertyChanged("EnableAddButton"); } }
-        }
-
-        public bool ShowDuplicateButton
-        {
-            get { return _showDuplicateButton; }
-            set { if (_showDuplicateButton != value) { _showDuplicateButton = value; NotifyPropertyChanged("ShowDuplicateButton"); } }
-        }
-
-        public bool EnableDuplicateButton
-        {
-            get { return _enableDuplicateButton; }
-            set { if (_enableDuplicateButton != value) { _enableDuplicateButton = value; NotifyPropertyChanged("EnableDuplicateButton"); } }
-        }
-
-        public bool ShowDeleteButton
-        {
-            get { return _showDeleteButton; }
-            set { if (_showDeleteButton != value) { _showDeleteButton = value; NotifyPropertyChanged("ShowDeleteButton"); } }
-        }
-
-        public bool EnableDeleteButton
-        {
-            get { return _enableDeleteButton; }
-            set { if (_enableDeleteButton != value) { _enableDeleteButton = value; NotifyPropertyChanged("EnableDeleteButton"); } }
-        }
-
-        public bool ShowResetButton
-        {
-            get { return _showResetButton; }
-            set { if (_showResetButton != value) { _showResetButton = value; NotifyPropertyChanged("ShowResetButton"); } }
-        }
-
-        public bool EnableResetButton
-        {
-            get { return _enableResetButton; }
-            set { if (_enableResetButton != value) { _enableResetButton = value; NotifyPropertyChanged("EnableResetButton"); } }
-        }
-
-        public bool ShowRunSeparator
-        {
-            get { return _showRunSeparator; }
-            set { if (_showRunSeparator != value) { _showRunSeparator = value; NotifyPropertyChanged("ShowRunSeparator"); } }
-        }
-
-        public bool ShowRunAllSeparator
-        {
-            get { return _showRunAllSeparator; }
-            set { if (_showRunAllSeparator != value) { _showRunAllSeparator = value; NotifyPropertyChanged("ShowRunAllSeparator"); } }
-        }
-
-        public bool ShowRunAllButton
-        {
-            get { return _showRunAllButton; }
-            set { if (_showRunAllButton != value) { _showRunAllButton = value; NotifyPropertyChanged("ShowRunAllButton"); } }
-        }
-
-        public bool EnableRunAllButton
-        {
-            get { return _enableRunAllButton; }
-            set { if (_enableRunAllButton != value) { _enableRunAllButton = value; NotifyPropertyChanged("EnableRunAllButton"); } }
-        }
-
-        public bool ShowResumeAllButton
-        {
-            get { return _showResumeAllButton; }
-            set { if (_showResumeAllButton != value) { _showResumeAllButton = value; NotifyPropertyChanged("ShowResumeAllButton"); } }
-        }
-
-        public bool ShowPauseAllButton
-        {
-            get { return _showPauseAllButton; }
-            set { if (_showPauseAllButton != value) { _showPauseAllButton = value; NotifyPropertyChanged("ShowPauseAllButton"); } }
-        }
-
-        public bool ShowStopAllButton
-        {
-            get { return _showStopAllButton; }
-            set { if (_showStopAllButton != value) { _showStopAllButton = value; NotifyPropertyChanged("ShowStopAllButton"); } }
-        }
-
-        public bool EnableStopAllButton
-        {
-            get { return _enableStopAllButton; }
-            set { if (_enableStopAllButton != value) { _enableStopAllButton = value; NotifyPropertyChanged("EnableStopAllButton"); } }
-        }
-
-        public bool EnableSessionsButton
-        {
-            get { return _enableSessionsButton; }
-            set { if (_enableSessionsButton != value) { _enableSessionsButton = value; NotifyPropertyChanged("EnableSessionsButton"); } }
-        }
-
-        public bool EnableProjectButton
-        {
-            get { return _enableProjectButton; }
-            set { if (_enableProjectButton != value) { _enableProjectButton = value; NotifyPropertyChanged("EnableProjectButton"); } }
-        }
-
-        public bool EnableOptionsButton
-        {
-            get { return _enableOptionsButton; }
-            set { if (_enableOptionsButton != value) { _enableOptionsButton = value; NotifyPropertyChanged("EnableOptionsButton"); } }
         }
 
         public bool EnableNewProjectMenu
@@ -437,12 +209,6 @@ namespace Aid4Mail5.ViewModel
         {
             get { return _enableSaveProjectMenu; }
             set { if (_enableSaveProjectMenu != value) { _enableSaveProjectMenu = value; NotifyPropertyChanged("EnableSaveProjectMenu"); } }
-        }
-
-        public bool EnableCloseProjectMenu
-        {
-            get { return _enableCloseProjectMenu; }
-            set { if (_enableCloseProjectMenu != value) { _enableCloseProjectMenu = value; NotifyPropertyChanged("EnableCloseProjectMenu"); } }
         }
 
         public bool EnableRecentProjectsMenu
@@ -703,7 +469,7 @@ namespace Aid4Mail5.ViewModel
             set { if (_isNewsPageSelected != value) { _isNewsPageSelected = value; NotifyPropertyChanged("IsNewsPageSelected"); } }
         }
 
-        #endregion Properties
+        #endregion
 
         #region INavigatorObserver
         public void EnableBackwardNav(bool isBackwardNavEnabled)
@@ -715,7 +481,7 @@ namespace Aid4Mail5.ViewModel
         {
             IsForwardNavEnabled = isForwardNavEnabled;
         }
-        #endregion INavigatorObserver
+        #endregion
 
         #region Licence
         /// <summary>
@@ -820,7 +586,7 @@ namespace Aid4Mail5.ViewModel
             }
         }
 
-        #endregion Licence
+        #endregion
 
         #region Navigation
         private void _ShowIntroPage(Page page)
@@ -1164,7 +930,7 @@ namespace Aid4Mail5.ViewModel
                 SelectSession(0);
             }
         }
-        #endregion Navigation
+        #endregion
 
         #region Logs
         public void RefreshProgressLog(Session session)
@@ -1182,7 +948,7 @@ namespace Aid4Mail5.ViewModel
                 SetErrorLog();
             }
         }
-        #endregion Logs
+        #endregion
 
         #region Folders
         private string _PickFolder(string initialPath)
@@ -1277,7 +1043,7 @@ namespace Aid4Mail5.ViewModel
         {
             Application.Current?.Dispatcher.Invoke(() => Mouse.OverrideCursor = null);
         }
-        #endregion Folders
+        #endregion
 
         #region Ini file
         /// <summary>
@@ -1317,7 +1083,7 @@ namespace Aid4Mail5.ViewModel
             }
             SaveAppIniFile(recentProjectPaths);
         }
-        #endregion Ini file
+        #endregion
 
         #region Project commands
         /// <summary>
@@ -1453,7 +1219,7 @@ namespace Aid4Mail5.ViewModel
         {
             OpenProject(projectFolderPath, false, true);
         }
-        #endregion Project commands
+        #endregion
 
         #region Session commands
         /// <summary>
@@ -1774,7 +1540,7 @@ namespace Aid4Mail5.ViewModel
         }
 
         /// <summary>
-        /// Shows and enables the session buttons and menus from the session flags and the page
+        /// Shows and enables the session menus from the session flags and the page
         /// shown.
         /// </summary>
         public void UpdateUI_SessionsItems()
@@ -1782,36 +1548,33 @@ namespace Aid4Mail5.ViewModel
             bool isSessionPage = ShowButtonsBar && HasProjectOpened && !_isInIntroPage;
             bool isIdle = !HasConsoleRunning && !_isDuplicatingProcessRunning;
 
-            ShowAddButton = ShowAddMenu = isSessionPage;
-            EnableAddButton = EnableAddMenu = isIdle;
-            ShowDuplicateButton = ShowDuplicateMenu = isSessionPage;
-            EnableDuplicateButton = EnableDuplicateMenu = isIdle && SelectedSession != null;
-            ShowDeleteButton = ShowDeleteMenu = isSessionPage;
-            EnableDeleteButton = EnableDeleteMenu = isIdle && HasTwoOrMoreSessions;
-            ShowResetButton = ShowResetMenu = isSessionPage;
-            EnableResetButton = EnableResetMenu = SelectedSession != null && !SelectedSession.IsRunning && !SelectedSession.IsPaused && !SelectedSession.IsWaiting;
+            ShowAddMenu = isSessionPage;
+            EnableAddMenu = isIdle;
+            ShowDuplicateMenu = isSessionPage;
+            EnableDuplicateMenu = isIdle && SelectedSession != null;
+            ShowDeleteMenu = isSessionPage;
+            EnableDeleteMenu = isIdle && HasTwoOrMoreSessions;
+            ShowResetMenu = isSessionPage;
+            EnableResetMenu = SelectedSession != null && !SelectedSession.IsRunning && !SelectedSession.IsPaused && !SelectedSession.IsWaiting;
 
-            ShowRunSeparator = isSessionPage;
-            ShowRunAllSeparator = isSessionPage && HasTwoOrMoreSessions;
-            ShowRunAllButton = ShowRunAllMenu = isSessionPage && HasTwoOrMoreSessions && !HasAllSessionsPaused;
-            EnableRunAllButton = EnableRunAllMenu = HasSessionRunnable;
-            ShowPauseAllButton = ShowPauseAllMenu = isSessionPage && HasSessionRunning && !HasAllSessionsPaused;
-            ShowResumeAllButton = ShowResumeAllMenu = isSessionPage && HasSessionPaused;
-            ShowStopAllButton = ShowStopAllMenu = isSessionPage && HasTwoOrMoreSessions;
-            EnableStopAllButton = EnableStopAllMenu = HasSessionActive;
+            ShowRunAllMenu = isSessionPage && HasTwoOrMoreSessions && !HasAllSessionsPaused;
+            EnableRunAllMenu = HasSessionRunnable;
+            ShowPauseAllMenu = isSessionPage && HasSessionRunning && !HasAllSessionsPaused;
+            ShowResumeAllMenu = isSessionPage && HasSessionPaused;
+            ShowStopAllMenu = isSessionPage && HasTwoOrMoreSessions;
+            EnableStopAllMenu = HasSessionActive;
 
             ShowSelectSessionMenu = isSessionPage && HasTwoOrMoreSessions;
             ShowSessionMoveMenu = isSessionPage && HasTwoOrMoreSessions;
 
-            EnableSessionsButton = EnableSessionSettingsMenu = HasProjectOpened;
-            EnableProjectButton = EnableProjectSettingsMenu = HasProjectOpened;
-            EnableOptionsButton = EnableAid4MailSettingsMenu = true;
+            EnableSessionSettingsMenu = HasProjectOpened;
+            EnableProjectSettingsMenu = HasProjectOpened;
+            EnableAid4MailSettingsMenu = true;
             EnableNewProjectMenu = EnableOpenProjectMenu = EnableRecentProjectsMenu = !HasSessionActive;
             ShowSaveProjectMenu = HasProjectOpened;
             EnableSaveProjectMenu = HasProjectOpened;
-            EnableCloseProjectMenu = HasProjectOpened && !HasSessionActive;
         }
-        #endregion Session commands
+        #endregion
 
     }
 }
