@@ -395,8 +395,8 @@ namespace Aid4Mail5.View
         }
 
         /// <summary>
-        /// Maintains the text in the project name textbox after first UpdateSource(). The other
-        /// box being typed in, which pushes its text only on losing the focus, pushes it now.
+        /// Maintains the text in the project name textbox after first UpdateSource()
+        /// The other box being typed in, which pushes its text only on losing the focus, pushes it now.
         /// </summary>
         public void UpdateBoundSources()
         {
