@@ -767,28 +767,7 @@ namespace Aid4Mail5.ViewModel
                 }
             }
 
-            if (licenseArgs != null && licenseArgs.ErrorCode == 0 && licenseArgs.Result != LicenseResult.INVALID)
-            {
-                A4MLicense.LoadLicenseInfo(licenseArgs);
-                A4MLicense.LoadConfigDictionary(a4MQueryConsoleModel.GetConfigInfo(A4MLicense.EditionContractedName));
-                _LoadAllDictionaries();
-                A4MLicense.LoadSettingsFromConfigInfo();
-                _PrepareUIAccordingToLicense(licenseArgs, onlyTabs: true, initMainWindow: false);
-
-                if (_isInIntroPage)
-                {
-                    LoadMainPage(true);
-                }
-                else
-                {
-                    ShowMsgActivationSuccessful = true;
-                }
-            }
-            else
-            {
-                string msg = (licenseArgs == null || String.IsNullOrEmpty(licenseArgs.ErrorMsg)) ? App.Localized["msgNoDescriptionError"] ?? "" : licenseArgs.ErrorMsg;
-                MainWindow.ShowMessage(msg, "Import licence key", MessageBoxDlgButtons.OK, System.Drawing.SystemIcons.Warning, MessageBoxDefaultButton.Button1, false);
-            }
+            _LoadLicenseAnswer(licenseArgs, a4MQueryConsoleModel, "Import licence key");
         }
 
         /// <summary>

@@ -546,7 +546,15 @@ namespace Aid4Mail5.ViewModel
                 else
                     _Restore_A4MKeys();
             }
+            _LoadLicenseAnswer(licenseArgs, a4MQueryConsoleModel, "Activation license");
+        }
 
+        /// <summary>
+        /// The engine's answer to an activation or a key import: a valid licence is loaded and the
+        /// main page or the success message shown; any other answer is shown under the caption.
+        /// </summary>
+        private void _LoadLicenseAnswer(LicenseArgs licenseArgs, A4MQueryConsoleModel a4MQueryConsoleModel, string caption)
+        {
             if (licenseArgs != null && licenseArgs.ErrorCode == 0 && licenseArgs.Result != LicenseResult.INVALID)
             {
                 A4MLicense.LoadLicenseInfo(licenseArgs);
@@ -567,7 +575,7 @@ namespace Aid4Mail5.ViewModel
             else
             {
                 string msg = (licenseArgs == null || String.IsNullOrEmpty(licenseArgs.ErrorMsg)) ? App.Localized["msgNoDescriptionError"] ?? "" : licenseArgs.ErrorMsg;
-                MainWindow.ShowMessage(msg, "Activation license", MessageBoxDlgButtons.OK, System.Drawing.SystemIcons.Warning, MessageBoxDefaultButton.Button1, false);
+                MainWindow.ShowMessage(msg, caption, MessageBoxDlgButtons.OK, System.Drawing.SystemIcons.Warning, MessageBoxDefaultButton.Button1, false);
             }
         }
 

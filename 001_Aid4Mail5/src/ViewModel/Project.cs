@@ -353,14 +353,22 @@ namespace Aid4Mail5.ViewModel
             session.SessionSettings.CanChange_IsModified_Flag = true;
             session.UpdateTargetFileNameFormatDictionary();
             session.CheckIfReadyToStart();
-            // Its UID comes from the engine, as an opened session's does when none is saved.
-            A4MQueryConsoleModel m = A4MQueryConsoleModel.Get(false);
-            SessionUIDArgs response = m != null && m.Run() ? m.GetSessionUID() : null;
-            session.UID = response != null && response.ErrorCode == (int)ErrorCode.Ok ? response.Result : "";
+            session.UID = _NewSessionUID();
             Sessions.Add(session);
             session.SaveSessionIniFile(true, false);
             IsModified = true;
             return session;
+        }
+
+        /// <summary>
+        /// A new session's UID comes from the engine, as an opened session's does when none is
+        /// saved; "" when the engine gives none.
+        /// </summary>
+        private static string _NewSessionUID()
+        {
+            A4MQueryConsoleModel m = A4MQueryConsoleModel.Get(false);
+            SessionUIDArgs response = m != null && m.Run() ? m.GetSessionUID() : null;
+            return response != null && response.ErrorCode == (int)ErrorCode.Ok ? response.Result : "";
         }
 
         /// <summary>
@@ -385,9 +393,7 @@ namespace Aid4Mail5.ViewModel
             copy.SessionSettings = session.SessionSettings.Duplicate(copy);
             copy.UpdateTargetFileNameFormatDictionary();
             copy.CheckIfReadyToStart();
-            A4MQueryConsoleModel m = A4MQueryConsoleModel.Get(false);
-            SessionUIDArgs response = m != null && m.Run() ? m.GetSessionUID() : null;
-            copy.UID = response != null && response.ErrorCode == (int)ErrorCode.Ok ? response.Result : "";
+            copy.UID = _NewSessionUID();
             Sessions.Insert(Sessions.IndexOf(session) + 1, copy);
             Renumber();
             copy.SaveSessionIniFile(true, false);
