@@ -146,7 +146,8 @@ namespace Aid4Mail5.Tests
         }
 
         // Session settings files: values are unquoted, the first of a repeated key wins and every
-        // line of FilterFolderList is a folder, "=" or not.
+        // line of FilterFolderList is a folder, "=" or not; the quoted root marker reads back as the
+        // source tree root's path "Root".
         [Fact]
         public void SettingsReader_UnquotesValues_AndReadsFilterFoldersInFileOrder()
         {
@@ -170,7 +171,7 @@ namespace Aid4Mail5.Tests
             Assert.False(reader.Read("FilterFolderList", "Inbox", out string _));
             Stack folders = null;
             reader.CopyFilterFolderList(ref folders);
-            Assert.Equal(new object[] { "ROOT", "Inbox=Old", "'Sent'" }, folders.ToArray());
+            Assert.Equal(new object[] { "Root", "Inbox=Old", "'Sent'" }, folders.ToArray());
         }
 
         [Fact]

@@ -182,6 +182,8 @@ namespace Aid4Mail5.View
 				// Checks run on every key release so the error shows while typing, but the name
 				// itself is only committed when focus leaves the box.
 				string tbxContent = tbxSessionName.Text.Trim();
+				// UpdateBoundSources commits this typed name only if it passes the same checks.
+				_mainWindow_VM.SelectedSession.ValidatedName = tbxContent;
 
 				if (tbxContent == "")
 				{

@@ -604,10 +604,11 @@ namespace Aid4Mail5.ViewModel
 								// Uses the raw line rather than the left-trimmed one.
 								string srcFolderPath = IniFileIOBase.RemoveQuotes(line);
 								// An unquoted "[ROOT]" would be read as a section header, so only
-								// the quoted form reaches this point. It is stored as "ROOT".
+								// the quoted form reaches this point. It is stored as "Root", the
+								// root node's path in the source folder tree.
 								if (srcFolderPath == "[ROOT]")
 								{
-									srcFolderPath = "ROOT";
+									srcFolderPath = "Root";
 								}
 
 								_filterFolderList.Push(srcFolderPath);

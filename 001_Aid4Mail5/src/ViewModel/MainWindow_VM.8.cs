@@ -291,6 +291,9 @@ namespace Aid4Mail5.ViewModel
                         SelectedSession.SessionSettings.CanChange_IsModified_Flag = true;
                     }
 
+                    // The session commands (Reset among them) follow the newly selected session.
+                    UpdateUI_SessionsItems();
+
                     Into_SelectedSessionIndex = false;
                 }
             }

@@ -551,7 +551,7 @@ namespace Aid4Mail5.ViewModel
 
         /// <summary>
         /// The engine's answer to an activation or a key import: a valid licence is loaded and the
-        /// main page or the success message shown; any other answer is shown under the caption.
+        /// main page (when it has an edition) or the success message shown; any other answer is shown under the caption.
         /// </summary>
         private void _LoadLicenseAnswer(LicenseArgs licenseArgs, A4MQueryConsoleModel a4MQueryConsoleModel, string caption)
         {
@@ -565,7 +565,9 @@ namespace Aid4Mail5.ViewModel
 
                 if (_isInIntroPage)
                 {
-                    LoadMainPage(true);
+                    // The same rule as at start: with no edition the user stays on the intro page.
+                    if (ShowSkipButton)
+                        LoadMainPage(true);
                 }
                 else
                 {

@@ -128,7 +128,10 @@ namespace Aid4Mail5.ViewModel
                 // A duplicated name's "*" is kept in the folder name as App.SpecialDuplicateChar.
                 Session session = new Session(_mainWindow_VM, name.Replace(App.SpecialDuplicateChar, "*"), Sessions.Count + 1);
                 session.SessionSettings.Reset();
-                if (session.SessionSettings.ReadSessionIniFile())
+                bool resave = session.SessionSettings.ReadSessionIniFile();
+                // The section flags decide which search criteria a save keeps, so they are set first.
+                session.UpdateVisibleSections();
+                if (resave)
                     session.SaveSessionIniFile(true, false);
                 session.SessionSettings.IsModified = false;
                 session.ReadProgress();
@@ -351,6 +354,7 @@ namespace Aid4Mail5.ViewModel
             session.SessionSettings.CanChange_IsModified_Flag = false;
             session.SessionSettings.Reset();
             session.SessionSettings.CanChange_IsModified_Flag = true;
+            session.UpdateVisibleSections();
             session.UpdateTargetFileNameFormatDictionary();
             session.CheckIfReadyToStart();
             session.UID = _NewSessionUID();

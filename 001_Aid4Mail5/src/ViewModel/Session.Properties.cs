@@ -133,8 +133,9 @@ namespace Aid4Mail5.ViewModel
         }
 
         #region Links
-        // A rename moves the session folder and its paths along; Project.ini lists the new folder when saved.
-        public string Name { get { return _name; } set { if (_name != value) { RenameSessionFolder(value); UpdateSessionPaths(value); _mainWindow_VM.Project.IsModified = true; _name = value; NotifyPropertyChanged("Name"); } } }
+        // A rename moves the session folder and its paths along, and the name becomes the validated one;
+        // Project.ini lists the new folder when saved.
+        public string Name { get { return _name; } set { if (_name != value) { RenameSessionFolder(value); UpdateSessionPaths(value); _mainWindow_VM.Project.IsModified = true; _name = value; ValidatedName = value; NotifyPropertyChanged("Name"); } } }
         public string ValidatedName { get { return _validatedName; } set { if (_validatedName != value) { _validatedName = value; NotifyPropertyChanged("ValidatedName"); } } }
         public string UID { get; set; }
         public int DisplayIndex { get { return _displayIndex; } set { if (_displayIndex != value) { _displayIndex = value; NotifyPropertyChanged("DisplayIndex"); } } }
@@ -551,9 +552,29 @@ namespace Aid4Mail5.ViewModel
         public void Update_ReloadSourceMapiStoreLink() { _OnPage(p => p.hlkSourceMapiStore.IsEnabled = !IsSourceMapiStoreListLoading); }
         public void Update_EditSourceImapTokenFileLink() { _OnPage(p => p.hlkEditSourceIMAPTokenFile.IsEnabled = _sessionSettings.SourceImapFullFileName != "(None)"); }
         public void Update_EditTargetImapTokenFileLink() { _OnPage(p => p.hlkEditTargetIMAPTokenFile.IsEnabled = _sessionSettings.TargetImapFullFileName != "(None)"); }
-        public void Update_PasswordSourcePstFileLink(bool enable = true) { _OnPage(p => p.hlkPasswordSourcePstFile.IsEnabled = enable && MailFormatHelper.IsPstFormat(_sessionSettings.SourceMailFormat)); }
+
+        /// <summary>
+        /// The PST password link is enabled once a PST source has a location. While the location box
+        /// is being edited (savedLocation false) its text is not in the settings yet, so the box is read.
+        /// </summary>
+        public void Update_PasswordSourcePstFileLink(bool savedLocation = true)
+        {
+            _OnPage(p => p.hlkPasswordSourcePstFile.IsEnabled = MailFormatHelper.IsPstFormat(_sessionSettings.SourceMailFormat)
+                && !String.IsNullOrWhiteSpace(savedLocation ? _sessionSettings.SourceMailLocation : p.tbxSourceMailLocation.Text));
+        }
+
         public void Update_PasswordTargetPstFileLink() { _OnPage(p => p.hlkPasswordTargetPstFile.IsEnabled = MailFormatHelper.IsPstFormat(_sessionSettings.TargetMailFormat)); }
-        public void Update_SelectTargetMailLocationLink() { _OnPage(p => p.hlkSelectTargetMailLocation.IsEnabled = MailFormatHelper.AcceptsLocalTargetLocation(_sessionSettings.TargetMailFormat)); }
+
+        /// <summary>
+        /// Enabled for every format SelectTargetLocationButton_Click serves: the local locations and
+        /// the logical ones picked in the target folder tree.
+        /// </summary>
+        public void Update_SelectTargetMailLocationLink()
+        {
+            _OnPage(p => p.hlkSelectTargetMailLocation.IsEnabled = MailFormatHelper.AcceptsLocalTargetLocation(_sessionSettings.TargetMailFormat)
+                || MailFormatHelper.HasLogicalLocation(_sessionSettings.TargetMailFormat));
+        }
+
         public void Update_ShowTargetFolderPathFormat() { _sessionSettings.Update_ShowTargetFolderPathFormat(); }
 
         /// <summary>
@@ -588,6 +609,9 @@ namespace Aid4Mail5.ViewModel
             bool native = MailFormatHelper.AcceptsNativeFilterSection(_sessionSettings.SourceMailFormat, _sessionSettings.SourceHasOutlookOption);
             _sessionSettings.ShowNativeFilterSection = native && _mainWindow_VM.A4MLicense.CanShowNativeFilterSection;
             _sessionSettings.ShowNativeSearchQuery = native && MailFormatHelper.AcceptsNativeSearchQuery(_sessionSettings.SourceMailFormat, _sessionSettings.SourceHasOutlookOption);
+            _sessionSettings.ShowFolderSearchQuery = _mainWindow_VM.A4MLicense.CanShowFolderSearchQuery;
+            // No licence flag names the item search, so its section is always shown.
+            _sessionSettings.CanShowItemSearchSection = true;
             _sessionSettings.Update_Popups();
             _sessionSettings.Update_ShowTargetFolderPathFormat();
         }

@@ -56,14 +56,16 @@ namespace Aid4Mail5.ViewModel
 
         #region Run, pause, resume, stop
         /// <summary>
-        /// Saves the settings, clears the progress and starts the engine on this session. Returns
-        /// false when the session is not ready or the engine cannot be started.
+        /// Saves the modified settings, clears the progress and starts the engine on this session.
+        /// Returns false when the session is not ready or the engine cannot be started.
         /// </summary>
         public bool Run()
         {
             if (IsConsoleRunning || IsRunning)
                 return false;
-            SaveSessionIniFile(true, false);
+            // Not forced: a session whose profile, store or namespace lists never loaded holds them
+            // only in the Delayed* values, and a forced save would overwrite the file's choices.
+            SaveSessionIniFile(false, false);
             if (!CheckIfReadyToStart())
                 return false;
             Progress.Clear();
