@@ -8,9 +8,9 @@ using System.Security.Principal;
 using System.Security.Cryptography.X509Certificates;
 
 using System.IO;
-using System.Drawing;
 using Microsoft.Win32;
 using System.Linq;
+using System.Drawing;
 using Aid4Mail5.Model;
 using Aid4Mail5.Interfaces;
 

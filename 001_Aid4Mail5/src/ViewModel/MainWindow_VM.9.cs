@@ -1550,8 +1550,7 @@ namespace Aid4Mail5.ViewModel
         }
 
         /// <summary>
-        /// Shows and enables the session menus from the session flags and the page
-        /// shown.
+        /// Shows and enables the session menus from the session flags and the page shown.
         /// </summary>
         public void UpdateUI_SessionsItems()
         {

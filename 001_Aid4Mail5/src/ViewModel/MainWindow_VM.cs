@@ -82,7 +82,6 @@ namespace Aid4Mail5.ViewModel
         private bool _showMainPageLogo;
         private bool _showHorizontalStatView;
 
-#pragma warning disable CS0169, CS0414 // some of these backing fields have no property reading them
         private bool _showStartMenu;
         private bool _showEditMenu;
         private bool _showHomeMenu;
@@ -150,7 +149,6 @@ namespace Aid4Mail5.ViewModel
         private bool _showSaveProjectMenu;
         private bool _enableSaveProjectMenu;
         private bool _enableCloseProjectMenu;
-#pragma warning restore CS0169, CS0414
 
         private bool            _enableRecentProjectsMenu;
         public MenuItem_RecentProjects MenuItem_RecentProjects { get; set; }

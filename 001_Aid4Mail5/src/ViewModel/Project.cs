@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using Aid4Mail5.Model;
 using MVVM;
-using Aid4Mail5.Model;
 
 namespace Aid4Mail5.ViewModel
 {
@@ -196,9 +195,8 @@ namespace Aid4Mail5.ViewModel
                 _SetValue(ini, "PDF", "AllowPrinting", ps.AllowPrinting ? "Yes" : "No");
                 _SetValue(ini, "PDF", "AllowRemoteContent", ps.AllowRemoteContent ? "Yes" : "No");
                 // The passwords are stored encrypted by the engine, as in the session settings file.
-                string Encrypted(string password) { StringEncryptDecryptArgs args = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(true, password ?? "", ""); return args?.ErrorCode == (int)ErrorCode.Ok ? args.Result : ""; }
-                _SetValue(ini, "PDF", "PasswordOwner", IniFileIOBase.AddQuotes(Encrypted(ps.PasswordOwner)));
-                _SetValue(ini, "PDF", "PasswordUser", IniFileIOBase.AddQuotes(Encrypted(ps.PasswordUser)));
+                _SetValue(ini, "PDF", "PasswordOwner", IniFileIOBase.AddQuotes(_Encrypted(ps.PasswordOwner)));
+                _SetValue(ini, "PDF", "PasswordUser", IniFileIOBase.AddQuotes(_Encrypted(ps.PasswordUser)));
                 // The reader keeps the [SessionList] header but not its lines, so the list is
                 // written afresh after it. It names the session folders.
                 int index = _FindOrAddSection(ini, "SessionList");
@@ -265,44 +263,66 @@ namespace Aid4Mail5.ViewModel
         private static void _ReadProjectSettings(IniFileReader ini)
         {
             ProjectSettings_VM ps = ProjectSettings_VM.Get();
-            string Text(string section, string key, string defaultValue = "") { return ini.Read(section, key, out string value) ? IniFileIOBase.RemoveQuotes(value) : defaultValue; }
-            bool Flag(string section, string key, bool defaultValue = false) { return ini.Read(section, key, out bool value) ? value : defaultValue; }
-            string Decrypted(string key) { StringEncryptDecryptArgs args = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(false, Text("PDF", key), ""); return args?.ErrorCode == (int)ErrorCode.Ok ? args.Result : ""; }
-            ps.Description = Text("Project", "Description");
-            ps.Keywords = Text("Project", "Keywords");
-            ps.Stemming = Text("Project", "Stemming", "(None)");
-            ps.TokenizationFile = Text("Project", "TokenizationFile", "(None)");
-            ps.CaseName = Text("Case", "CaseName");
-            ps.CaseId = Text("Case", "CaseId");
-            ps.EvidenceId = Text("Case", "EvidenceId");
-            ps.CaseDate = Text("Case", "CaseDate");
-            ps.CaseLocation = Text("Case", "CaseLocation");
-            ps.CaseDescription = Text("Case", "CaseDescription");
-            ps.CustodianName = Text("Case", "CustodianName");
-            ps.CustodianInitials = Text("Case", "CustodianInitials");
-            ps.CustodianContact = Text("Case", "CustodianContact");
-            ps.InvestigatorName = Text("Case", "InvestigatorName");
-            ps.LabId = Text("Case", "LabId");
-            ps.InvestigatorContact = Text("Case", "InvestigatorContact");
-            ps.Notes = Text("Case", "Notes");
+            ps.Description = _Text(ini, "Project", "Description");
+            ps.Keywords = _Text(ini, "Project", "Keywords");
+            ps.Stemming = _Text(ini, "Project", "Stemming", "(None)");
+            ps.TokenizationFile = _Text(ini, "Project", "TokenizationFile", "(None)");
+            ps.CaseName = _Text(ini, "Case", "CaseName");
+            ps.CaseId = _Text(ini, "Case", "CaseId");
+            ps.EvidenceId = _Text(ini, "Case", "EvidenceId");
+            ps.CaseDate = _Text(ini, "Case", "CaseDate");
+            ps.CaseLocation = _Text(ini, "Case", "CaseLocation");
+            ps.CaseDescription = _Text(ini, "Case", "CaseDescription");
+            ps.CustodianName = _Text(ini, "Case", "CustodianName");
+            ps.CustodianInitials = _Text(ini, "Case", "CustodianInitials");
+            ps.CustodianContact = _Text(ini, "Case", "CustodianContact");
+            ps.InvestigatorName = _Text(ini, "Case", "InvestigatorName");
+            ps.LabId = _Text(ini, "Case", "LabId");
+            ps.InvestigatorContact = _Text(ini, "Case", "InvestigatorContact");
+            ps.Notes = _Text(ini, "Case", "Notes");
             ps.StartNumber = ini.Read("Bates", "StartNumber", out int startNumber) ? startNumber : 1;
-            ps.NumberOfDigits = Text("Bates", "NumberOfDigits");
-            ps.Prefix = Text("Bates", "Prefix");
-            ps.Suffix = Text("Bates", "Suffix");
-            ps.PdfAuthor = Text("PDF", "PdfAuthor");
-            ps.PdfTitle = Text("PDF", "PdfTitle");
-            ps.PdfSubject = Text("PDF", "PdfSubject");
-            ps.PdfKeywords = Text("PDF", "PdfKeywords");
-            ps.HeaderTextLeft = Text("PDF", "HeaderTextLeft");
-            ps.HeaderTextRight = Text("PDF", "HeaderTextRight");
-            ps.FooterTextLeft = Text("PDF", "FooterTextLeft");
-            ps.FooterTextRight = Text("PDF", "FooterTextRight");
-            ps.AllowCopying = Flag("PDF", "AllowCopying", true);
-            ps.AllowEditing = Flag("PDF", "AllowEditing", true);
-            ps.AllowPrinting = Flag("PDF", "AllowPrinting", true);
-            ps.AllowRemoteContent = Flag("PDF", "AllowRemoteContent");
-            ps.PasswordOwner = Decrypted("PasswordOwner");
-            ps.PasswordUser = Decrypted("PasswordUser");
+            ps.NumberOfDigits = _Text(ini, "Bates", "NumberOfDigits");
+            ps.Prefix = _Text(ini, "Bates", "Prefix");
+            ps.Suffix = _Text(ini, "Bates", "Suffix");
+            ps.PdfAuthor = _Text(ini, "PDF", "PdfAuthor");
+            ps.PdfTitle = _Text(ini, "PDF", "PdfTitle");
+            ps.PdfSubject = _Text(ini, "PDF", "PdfSubject");
+            ps.PdfKeywords = _Text(ini, "PDF", "PdfKeywords");
+            ps.HeaderTextLeft = _Text(ini, "PDF", "HeaderTextLeft");
+            ps.HeaderTextRight = _Text(ini, "PDF", "HeaderTextRight");
+            ps.FooterTextLeft = _Text(ini, "PDF", "FooterTextLeft");
+            ps.FooterTextRight = _Text(ini, "PDF", "FooterTextRight");
+            ps.AllowCopying = _Flag(ini, "PDF", "AllowCopying", true);
+            ps.AllowEditing = _Flag(ini, "PDF", "AllowEditing", true);
+            ps.AllowPrinting = _Flag(ini, "PDF", "AllowPrinting", true);
+            ps.AllowRemoteContent = _Flag(ini, "PDF", "AllowRemoteContent");
+            ps.PasswordOwner = _Decrypted(ini, "PasswordOwner");
+            ps.PasswordUser = _Decrypted(ini, "PasswordUser");
+        }
+
+        private static string _Text(IniFileReader ini, string section, string key, string defaultValue = "")
+        {
+            return ini.Read(section, key, out string value) ? IniFileIOBase.RemoveQuotes(value) : defaultValue;
+        }
+
+        private static bool _Flag(IniFileReader ini, string section, string key, bool defaultValue = false)
+        {
+            return ini.Read(section, key, out bool value) ? value : defaultValue;
+        }
+
+        /// <summary>
+        /// The engine's encryption of the password; "" when the engine gives no answer.
+        /// </summary>
+        private static string _Encrypted(string password)
+        {
+            StringEncryptDecryptArgs args = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(true, password ?? "", "");
+            return args?.ErrorCode == (int)ErrorCode.Ok ? args.Result : "";
+        }
+
+        private static string _Decrypted(IniFileReader ini, string key)
+        {
+            StringEncryptDecryptArgs args = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(false, _Text(ini, "PDF", key), "");
+            return args?.ErrorCode == (int)ErrorCode.Ok ? args.Result : "";
         }
 
         private static void _SetValue(IniFileReaderWriter ini, string section, string key, string value)

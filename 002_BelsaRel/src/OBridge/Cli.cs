@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using BelsaRel.Outlook;
 using BelsaRel.Tools;
+using BridgeApp = BelsaRel.BridgeApp;
 using PathHelper = System.IO.Path;
 
 namespace BelsaRel.OBridge

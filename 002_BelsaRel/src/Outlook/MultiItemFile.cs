@@ -1,5 +1,6 @@
 using Aspose.Email.Exceptions;
 using System.Collections.Generic;
+using BelsaRel.Tools;
 using System.Collections.ObjectModel;
 using System;
 

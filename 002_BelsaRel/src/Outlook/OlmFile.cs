@@ -1,5 +1,6 @@
 using Aspose.Email.Exceptions;
 using Aspose.Email.Storage.Olm;
+using BelsaRel.Tools;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

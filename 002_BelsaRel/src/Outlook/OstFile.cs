@@ -1,3 +1,4 @@
+using Aspose.Email.Storage.Pst;
 
 namespace BelsaRel.Outlook
 {

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using BelsaRel.Tools;
 using AsposePersonalStorage = Aspose.Email.Storage.Pst.PersonalStorage;
 using AsposeFileFormatVersion = Aspose.Email.Storage.Pst.FileFormatVersion;
 

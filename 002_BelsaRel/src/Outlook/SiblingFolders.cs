@@ -1,6 +1,9 @@
+using Aspose.Email.Storage.Olm;
 using System;
 using System.Collections.Generic;
+using BelsaRel.Outlook;
 using System.Linq;
+using BelsaRel.Tools;
 using System.Collections.ObjectModel;
 
 namespace BelsaRel.Outlook

@@ -1,6 +1,7 @@
 using Aspose.Email.Exceptions;
 using Aspose.Email.Mapi;
 using Aspose.Email.Storage.Pst;
+using BelsaRel.Tools;
 using System;
 using System.Collections.ObjectModel;
 
