@@ -6,11 +6,16 @@ namespace Aid4Mail5.Tools
 	public static class HelpProvider
 	{
 		/// <summary>
-		/// Opens the help file beside the executable at a topic of its map.
+		/// The help file beside the executable.
+		/// </summary>
+		public static string HelpFilePath { get { return Path.Combine(App.AppExeFolderPath, App.Aid4Mail + ".chm"); } }
+
+		/// <summary>
+		/// Opens the help file at a topic of its map.
 		/// </summary>
 		public static void ShowHelpTopicId(string topicId)
 		{
-			Help.ShowHelp(null, Path.Combine(App.AppExeFolderPath, App.Aid4Mail + ".chm"), HelpNavigator.TopicId, topicId);
+			Help.ShowHelp(null, HelpFilePath, HelpNavigator.TopicId, topicId);
 		}
 	}
 }

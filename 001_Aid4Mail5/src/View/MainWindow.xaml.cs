@@ -158,8 +158,7 @@ namespace Aid4Mail5.View
         private void CheckAppUpdate_Click(object sender, RoutedEventArgs e) { _mainWindow_VM.CheckAppUpdate(true); }
         private void CreateLicenseSignature_Click(object sender, RoutedEventArgs e) { _mainWindow_VM.CreateLicenseSignature(); }
         private void Website_Click(object sender, RoutedEventArgs e) { _mainWindow_VM.OpenURL(App.Aid4MailWebsite); }
-        // The help file beside the executable, the one HelpProvider opens at a topic.
-        private void HelpContents_Click(object sender, RoutedEventArgs e) { AppHelp.ShowChm(System.IO.Path.Combine(App.AppExeFolderPath, App.Aid4Mail + ".chm")); }
+        private void HelpContents_Click(object sender, RoutedEventArgs e) { AppHelp.ShowChm(Aid4Mail5.Tools.HelpProvider.HelpFilePath); }
         private void CheckLatestNews_Click(object sender, RoutedEventArgs e) { _mainWindow_VM.ApplyAppAndProjectSettings(); _mainWindow_VM.CheckLatestNews(); }
         private void MSOutlookInfo_Click(object sender, RoutedEventArgs e) { _mainWindow_VM.ShowMSOutlookInfo_Click(); }
 
