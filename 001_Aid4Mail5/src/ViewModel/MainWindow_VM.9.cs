@@ -1311,11 +1311,11 @@ namespace Aid4Mail5.ViewModel
         }
 
         /// <summary>
-        /// The last session is kept, and a session with a console running is not deleted.
+        /// The last session is kept, and no session is deleted while a console runs, as in the menus.
         /// </summary>
         public void DeleteSelectedSession(string sourceType)
         {
-            if (SelectedSession == null || !HasTwoOrMoreSessions || SelectedSession.IsConsoleRunning || SelectedSession.IsRunning)
+            if (SelectedSession == null || !HasTwoOrMoreSessions || HasConsoleRunning)
             {
                 return;
             }

@@ -130,10 +130,12 @@ namespace Aid4Mail5.ViewModel
                 bool resave = session.SessionSettings.ReadSessionIniFile();
                 // The section flags decide which search criteria a save keeps, so they are set first.
                 session.UpdateVisibleSections();
+                session.UpdateTargetFileNameFormatDictionary();
                 if (resave)
                     session.SaveSessionIniFile(true, false);
                 session.SessionSettings.IsModified = false;
                 session.ReadProgress();
+                session.Update_StatusLinks(true, true);
                 session.CheckIfReadyToStart();
                 Sessions.Add(session);
             }

@@ -293,12 +293,19 @@ namespace Aid4Mail5.ViewModel
             if (!File.Exists(ProgressFilePath) || File.GetLastWriteTimeUtc(ProgressFilePath) < _runStartUtc || !_sessionSettings.ReadProgressIniFile())
                 return;
             _ApplyProgressData();
-            // A pause or stop asked for here holds until the engine reports a later state.
+            // A pause, resume or stop asked for here holds until the engine reports a later state.
             ProgressData d = Progress.ProgressData;
             if (IsRunning && d.SessionStatus != SessionStatus.NotReady
                 && !(IsPaused && d.SessionStatus == SessionStatus.Processing)
+                && !(Status == SessionStatus.Processing && d.SessionStatus == SessionStatus.Paused)
                 && !(IsStopping && (d.SessionStatus == SessionStatus.Processing || d.SessionStatus == SessionStatus.Paused)))
+            {
                 Status = d.SessionStatus;
+                // A run the engine reports ended is told to quit, as the other consoles are, so the
+                // exit handler ends it.
+                if (!IsRunning)
+                    _WriteCommand(new A4MCommand { Command = A4MCommandValues.CommandQuit });
+            }
         }
 
         /// <summary>
