@@ -679,6 +679,7 @@ namespace Aid4Mail5.View
 				_mainWindow_VM.SelectedSession.UpdateTargetFileNameFormatDictionary();
 				_mainWindow_VM.SelectedSession.Update_ExportSourceFolderTreeLink();
 				_mainWindow_VM.SelectedSession.Update_ReloadSourceFolderTreeLink();
+				_mainWindow_VM.SelectedSession.Update_PasswordSourcePstFileLink();
 			}
 		}
 	}

@@ -318,6 +318,57 @@ namespace Aid4Mail5.View
             }
         }
 
+        /// <summary>
+        /// The date radios of both groups set their group's three flags together, as the filter
+        /// radios do, since their bindings only read the flags.
+        /// </summary>
+        private void RBtnDate_Click(object sender, RoutedEventArgs e)
+        {
+            if (_mainWindow_VM.SelectedSession == null)
+            {
+                return;
+            }
+
+            switch ((sender as ToggleButton).Name)
+            {
+                case "rbtnNativeAnyDate":
+                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_NativeAnyDate = true;
+                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_NativeSpecificDate = false;
+                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_NativeDateRange = false;
+                    break;
+
+                case "rbtnNativeSpecificDate":
+                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_NativeAnyDate = false;
+                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_NativeSpecificDate = true;
+                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_NativeDateRange = false;
+                    break;
+
+                case "rbtnNativeDateRange":
+                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_NativeAnyDate = false;
+                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_NativeSpecificDate = false;
+                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_NativeDateRange = true;
+                    break;
+
+                case "rbtnAnyDate":
+                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_AnyDate = true;
+                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_SpecificDate = false;
+                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_DateRange = false;
+                    break;
+
+                case "rbtnSpecificDate":
+                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_AnyDate = false;
+                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_SpecificDate = true;
+                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_DateRange = false;
+                    break;
+
+                case "rbtnDateRange":
+                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_AnyDate = false;
+                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_SpecificDate = false;
+                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_DateRange = true;
+                    break;
+            }
+        }
+
         #endregion
 
 

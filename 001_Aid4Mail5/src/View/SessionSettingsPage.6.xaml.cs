@@ -460,8 +460,11 @@ namespace Aid4Mail5.View
             stpNativeSearch = (StackPanel)FindName("stpNativeSearch");
             stpWarningNativeFilterSection = (StackPanel)FindName("stpWarningNativeFilterSection");
             rbtnNativeAnyDate = (RadioButton)FindName("rbtnNativeAnyDate");
+            rbtnNativeAnyDate.Click += RBtnDate_Click;
             rbtnNativeSpecificDate = (RadioButton)FindName("rbtnNativeSpecificDate");
+            rbtnNativeSpecificDate.Click += RBtnDate_Click;
             rbtnNativeDateRange = (RadioButton)FindName("rbtnNativeDateRange");
+            rbtnNativeDateRange.Click += RBtnDate_Click;
             gridNativeDate = (Grid)FindName("gridNativeDate");
             tbxNativeDate = (TextBox)FindName("tbxNativeDate");
             // The date box and the from box share one visibility handler. It runs whenever either
@@ -495,8 +498,11 @@ namespace Aid4Mail5.View
             chxSkipDuplicates = (CheckBox)FindName("chxSkipDuplicates");
             chxSkipUnpurged = (CheckBox)FindName("chxSkipUnpurged");
             rbtnAnyDate = (RadioButton)FindName("rbtnAnyDate");
+            rbtnAnyDate.Click += RBtnDate_Click;
             rbtnSpecificDate = (RadioButton)FindName("rbtnSpecificDate");
+            rbtnSpecificDate.Click += RBtnDate_Click;
             rbtnDateRange = (RadioButton)FindName("rbtnDateRange");
+            rbtnDateRange.Click += RBtnDate_Click;
             gridDate = (Grid)FindName("gridDate");
             tbxDate = (TextBox)FindName("tbxDate");
             // The same arrangement as the native dates: a shared visibility handler for the single
