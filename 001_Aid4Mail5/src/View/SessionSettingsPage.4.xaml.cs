@@ -324,48 +324,21 @@ namespace Aid4Mail5.View
         /// </summary>
         private void RBtnDate_Click(object sender, RoutedEventArgs e)
         {
-            if (_mainWindow_VM.SelectedSession == null)
+            if (_mainWindow_VM.SelectedSession != null)
             {
-                return;
-            }
-
-            switch ((sender as ToggleButton).Name)
-            {
-                case "rbtnNativeAnyDate":
-                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_NativeAnyDate = true;
-                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_NativeSpecificDate = false;
-                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_NativeDateRange = false;
-                    break;
-
-                case "rbtnNativeSpecificDate":
-                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_NativeAnyDate = false;
-                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_NativeSpecificDate = true;
-                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_NativeDateRange = false;
-                    break;
-
-                case "rbtnNativeDateRange":
-                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_NativeAnyDate = false;
-                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_NativeSpecificDate = false;
-                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_NativeDateRange = true;
-                    break;
-
-                case "rbtnAnyDate":
-                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_AnyDate = true;
-                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_SpecificDate = false;
-                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_DateRange = false;
-                    break;
-
-                case "rbtnSpecificDate":
-                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_AnyDate = false;
-                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_SpecificDate = true;
-                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_DateRange = false;
-                    break;
-
-                case "rbtnDateRange":
-                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_AnyDate = false;
-                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_SpecificDate = false;
-                    _mainWindow_VM.SelectedSession.SessionSettings.IsChecked_DateRange = true;
-                    break;
+                SessionSettings settings = _mainWindow_VM.SelectedSession.SessionSettings;
+                if ((sender as RadioButton).GroupName == "NativeDate")
+                {
+                    settings.IsChecked_NativeAnyDate = sender == rbtnNativeAnyDate;
+                    settings.IsChecked_NativeSpecificDate = sender == rbtnNativeSpecificDate;
+                    settings.IsChecked_NativeDateRange = sender == rbtnNativeDateRange;
+                }
+                else
+                {
+                    settings.IsChecked_AnyDate = sender == rbtnAnyDate;
+                    settings.IsChecked_SpecificDate = sender == rbtnSpecificDate;
+                    settings.IsChecked_DateRange = sender == rbtnDateRange;
+                }
             }
         }
 
