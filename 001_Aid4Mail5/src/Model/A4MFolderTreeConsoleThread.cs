@@ -148,12 +148,17 @@ namespace Aid4Mail5.Model
                 _a4MFolderTreeConsoleModel._processA4MConsole = null;
             }
 
-            // Reports exit only when the process is still known, passing its exit code so waiting
+            // Reports exit, with the exit code while the process is still known, so waiting
             // callers are released.
-            if (_a4MFolderTreeConsoleModel._processA4MConsole != null
-                && _a4MFolderTreeConsoleModel._processA4MConsole.HasExited)
+            Process exitedProcess = _a4MFolderTreeConsoleModel._processA4MConsole;
+            if (exitedProcess != null)
             {
-                _a4MFolderTreeConsoleModel.ProcessConsoleEvent(null, A4MCommandValues.CommandA4MConsoleProcessExited, _a4MFolderTreeConsoleModel._processA4MConsole.ExitCode);
+                exitedProcess.WaitForExit();
+                _a4MFolderTreeConsoleModel.ProcessConsoleEvent(null, A4MCommandValues.CommandA4MConsoleProcessExited, exitedProcess.ExitCode);
+            }
+            else
+            {
+                _a4MFolderTreeConsoleModel.ProcessConsoleEvent(null, A4MCommandValues.CommandA4MConsoleProcessExited);
             }
         }
     }
