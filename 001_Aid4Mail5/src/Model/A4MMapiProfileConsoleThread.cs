@@ -146,10 +146,15 @@ namespace Aid4Mail5.Model
             }
 
             // Reports exit with the process exit code so waiting callers are released.
-            if (_a4MMapiProfileConsoleModel._processA4MConsole != null
-                && _a4MMapiProfileConsoleModel._processA4MConsole.HasExited)
+            Process exitedProcess = _a4MMapiProfileConsoleModel._processA4MConsole;
+            if (exitedProcess != null)
             {
-                _a4MMapiProfileConsoleModel.ProcessConsoleEvent(null, A4MCommandValues.CommandA4MConsoleProcessExited, _a4MMapiProfileConsoleModel._processA4MConsole.ExitCode);
+                exitedProcess.WaitForExit();
+                _a4MMapiProfileConsoleModel.ProcessConsoleEvent(null, A4MCommandValues.CommandA4MConsoleProcessExited, exitedProcess.ExitCode);
+            }
+            else
+            {
+                _a4MMapiProfileConsoleModel.ProcessConsoleEvent(null, A4MCommandValues.CommandA4MConsoleProcessExited);
             }
         }
     }
