@@ -364,7 +364,7 @@ namespace Aid4Mail5.View {
 					}
 					lblTargetFileContentFields.Content = EmailFieldList_VM.GetEmailFieldsTitle(item.Key, true) + ":";
 
-					if (_mainWindow_VM.SelectedSession.SessionSettings.TargetMailFormat == MailFormat.HTML) {
+					if (item.Key == MailFormat.HTML) {
 						_mainWindow_VM.SelectedSession.SessionSettings.EnableAppendMail = false;
 					}
 					//Format options, controls and popups
