@@ -400,7 +400,7 @@ namespace Aid4Mail5.View
             if (_mainWindow_VM.SelectedSession != null)
             {
                 _mainWindow_VM.SelectedSession.BuildTargetNamespaces();
-                if (_mainWindow_VM.SelectedSession.SessionSettings.SourceMailFormat == MailFormat.MAPI)
+                if (_mainWindow_VM.SelectedSession.SessionSettings.TargetMailFormat == MailFormat.MAPI)
                 {
                     _mainWindow_VM.SelectedSession.BuildTargetMapiProfiles(false);
                     _mainWindow_VM.SelectedSession.BuildTargetMapiStores(false);
