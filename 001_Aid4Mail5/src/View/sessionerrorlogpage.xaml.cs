@@ -113,7 +113,7 @@ public partial class SessionErrorLogPage : Page
 
         // A running session is reloaded and scrolled to its newest entry; a finished one only has
         // its log set.
-        if (_mainWindow_VM.SelectedSession.IsRunning)
+        if (_mainWindow_VM.SelectedSession?.IsRunning == true)
         {
             _RefreshErrorLog();
         }
