@@ -117,7 +117,7 @@ public partial class SessionProgressLogPage : Page
 
         // Only a running session triggers a refresh and scroll; otherwise the stored progress log
         // is set.
-        if (_mainWindow_VM.SelectedSession.IsRunning)
+        if (_mainWindow_VM.SelectedSession?.IsRunning == true)
         {
             _RefreshProgressLog();
         }
