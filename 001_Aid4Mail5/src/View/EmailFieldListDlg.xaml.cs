@@ -97,7 +97,15 @@ namespace Aid4Mail5.View
                 return;
             }
             List<string> selectedEmailFields = new List<string>(_emailFieldList_VM.RightEmailFields);
-            _emailFieldList_VM.SaveEmailFieldList(name, tbxDescription.Text, ref selectedEmailFields);
+            try
+            {
+                _emailFieldList_VM.SaveEmailFieldList(name, tbxDescription.Text, ref selectedEmailFields);
+            }
+            catch (System.Exception ex)
+            {
+                _mainWindow.ShowMessage(ex.Message, _emailFieldList_VM.Title, MessageBoxDlgButtons.OK, System.Drawing.SystemIcons.Error);
+                return;
+            }
             DialogResult = true;
         }
     }

@@ -187,8 +187,8 @@ namespace Aid4Mail5.ViewModel
         /// <summary>
         /// Writes [Info] with the description, then [Fields] with one line per field in list order.
         /// The file goes to the user templates fields folder, named after name plus the extension
-        /// for the session's target format. The extension is looked up before the try, so a failure
-        /// there is not caught.
+        /// for the session's target format. A failure to create or write the file is thrown to the
+        /// caller.
         /// </summary>
         public void SaveEmailFieldList(string name, string description, ref List<string> selectedEmailFields)
         {
@@ -213,11 +213,15 @@ namespace Aid4Mail5.ViewModel
                 }
 
                 bool includeComments = false;
-                iniFileWriter.WriteFile(includeComments);
+                if (iniFileWriter.WriteFile(includeComments) != 0)
+                {
+                    throw new System.IO.IOException();
+                }
 
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
