@@ -599,8 +599,8 @@ namespace Aid4Mail5.ViewModel
                         if (iFullKey < 0)
                         {
                             // Per-format rule: a key that does not exist yet is inserted only when
-                            // its path is non-empty. An existing key whose path is now empty is
-                            // marked SKIP. The key is "ui-source." plus the lowercased enum name,
+                            // its path is non-empty. An existing key takes the current path and is
+                            // marked SKIP when it is empty. The key is "ui-source." plus the lowercased enum name,
                             // and the written name is the enum name itself. For example,
                             // MailFormat.Mbox gives the key "ui-source.mbox" and the name "Mbox".
                             // ReadGuiIniFile reads it back by MailFormat.Mbox.ToString().
@@ -611,6 +611,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_DBX);
                             if (Aid4MailSettings_VM.Get().LastSourceMailLocation_DBX == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -628,6 +629,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_DiskImage);
                             if (Aid4MailSettings_VM.Get().LastSourceMailLocation_DiskImage == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -645,6 +647,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_EML);
                             if (Aid4MailSettings_VM.Get().LastSourceMailLocation_EML == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -662,6 +665,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_EMLX);
                             if (Aid4MailSettings_VM.Get().LastSourceMailLocation_EMLX == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -679,6 +683,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_GoogleVault);
                             if (Aid4MailSettings_VM.Get().LastSourceMailLocation_GoogleVault == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -696,6 +701,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_Maildir);
                             if(Aid4MailSettings_VM.Get().LastSourceMailLocation_Maildir == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -713,6 +719,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_Msg);
                             if (Aid4MailSettings_VM.Get().LastSourceMailLocation_Msg == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -730,6 +737,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_PST);
                             if (Aid4MailSettings_VM.Get().LastSourceMailLocation_PST == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -747,6 +755,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_Mbox);
                             if (Aid4MailSettings_VM.Get().LastSourceMailLocation_Mbox == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -764,6 +773,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_Mimecast);
                             if (Aid4MailSettings_VM.Get().LastSourceMailLocation_Mimecast == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -781,6 +791,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_Msg);
                             if(Aid4MailSettings_VM.Get().LastSourceMailLocation_Msg == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -798,6 +809,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_OLM);
                             if (Aid4MailSettings_VM.Get().LastSourceMailLocation_OLM == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -815,6 +827,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_OST);
                             if (Aid4MailSettings_VM.Get().LastSourceMailLocation_OST == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -832,6 +845,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_OtherFormat);
                             if (Aid4MailSettings_VM.Get().LastSourceMailLocation_OtherFormat == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -849,6 +863,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_Proofpoint);
                             if (Aid4MailSettings_VM.Get().LastSourceMailLocation_Proofpoint == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -866,6 +881,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_OST);
                             if (Aid4MailSettings_VM.Get().LastSourceMailLocation_OST == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -883,6 +899,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_OtherFormat);
                             if (Aid4MailSettings_VM.Get().LastSourceMailLocation_OtherFormat == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -900,6 +917,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_SeaMonkey);
                             if (Aid4MailSettings_VM.Get().LastSourceMailLocation_SeaMonkey == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -917,6 +935,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_Takeout);
                             if (Aid4MailSettings_VM.Get().LastSourceMailLocation_Takeout == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -934,6 +953,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastSourceMailLocation_Thunderbird);
                             if (Aid4MailSettings_VM.Get().LastSourceMailLocation_Thunderbird == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -998,14 +1018,15 @@ namespace Aid4Mail5.ViewModel
                             if (Aid4MailSettings_VM.Get().LastTargetMailLocation_CSV != "")
                             {
                                 // Same rule as for the source folders: insert when the key is
-                                // missing and the path is non-empty, and mark SKIP when the key
-                                // exists and the path is empty. Key example: MailFormat.CSV gives
+                                // missing and the path is non-empty, and update the key when it
+                                // exists, marked SKIP when the path is empty. Key example: MailFormat.CSV gives
                                 // "ui-target.csv", written as "CSV".
                                 iniFileReaderWriter.InsertLine(++lastIndex, "ui-target." + MailFormat.CSV.ToString().ToLower(), MailFormat.CSV.ToString(), Aid4MailSettings_VM.Get().LastTargetMailLocation_CSV);
                             }
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastTargetMailLocation_CSV);
                             if (Aid4MailSettings_VM.Get().LastTargetMailLocation_CSV == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -1023,6 +1044,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastTargetMailLocation_EML);
                             if (Aid4MailSettings_VM.Get().LastTargetMailLocation_EML == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -1040,6 +1062,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastTargetMailLocation_FreeForm);
                             if (Aid4MailSettings_VM.Get().LastTargetMailLocation_FreeForm == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -1057,6 +1080,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastTargetMailLocation_HTML);
                             if (Aid4MailSettings_VM.Get().LastTargetMailLocation_HTML == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -1074,6 +1098,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastTargetMailLocation_IMAP);
                             if (Aid4MailSettings_VM.Get().LastTargetMailLocation_IMAP == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -1091,6 +1116,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastTargetMailLocation_MAPI);
                             if (Aid4MailSettings_VM.Get().LastTargetMailLocation_MAPI == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -1108,6 +1134,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastTargetMailLocation_Mbox);
                             if (Aid4MailSettings_VM.Get().LastTargetMailLocation_Mbox == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -1125,6 +1152,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastTargetMailLocation_Msg);
                             if (Aid4MailSettings_VM.Get().LastTargetMailLocation_Msg == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -1142,6 +1170,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastTargetMailLocation_PDF);
                             if (Aid4MailSettings_VM.Get().LastTargetMailLocation_PDF == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -1159,6 +1188,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastTargetMailLocation_PlainText);
                             if (Aid4MailSettings_VM.Get().LastTargetMailLocation_PlainText == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -1176,6 +1206,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastTargetMailLocation_SeaMonkey);
                             if (Aid4MailSettings_VM.Get().LastTargetMailLocation_SeaMonkey == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -1193,6 +1224,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastTargetMailLocation_TSV);
                             if (Aid4MailSettings_VM.Get().LastTargetMailLocation_TSV == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -1210,6 +1242,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastTargetMailLocation_Thunderbird);
                             if (Aid4MailSettings_VM.Get().LastTargetMailLocation_Thunderbird == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -1227,6 +1260,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
+                            iniFileReaderWriter.ModifyValue(iFullKey, Aid4MailSettings_VM.Get().LastTargetMailLocation_XML);
                             if (Aid4MailSettings_VM.Get().LastTargetMailLocation_XML == "")
                             {
                                 iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
@@ -1383,7 +1417,7 @@ namespace Aid4Mail5.ViewModel
                 {
                     Aid4MailSettings_VM.Get().LastSourceMailLocation_OtherFormat = sData;
                 }
-                if (iniFileReader.Read("UI-Source", MailFormat.PST.ToString(), out sData))
+                if (iniFileReader.Read("UI-Source", "MapiPst", out sData))
                 {
                     Aid4MailSettings_VM.Get().LastSourceMailLocation_PST = sData;
                 }
