@@ -122,11 +122,11 @@ namespace Aid4Mail5.ViewModel {
 						}
 					}
 					else if (ini.Read("IMAP_Account", "Password", out value)) {			// encrypted password
-						VM.SecuredPassword = value;
+						VM.SecuredPassword = DecryptStoredPassword(value);
 					}
 				}
 				else if (ini.Read("IMAP_Account", "Password", out value)) {			// encrypted password
-					VM.SecuredPassword = value;
+					VM.SecuredPassword = DecryptStoredPassword(value);
 				}
 				if (ini.Read("IMAP_Account", "ServerPort", out value)) { VM.ServerPort = value; }
 				if (ini.Read("IMAP_Account", "ConnectionSecurity", out value)) {
@@ -203,6 +203,14 @@ namespace Aid4Mail5.ViewModel {
 			}
 		}
 
+		private string DecryptStoredPassword(string value) {
+			if (_hasExpiryDate || value == "") {
+				return value;
+			}
+			var decArgs = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(false, value);
+			return decArgs.ErrorCode == 0 ? decArgs.Result : value;
+		}
+
 		/// <summary>
 		/// Prefills address, user, host and port from a lookup; security and password are left
 		/// alone. On a null result or nonzero ErrorCode nothing changes. App.DoEvents runs in both
@@ -230,15 +238,7 @@ namespace Aid4Mail5.ViewModel {
                 LastImapFilePath = App.ImapFilesFolderPath + "\\" + s1;
 				var ini = new IniFileWriter(LastImapFilePath);
                 if (password != "") {
-					if (_hasExpiryDate) {
-						SecuredPassword = password;
-					}
-					else {
-						var args = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(true, password);
-						if (args.ErrorCode == 0) {
-							SecuredPassword = args.Result;
-						}
-					}
+					SecuredPassword = password;  // kept readable in memory, as after loading
 				}
 
 				ini.AddSectionWithoutNewLine("IMAP_Account");
@@ -246,7 +246,15 @@ namespace Aid4Mail5.ViewModel {
 				string connectionSecurity = ConnectionSecurity == "SSL_TLS" ? "SSL/TLS" : ConnectionSecurity;
 				ini.AddLine("ConnectionSecurity", connectionSecurity);
 
-				ini.AddLine("SecuredPassword", SecuredPassword);  // encrypted password
+				string storedPassword = SecuredPassword;
+				if (!_hasExpiryDate && !string.IsNullOrEmpty(storedPassword)) {
+					var encArgs = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(true, storedPassword);
+					if (encArgs.ErrorCode != 0) {
+						throw new InvalidOperationException("Password encryption failed.");
+					}
+					storedPassword = encArgs.Result;
+				}
+				ini.AddLine("SecuredPassword", storedPassword);  // encrypted password
 
 				if (_hasExpiryDate) {
 					ini.AddLine("ExpiryDate", _expiryDate);
