@@ -193,6 +193,20 @@ namespace Aid4Mail5.Tests
             Assert.False(reader.Read("Progress", "Paused", typeof(MessageBoxDlgResult), out Enum _));
         }
 
+        // An IMAP account file and a field list's Info section, each with a line of blanks only.
+        [Fact]
+        public void AccountAndSectionReads_GoOnPastBlankOnlyLines()
+        {
+            string path = WriteText("a@b.com.ini", "[IMAP_Account]", "ServerHost=imap.b.com", " \t", "UserName=a");
+            var reader = new IniFileReader(path);
+            Assert.Equal(0, reader.ReadFile());
+            Assert.True(reader.Read("IMAP_Account", "UserName", out string user));
+            Assert.Equal("a", user);
+            reader = new IniFileReader(path);
+            Assert.Equal(0, reader.ReadSectionKeysAndValues("IMAP_Account"));
+            Assert.Equal("a", reader.GetValue("imap_accountusername"));
+        }
+
         [Fact]
         public void MissingFiles_ReadersThrow_ReaderWriterStartsEmpty()
         {

@@ -80,7 +80,7 @@ namespace Aid4Mail5.ViewModel
 				Lines = File.ReadAllLines(_filePath, encoding).ToList();
 				for (int i = 0; i < Lines.Count; ++i)
 				{
-					if (Lines[i] != "")
+					if (Lines[i].Trim() != "")
 					{
 						line = Lines[i].Trim();
 						if (line.StartsWith(";"))
@@ -252,7 +252,7 @@ namespace Aid4Mail5.ViewModel
 
 				for (int i = 0; i < tmpLines.Count; ++i)
 				{
-					if (tmpLines[i] != "")
+					if (tmpLines[i].Trim() != "")
 					{
 						line = tmpLines[i].Trim().TrimStart();
 						if (line.StartsWith(";"))
