@@ -54,13 +54,13 @@ namespace Aid4Mail5.ViewModel
                 var value = "";
 
                 var lines = new List<string>();
-                // A missing or unreadable file is treated as empty. Lines then holds only the END
+                // A missing file is treated as empty. Lines then holds only the END
                 // line, the signature stays empty, and the method still returns 0.
                 try
                 {
                     lines = File.ReadAllLines(_filePath, fileEncoding).ToList();
                 }
-                catch (Exception)
+                catch (FileNotFoundException)
                 {
                 }
 
