@@ -599,6 +599,7 @@ namespace Aid4Mail5.ViewModel
 						openFileDialog.Title,
 						MessageBoxDlgButtons.OK,
 						System.Drawing.SystemIcons.Warning);
+					MainWindow.Opacity = 1;
 					return htmlFileAreAddToDictonary;
 				}
 
