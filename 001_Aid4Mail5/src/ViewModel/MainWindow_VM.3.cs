@@ -499,13 +499,14 @@ namespace Aid4Mail5.ViewModel
 
                 // Arguments to authenticator.exe
                 string arguments = "-local";
-                // The service is chosen from the source mail format whatever isSource says; other
+                // The service is chosen from the mail format of the side named by isSource; other
                 // formats keep plain "-local".
-                if (SelectedSession.SessionSettings.SourceMailFormat == MailFormat.Gmail)
+                var serviceMailFormat = isSource ? SelectedSession.SessionSettings.SourceMailFormat : SelectedSession.SessionSettings.TargetMailFormat;
+                if (serviceMailFormat == MailFormat.Gmail)
                 {
                     arguments = "-local -service:Google";
                 }
-                else if (SelectedSession.SessionSettings.SourceMailFormat == MailFormat.Microsoft365)
+                else if (serviceMailFormat == MailFormat.Microsoft365)
                 {
                     arguments = "-local -service:Microsoft";
                 }
@@ -699,9 +700,8 @@ namespace Aid4Mail5.ViewModel
             string imapExtPredicate = App.ImapIniExt;
             if (SessionSettingsPage != null)
             {
-                // The target filter works on the target mail address combo box, not the target
-                // IMAP one.
-                System.Windows.Data.CollectionView cv = (System.Windows.Data.CollectionView)System.Windows.Data.CollectionViewSource.GetDefaultView(SessionSettingsPage.cbxTargetMailAddress.ItemsSource);
+                // The target filter works on the target IMAP combo box.
+                System.Windows.Data.CollectionView cv = (System.Windows.Data.CollectionView)System.Windows.Data.CollectionViewSource.GetDefaultView(SessionSettingsPage.cbxTargetImapAddress.ItemsSource);
                 if (cv != null)
                 {
                     // The filter will apply only to the combo-box items; (None) is not specific to the extension, so it stays in the list.
