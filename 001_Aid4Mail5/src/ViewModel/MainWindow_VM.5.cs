@@ -174,7 +174,7 @@ namespace Aid4Mail5.ViewModel
 
                 // Save a relative path if the projects folder is on the USB key
                 if (App.OnUsbKey)
-                    projectsFolderPath = Helpers.GetRelativePath(Aid4MailSettings_VM.Get().ProjectsFolderPath, projectsFolderPath, true);
+                    projectsFolderPath = Helpers.GetRelativePath(AppDomain.CurrentDomain.BaseDirectory, projectsFolderPath, true);
 
                 if ((key = iniFileReaderWriter.FindFullKey("app.projectsfolderpath", 0)) < 0)
                     iniFileReaderWriter.InsertLine(++posLastSectionValue, "app.projectsfolderpath", "ProjectsFolderPath", IniFileIOBase.AddQuotes(projectsFolderPath));
