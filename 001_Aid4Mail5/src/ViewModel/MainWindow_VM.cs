@@ -505,9 +505,9 @@ namespace Aid4Mail5.ViewModel
             // registered for the life of the process. Calling this method twice would register
             // each handler twice.
             EventManager.RegisterClassHandler(typeof(ListBoxItem), ListBoxItem.MouseLeftButtonDownEvent, new RoutedEventHandler(OnMouseLeftButtonDown));
-            // This handler is attached to the MouseLeftButtonDown event, not MouseLeftButtonUp, so
-            // it runs on the same press as the handler above.
-            EventManager.RegisterClassHandler(typeof(ListBoxItem), ListBoxItem.MouseLeftButtonDownEvent, new RoutedEventHandler(OnMouseLeftButtonUp));
+            // This handler is attached to the MouseLeftButtonUp event, so it runs when the button
+            // is released.
+            EventManager.RegisterClassHandler(typeof(ListBoxItem), ListBoxItem.MouseLeftButtonUpEvent, new RoutedEventHandler(OnMouseLeftButtonUp));
             EventManager.RegisterClassHandler(typeof(ListBoxItem), ListBoxItem.KeyUpEvent, new RoutedEventHandler(OnKeyUpEvent));
 
             this.MenuItem_RecentProjects = new MenuItem_RecentProjects(MainWindow.mnuRecentProjects, App.A4MIniPath);
