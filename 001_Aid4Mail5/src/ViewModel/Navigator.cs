@@ -23,12 +23,12 @@ namespace Aid4Mail5.ViewModel
             else if (page == null && other.page == null)
             {
                 if (other.session != null)
-                    equals = session.DisplayIndex == other.session.DisplayIndex;
+                    equals = session != null && session.DisplayIndex == other.session.DisplayIndex;
             }
             else
             {
                 if (other.session != null)
-                    equals = page.Equals(other.page) && session.DisplayIndex == other.session.DisplayIndex;
+                    equals = page.Equals(other.page) && session != null && session.DisplayIndex == other.session.DisplayIndex;
                 else
                     equals = page.Equals(other.page);
             }
