@@ -81,8 +81,8 @@ namespace Aid4Mail5.ViewModel
         /// </summary>
         public void SaveAuthGoogleIniFile()
         {
-            // Any failure while reading, merging, writing or deleting is swallowed. The caller
-            // gets no signal that the save did not happen.
+            // Any failure while reading, merging, writing or deleting is shown to the user in a
+            // message box. The caller gets no signal that the save did not happen.
             try
             {
                 // The file is written if any one of the four values is non-blank. If all are blank
@@ -102,8 +102,9 @@ namespace Aid4Mail5.ViewModel
                     System.IO.File.Delete(App.AuthGoogleIniPath);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MainWindow_VM.Get().MainWindow.ShowMessage(ex.Message, App.Aid4Mail, MessageBoxDlgButtons.OK, System.Drawing.SystemIcons.Error);
             }
         }
 
