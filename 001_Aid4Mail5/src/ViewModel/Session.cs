@@ -460,7 +460,8 @@ namespace Aid4Mail5.ViewModel
 				// without error.
 				if (HasSourceFolderTreeError == false)
 				{
-					SetVisibilityInFolderTree();
+					if (SourceFolderTreeView.Count > 0)
+						SetVisibilityInFolderTree();
 					UpdateSelectedFoldersLabel();
 				}
 			}
@@ -821,7 +822,7 @@ namespace Aid4Mail5.ViewModel
 								_targetFolderTreeView = targetFolderTreeViewNew;
 								NotifyPropertyChanged(nameof(TargetFolderTreeView));
 
-								if (FolderTreeArgs.Result.Folders.Count > 1)
+								if (FolderTreeArgs.Result.Folders.Count > 0)
 								{
 									for (int i = 0; i < FolderTreeArgs.Result.Folders.Count ;)
 									{
