@@ -321,16 +321,16 @@ namespace Aid4Mail5.ViewModel
             dateRangeScript = "";
 
             bool specificDate = isNative ? this.IsChecked_NativeSpecificDate : this.IsChecked_SpecificDate;
-            bool querySearch = isNative ? this.IsChecked_NativeSearchQuery : IsChecked_ItemSearchQuery;
+            bool dateRange = isNative ? this.IsChecked_NativeDateRange : this.IsChecked_DateRange;
 
             string date = isNative ? NativeDate : Date;           
             string dateFrom = isNative ? NativeDateFrom : DateFrom;            
             string dateTo = isNative ? NativeDateTo : DateTo;
 
             // && binds tighter than ||, so this reads as (specific date with a non-blank date) OR
-            // (query search with at least one non-blank bound). A query search with only one bound
+            // (date range with at least one non-blank bound). A date range with only one bound
             // still qualifies; the missing bound is passed on as blank or null.
-            if (specificDate && !string.IsNullOrWhiteSpace(date) || querySearch && (!string.IsNullOrWhiteSpace(dateFrom) || !string.IsNullOrWhiteSpace(dateTo)))
+            if (specificDate && !string.IsNullOrWhiteSpace(date) || dateRange && (!string.IsNullOrWhiteSpace(dateFrom) || !string.IsNullOrWhiteSpace(dateTo)))
             {
                 MailFormat mailFormat = SourceMailFormat;
                 // An IMAP source has no date-range dialect of its own. The sub-format is worked
