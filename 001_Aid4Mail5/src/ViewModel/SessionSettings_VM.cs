@@ -1590,7 +1590,7 @@ namespace Aid4Mail5.ViewModel
                 if ((insertPos = iniFileReaderWriter.FindFullKey("target.rootlocation", sectionLinePos)) < 0)
                 {
                     // "[Root]" is saved as a bare RootLocation key line with no value. An existing
-                    // key is left as it is when the location is "[Root]".
+                    // key is emptied to the same bare line when the location is "[Root]".
                     if (TargetMailLocation == "[Root]")
                         iniFileReaderWriter.InsertKeyLine(insertionOrderLine = insertionOrderLine + 1, "RootLocation");
                     else
@@ -1600,6 +1600,10 @@ namespace Aid4Mail5.ViewModel
                 else if (TargetMailLocation != "[Root]")
                 {
                     iniFileReaderWriter.ModifyValue(insertPos, IniFileReaderWriter.AddQuotes(TargetMailLocation), true);
+                }
+                else
+                {
+                    iniFileReaderWriter.ModifyValue(insertPos, "", true);
                 }
 
                 // Always written, even when empty, because AddQuotes runs on whatever value is
