@@ -56,7 +56,7 @@ namespace BelsaRel.Outlook
                 {
                     _file = value;
                     // Moving an item to another file drops a folder belonging to the old file.
-                    if (HasFolder && value != Folder.File) Folder = null;
+                    if (HasFolder && value != Folder.File) _folder = null;
                 }
             }
         }
