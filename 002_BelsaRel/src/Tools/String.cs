@@ -98,12 +98,12 @@ namespace BelsaRel.Tools
                 do
                 {
                     closingQuoteMarkNotFound = false;
-                    int thisIndex = text.IndexOf('"');
+                    int thisIndex = text.IndexOf('"', totalItemsToIgnore == 0 ? 1 : 0);
                     if (thisIndex >= 0)
                     {
                         // A quote counts as closing only when it ends the text or is followed by
-                        // whitespace, so quotes inside a word are kept. The opening quote itself
-                        // is skipped because it is followed by text, e.g. "a b" c gives index 4.
+                        // whitespace, so quotes inside a word are kept. The opening quote at index
+                        // 0 is never searched, e.g. "a b" c gives index 4.
                         if (thisIndex == text.Length - 1 || char.IsWhiteSpace(text[thisIndex + 1]))
                         {
                             return totalItemsToIgnore + thisIndex; // found it
