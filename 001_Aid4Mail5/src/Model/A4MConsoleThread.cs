@@ -150,11 +150,17 @@ namespace Aid4Mail5.Model
                 ConsoleProcess = null;
             }
 
-            // Reports exit only when the process is still known, passing its exit code so waiting
+            // Reports exit, with the exit code while the process is still known, so waiting
             // callers are released.
-            if (ConsoleProcess != null && ConsoleProcess.HasExited)
+            Process exitedProcess = ConsoleProcess;
+            if (exitedProcess != null)
             {
-                _processConsoleEvent(null, A4MCommandValues.CommandA4MConsoleProcessExited, ConsoleProcess.ExitCode);
+                exitedProcess.WaitForExit();
+                _processConsoleEvent(null, A4MCommandValues.CommandA4MConsoleProcessExited, exitedProcess.ExitCode);
+            }
+            else
+            {
+                _processConsoleEvent(null, A4MCommandValues.CommandA4MConsoleProcessExited, 0);
             }
         }
     }

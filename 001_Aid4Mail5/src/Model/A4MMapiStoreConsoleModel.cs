@@ -149,6 +149,10 @@ namespace Aid4Mail5.Model
                     Thread.Sleep(10);
                 }
             }
+            else
+            {
+                return false;
+            }
             return !_isA4MConsoleProcessExited;
         }
         /// <summary>

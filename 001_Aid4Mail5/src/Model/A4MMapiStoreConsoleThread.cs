@@ -146,10 +146,15 @@ namespace Aid4Mail5.Model
             }
 
             // Reports exit with the process exit code so a waiting GetMapiStores is released.
-            if (_a4MMapiStoreConsoleModel._processA4MConsole != null
-                && _a4MMapiStoreConsoleModel._processA4MConsole.HasExited)
+            Process exitedProcess = _a4MMapiStoreConsoleModel._processA4MConsole;
+            if (exitedProcess != null)
             {
-                _a4MMapiStoreConsoleModel.ProcessConsoleEvent(null, A4MCommandValues.CommandA4MConsoleProcessExited, _a4MMapiStoreConsoleModel._processA4MConsole.ExitCode);
+                exitedProcess.WaitForExit();
+                _a4MMapiStoreConsoleModel.ProcessConsoleEvent(null, A4MCommandValues.CommandA4MConsoleProcessExited, exitedProcess.ExitCode);
+            }
+            else
+            {
+                _a4MMapiStoreConsoleModel.ProcessConsoleEvent(null, A4MCommandValues.CommandA4MConsoleProcessExited);
             }
         }
     }
