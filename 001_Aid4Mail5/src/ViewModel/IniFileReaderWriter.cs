@@ -158,7 +158,7 @@ namespace Aid4Mail5.ViewModel
                 {
                     lines = File.ReadAllLines(_filePath, fileEncoding).ToList();
                 }
-                catch (Exception)
+                catch (FileNotFoundException)
                 {
                 }
 
@@ -239,7 +239,7 @@ namespace Aid4Mail5.ViewModel
                 {
                     lines = File.ReadAllLines(_filePath, fileEncoding).ToList();
                 }
-                catch (Exception)
+                catch (FileNotFoundException)
                 {
                 }
 
@@ -332,7 +332,7 @@ namespace Aid4Mail5.ViewModel
                 {
                     lines = File.ReadAllLines(_filePath, fileEncoding).ToList();
                 }
-                catch (Exception)
+                catch (FileNotFoundException)
                 {
                 }
 
@@ -407,7 +407,7 @@ namespace Aid4Mail5.ViewModel
                 {
                     lines = File.ReadAllLines(_filePath, fileEncoding).ToList();
                 }
-                catch (Exception)
+                catch (FileNotFoundException)
                 {
                 }
 
@@ -482,7 +482,7 @@ namespace Aid4Mail5.ViewModel
                 {
                     lines = File.ReadAllLines(_filePath, fileEncoding).ToList();
                 }
-                catch (Exception)
+                catch (FileNotFoundException)
                 {
                 }
 
