@@ -43,7 +43,7 @@ namespace Aid4Mail5.ViewModel
                         OpenSearchBoxFolderAssistant(false, false);
                         OpenSearchBoxItemAssistant(false, false);
 
-                        // GPR#345 Executed before alert message
+                        // Executed before alert message
                         if (Project != null)
                         {
                             Project.IsModified = true;
@@ -101,8 +101,6 @@ namespace Aid4Mail5.ViewModel
                             UpdateTopBarMainPage();
                         }
 
-                        // GPR#275
-                        #region GPR#275
                         if (MailFormatHelper.AcceptsNativeFilterSection(SelectedSession.SessionSettings.SourceMailFormat, SelectedSession.SessionSettings.SourceHasOutlookOption))
                         {
                             SelectedSession.SessionSettings.ShowNativeFilterSection = A4MLicense.CanShowNativeFilterSection;
@@ -113,7 +111,6 @@ namespace Aid4Mail5.ViewModel
                             SelectedSession.SessionSettings.ShowNativeFilterSection = false;
                             SelectedSession.SessionSettings.ShowNativeSearchQuery = false;
                         }
-                        #endregion
                         // This is collapsed for every session first, so only a GoogleVault source
                         // turns it back on below.
                         SessionSettingsPage.stpTargetCloudAttachmentLocation.Visibility = Visibility.Collapsed;
@@ -139,12 +136,10 @@ namespace Aid4Mail5.ViewModel
                             // reloaded, and the delayed store setting is passed through.
                             SelectedSession.ReloadSourceMapiStores(false, false, true, SelectedSession.SessionSettings.DelayedSourceMapiStore);
                         }
-                        // GPR#918
                         else if (SelectedSession.SessionSettings.SourceMailFormat == MailFormat.Proofpoint)
                         {
                             SessionSettingsPage.pwdSourcePassword.Password = SelectedSession.SessionSettings.SourceZipPassword;
                         }
-                        // GPR#1031
                         else if (SelectedSession.SessionSettings.SourceMailFormat == MailFormat.GoogleVault)
                         {
                             SessionSettingsPage.stpTargetCloudAttachmentLocation.Visibility = Visibility.Visible;
@@ -166,7 +161,6 @@ namespace Aid4Mail5.ViewModel
                             }
                         }
 
-                        // GPR#547
                         else if (SelectedSession.SessionSettings.TargetMailFormat == MailFormat.MAPI)
                         {
                             SelectedSession.BuildTargetMapiProfiles(false);
@@ -175,18 +169,15 @@ namespace Aid4Mail5.ViewModel
                             SelectedSession.ReloadTargetMapiStores(false, false, true, SelectedSession.SessionSettings.DelayedTargetMapiStore);
                         }
 
-                        // GPR#595
                         else if (SelectedSession.SessionSettings.TargetMailFormat == MailFormat.PDF)
                         {
                             SelectedSession.SessionSettings.ShowAllowEmbeddedAttachments = true;
                         }
-                        // GPR#897 && GPR#898
                         else if(SelectedSession.SessionSettings.TargetMailFormat == MailFormat.HTML)
                         {
                             SelectedSession.SessionSettings.EnableAppendMail = false;
                         }
 
-                        // GPR#1267
                         if (MailFormatHelper.AcceptsExportToASingleFileOption(SelectedSession.SessionSettings.TargetMailFormat))
                         {
                             SelectedSession.SessionSettings.Update_ShowTargetFolderPathFormat();
@@ -217,7 +208,6 @@ namespace Aid4Mail5.ViewModel
 
                         if (App.IsInitialized)
                         {
-                            // GPR#351
                             if (!SelectedSession.CheckIfSourceFormatCompatibleWithGoogleApiCredentials())
                             {
                                 // When the source format does not match the Google API
@@ -666,7 +656,7 @@ namespace Aid4Mail5.ViewModel
         #endregion Concurrent Query Consoles
 
         #region Has xx
-        public bool HasSessionReady                       // HC#004
+        public bool HasSessionReady
         {
             get
             {
@@ -682,7 +672,7 @@ namespace Aid4Mail5.ViewModel
             }
         }                        
 
-        public bool HasSessionRunnable                    // HC#005
+        public bool HasSessionRunnable
         {
             get
             {
@@ -698,7 +688,7 @@ namespace Aid4Mail5.ViewModel
             }
         }
 
-        public bool HasSessionRunning                     // HC#007
+        public bool HasSessionRunning
         {
             get
             {
@@ -714,7 +704,7 @@ namespace Aid4Mail5.ViewModel
             }
         }
 
-        public bool HasConsoleRunning                     // HC#008
+        public bool HasConsoleRunning
         {
             get
             {
@@ -730,7 +720,7 @@ namespace Aid4Mail5.ViewModel
             }
         }
 
-        public bool HasConsoleStrictRunning               // HC#010
+        public bool HasConsoleStrictRunning
         {
             get
             {
@@ -746,7 +736,7 @@ namespace Aid4Mail5.ViewModel
             }
         }
 
-        public bool HasSessionStopping                    // HC#011
+        public bool HasSessionStopping
         {
             get
             {
@@ -761,7 +751,7 @@ namespace Aid4Mail5.ViewModel
             }
         }
 
-        public bool HasSessionPaused                      // HC#014
+        public bool HasSessionPaused
         {
             get
             {
@@ -778,7 +768,7 @@ namespace Aid4Mail5.ViewModel
         }
 
 
-        public bool HasSessionActive                      // HC#015
+        public bool HasSessionActive
         {
             get
             {
@@ -795,7 +785,7 @@ namespace Aid4Mail5.ViewModel
         }
 
 
-        public bool HasSessionWaiting                     // HC#016
+        public bool HasSessionWaiting
         {
             get
             {
@@ -811,7 +801,7 @@ namespace Aid4Mail5.ViewModel
             }
         }
 
-        public bool HasAllSessionsPaused                          // HC#017
+        public bool HasAllSessionsPaused
         {
             get
             {
@@ -827,7 +817,7 @@ namespace Aid4Mail5.ViewModel
             }
         }
 
-        public bool HasQueryPauseAll                            // HC#018
+        public bool HasQueryPauseAll
         {
             get
             {
@@ -842,7 +832,7 @@ namespace Aid4Mail5.ViewModel
             }
         }
 
-        public bool CanDeleteSession // HC#040
+        public bool CanDeleteSession
         {
             get
             {
@@ -904,7 +894,6 @@ namespace Aid4Mail5.ViewModel
             }
         }
 
-        // GPR#711
         public bool ShowButtonsBar
         {
             get

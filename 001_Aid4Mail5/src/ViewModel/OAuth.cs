@@ -10,7 +10,6 @@ namespace Aid4Mail5.ViewModel
     /// </summary>
     public sealed class OAuth : MVVM.Base_VM
     {
-        #region TIN5-1467: 設定画面クラスに派生クラス系列追加
         /// <summary>
         /// Singleton実現のためこのクラスのインスタンス初期化オブジェクト。
         /// </summary>
@@ -27,9 +26,7 @@ namespace Aid4Mail5.ViewModel
             // call Get at the same time.
             return lazy.Value;
         }
-        #endregion
 
-        #region TIN5-1601: SettingsGUI変更フラグ変化時にフラグ設定可能制限を入れる
         /// <summary>
         /// Is_Modifiedフラグを変更可能か。
         /// </summary>
@@ -48,7 +45,6 @@ namespace Aid4Mail5.ViewModel
             }
         }
         private bool _canChange_IsModified_Flag;
-        #endregion
 
         /// <summary>
         /// このインスタンスの変更フラグ。
