@@ -99,9 +99,7 @@ namespace BelsaRel.Outlook
             var rootRecordData = rootRecord.Data;
             var asposeEntryId  = NodeIdToAsposeEntryId(nodeId, rootRecordData);
 
-            var folderInfo = AsposeFile.GetFolderById(asposeEntryId);
-
-            return folderInfo;
+            return AsposeFile.GetFolderById(asposeEntryId);
         }
 
         private StorageTableFolder GetRootFolder(FolderTreeOptions folderTreeOptions)

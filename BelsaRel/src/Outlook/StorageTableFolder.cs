@@ -39,8 +39,7 @@ namespace BelsaRel.Outlook
 
         protected override System.Collections.Generic.IEnumerable<object> GetAsposeSubfolders()
         {
-            var folders = AsposeFolder.GetSubFolders();
-            return folders;
+            return AsposeFolder.GetSubFolders();
         }
 
         protected override System.Collections.Generic.IEnumerable<object> EnumerateAsposeItemInfo()
