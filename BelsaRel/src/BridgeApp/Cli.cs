@@ -223,8 +223,7 @@ namespace BelsaRel.BridgeApp
             int lineCount = BelsaRel.Tools.Conversion.ToPositiveInteger(this.CommandLine.FirstParameter);
 
             this.Respond(Response.Ready);
-            BelsaRel.Tools.String.ProcessMutliple(this.ReadLines(lineCount),
-                                                        new BelsaRel.Tools.String.ProcessingMethod(this.SetOption));
+            BelsaRel.Tools.String.ProcessMultiple(this.ReadLines(lineCount), this.SetOption);
             this.Respond(Response.OK);
         }
 
@@ -248,8 +247,7 @@ namespace BelsaRel.BridgeApp
 
         private void CreateProcessingThread()
         {
-            System.Threading.ThreadStart processCommandLine = new System.Threading.ThreadStart(this.ProcessCommandLine);
-            this.ProcessingThread = new Thread(processCommandLine);
+            this.ProcessingThread = new Thread(this.ProcessCommandLine);
             // The thread is a background thread, so it does not keep the process alive once the
             // foreground work ends.
             this.ProcessingThread.IsBackground = true;

@@ -241,7 +241,7 @@ namespace BelsaRel.OBridge
                         WriteLine($"\n{nextFolder}");
                         var folderItemCount = ((Api)Api).GetFolderItemCount();
                         WriteLine($"Folder item count: {folderItemCount}");
-                        var calculatedCount = AddItemsInFolder();
+                        var calculatedCount = CountItemsInFolder();
                         WriteLine($"Calculated item count: {calculatedCount}");
                         if (folderItemCount != calculatedCount)
                         {
@@ -301,8 +301,7 @@ namespace BelsaRel.OBridge
             Respond(BridgeApp.Response.Ready, folderPaths.Count);
             foreach (string path in folderPaths)
             {
-                var tabulatedPath = TabulatePath(path);
-                WriteLine(tabulatedPath);
+                WriteLine(TabulatePath(path));
             }
             Respond(BridgeApp.Response.OK);
         }
@@ -497,8 +496,7 @@ namespace BelsaRel.OBridge
 
             foreach ((string propertyName, object value) in properties)
             {
-                var valueString = Format(value);
-                WriteLine($"{propertyName}={valueString}");
+                WriteLine($"{propertyName}={Format(value)}");
             }
             Respond(BridgeApp.Response.OK);
         }
@@ -551,11 +549,11 @@ namespace BelsaRel.OBridge
         private void Item_Add()
         {
             ValidateParameterCount(1);
-            int length = Conversion.ToPositiveInteger(CommandLine.FirstParameter);
+            int byteCount = Conversion.ToPositiveInteger(CommandLine.FirstParameter);
 
             Respond(BridgeApp.Response.Ready);
 
-            NewItemContent = ReadBytes(length);
+            NewItemContent = ReadBytes(byteCount);
             NewItemMetadata = null;
 
             Respond(BridgeApp.Response.OK);
@@ -568,11 +566,11 @@ namespace BelsaRel.OBridge
         {
             ThrowIfNoItemContent();
             ValidateParameterCount(1);
-            int length = Conversion.ToPositiveInteger(CommandLine.FirstParameter);
+            int lineCount = Conversion.ToPositiveInteger(CommandLine.FirstParameter);
 
             Respond(BridgeApp.Response.Ready);
 
-            NewItemMetadata = ReadLines(length);
+            NewItemMetadata = ReadLines(lineCount);
 
             Respond(BridgeApp.Response.OK);
         }
@@ -599,7 +597,7 @@ namespace BelsaRel.OBridge
         /// Counts items in the selected folder by selecting until none is left. An item that throws
         /// still counts, so a failing item does not make the two counts match by chance.
         /// </summary>
-        private int AddItemsInFolder()
+        private int CountItemsInFolder()
         {
             string itemId = ""; // not null, so an error on the first item does not end the count
             int itemCount = 0;

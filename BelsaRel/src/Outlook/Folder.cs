@@ -104,7 +104,7 @@ namespace BelsaRel.Outlook
         {
             try
             {
-                var folder = new List<IFolder>();
+                var tree = new List<IFolder>();
                 // TreeHasItems starts as this folder's own state and is OR-ed with each subtree
                 // below, so it must be set before IsValidTreeNode reads it.
                 TreeHasItems = HasItems;
@@ -113,11 +113,11 @@ namespace BelsaRel.Outlook
                 if (folderTreeOptions.AllFolderTypesIncluded || CanContainEmails)
                 {
                     var subfolders = GetSubfolderTrees(folderTreeOptions);
-                    if (subfolders != null) folder.AddRange(subfolders);
+                    if (subfolders != null) tree.AddRange(subfolders);
                 }
                 // The folder goes ahead of its descendants, giving a pre-order list.
-                if (IsValidTreeNode(folderTreeOptions)) folder.Insert(0, this);
-                return folder.AsReadOnly();
+                if (IsValidTreeNode(folderTreeOptions)) tree.Insert(0, this);
+                return tree.AsReadOnly();
             }
             catch (Exception ex)
             {
@@ -155,9 +155,9 @@ namespace BelsaRel.Outlook
             bool folderHasName = HasName;
             // A tree root is kept only when it holds items itself.
             bool notEmptyRootPlaceholder = !IsTreeRoot || HasItems;
-            bool emptyFoldersExcludedAndGoodTreeNode = (folderTreeOptions.EmptyFoldersIncluded || TreeHasItems.Value);
+            bool emptyFoldersIncludedOrTreeHasItems = (folderTreeOptions.EmptyFoldersIncluded || TreeHasItems.Value);
             bool allFolderTypesIncludedOrGoodFolderType = folderTreeOptions.AllFolderTypesIncluded || CanContainEmails;
-            return folderHasName && notEmptyRootPlaceholder && emptyFoldersExcludedAndGoodTreeNode && allFolderTypesIncludedOrGoodFolderType;
+            return folderHasName && notEmptyRootPlaceholder && emptyFoldersIncludedOrTreeHasItems && allFolderTypesIncludedOrGoodFolderType;
         }
         protected abstract IEnumerable<object> GetAsposeSubfolders();
         private ReadOnlyCollection<IFolder> GetSubfolderTrees(FolderTreeOptions folderTreeOptions)

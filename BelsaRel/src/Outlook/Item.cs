@@ -159,21 +159,21 @@ namespace BelsaRel.Outlook
             // IDs.
             string fileName = File?.Name.ToLower();
             string internetMessageId = MapiProperties.GetInternetMessageId().Item2;
-            string field1;
+            string identityText;
             // Without an Internet message ID, subject plus recipients stand in for it; this can
             // collide for messages that share both values and both times.
             if (string.IsNullOrEmpty(internetMessageId))
             {
                 string subject = MapiProperties.GetSubject().Item2;
                 string displayTo = MapiProperties.GetDisplayTo().Item2;
-                field1 = fileName + subject + displayTo;
+                identityText = fileName + subject + displayTo;
             }
-            else field1 = fileName + internetMessageId;
+            else identityText = fileName + internetMessageId;
             var creationTime = MapiProperties.GetCreationTime().Item2;
             var clientSubmitTime = MapiProperties.GetClientSubmitTime().Item2;
-            string field2 = Conversion.ToInternationalDateFormat(creationTime);
-            string field3 = Conversion.ToInternationalDateFormat(clientSubmitTime);
-            string text = field1 + field2 + field3;
+            string creationTimeText = Conversion.ToInternationalDateFormat(creationTime);
+            string clientSubmitTimeText = Conversion.ToInternationalDateFormat(clientSubmitTime);
+            string text = identityText + creationTimeText + clientSubmitTimeText;
             // The ID is an MD5 of name, identity text and the two times, so it stays the same
             // across runs for unchanged data.
             return Encryption.CreateMd5Hash(text);

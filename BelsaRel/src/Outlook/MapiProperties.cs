@@ -98,7 +98,7 @@ namespace BelsaRel.Outlook
         /// Applies each "name=value" string in turn through SetProperty.
         /// </summary>
         public void SetProperties(List<string> properties)
-            => Tools.String.ProcessMutliple(properties, SetProperty);
+            => Tools.String.ProcessMultiple(properties, SetProperty);
 
         public void SetProperty(string nameAndValue)
         {

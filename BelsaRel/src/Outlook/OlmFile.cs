@@ -46,10 +46,10 @@ namespace BelsaRel.Outlook
                                 // Processed the whole tree of this particular root
                                 if (root != null)
                                 {
-                                    var searchChildren = root.GetTree(folderTreeOptions);
-                                    if (searchChildren != null)
+                                    var rootTree = root.GetTree(folderTreeOptions);
+                                    if (rootTree != null)
                                     {
-                                        folders.AddRange(searchChildren);
+                                        folders.AddRange(rootTree);
                                     }
                                 }
                             }

@@ -167,15 +167,15 @@ namespace BelsaRel.Tools
         }
         private string CreateIntroduction()
         {
-            string separator300 = "*****************************************";
-            string introduction = separator300 + "\n";
+            string separator = "*****************************************";
+            string introduction = separator + "\n";
             introduction += Title + "\n";
-            introduction += separator300 + "\n\n";
+            introduction += separator + "\n\n";
             introduction += AppName + " version " + AppVersion + "\n";
             introduction += AppFilePath + "\n\n";
             // The legend block and its blank line are left out when Legend is null or empty.
             introduction += string.IsNullOrEmpty(Legend) ? "" : Legend + "\n\n";
-            introduction += separator300 + "\n\n";
+            introduction += separator + "\n\n";
             return introduction;
         }
         

@@ -49,7 +49,7 @@ namespace BelsaRel.Tools
         /// <summary>
         /// Executes a specified processing method for each item in specified collection
         /// </summary>
-        public static void ProcessMutliple(List<string> texts, ProcessingMethod processingMethod)
+        public static void ProcessMultiple(List<string> texts, ProcessingMethod processingMethod)
         {
             // Every text is processed even after failures; all messages are joined with "; " into
             // one ArgumentException at the end.
