@@ -818,7 +818,7 @@ namespace Aid4Mail5.View
                 if (e.Key == Key.Space)
                 {
                     FolderTree_VM ftvm = (FolderTree_VM)tvSourceFolderTreeView.SelectedItem;
-                    ((FolderTree_VM)tvSourceFolderTreeView.SelectedItem).IsChecked = !ftvm.IsChecked;
+                    ftvm.IsChecked = !ftvm.IsChecked;
                 }
             }
         }

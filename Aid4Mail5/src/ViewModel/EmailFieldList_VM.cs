@@ -212,8 +212,7 @@ namespace Aid4Mail5.ViewModel
                     iniFileWriter.AddLine(selectedEmailFields[i]);
                 }
 
-                bool includeComments = false;
-                if (iniFileWriter.WriteFile(includeComments) != 0)
+                if (iniFileWriter.WriteFile() != 0)
                 {
                     throw new System.IO.IOException();
                 }

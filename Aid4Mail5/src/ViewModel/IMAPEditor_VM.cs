@@ -91,8 +91,6 @@ namespace Aid4Mail5.ViewModel {
 		public void LoadIMAPFile(string ImapFilePath) {    // load settings from Imap settings file
 			_savImapFileName = Path.GetFileName(ImapFilePath);
 			try {
-				var VM = this;
-
 				var ini = new IniFileReader(ImapFilePath);
 				ini.ReadFile();
 
@@ -104,12 +102,12 @@ namespace Aid4Mail5.ViewModel {
 					_expiryDate = value;
 				}
 
-				if (ini.Read("IMAP_Account", "ServerHost", out value)) { VM.ServerHost = value; }
-				if (ini.Read("IMAP_Account", "UserName", out value)) { VM.UserName = value; }
+				if (ini.Read("IMAP_Account", "ServerHost", out value)) { ServerHost = value; }
+				if (ini.Read("IMAP_Account", "UserName", out value)) { UserName = value; }
 				if (ini.Read("IMAP_Account", "SecuredPassword", out value)) {
 					if (value != "") {
 						if (_hasExpiryDate) {
-							VM.SecuredPassword = value;														// this is already encrypted string
+							SecuredPassword = value;														// this is already encrypted string
 						}
 						else {
 							// Without ExpiryDate, the stored value goes through
@@ -117,35 +115,35 @@ namespace Aid4Mail5.ViewModel {
 							// a nonzero ErrorCode, SecuredPassword stays unchanged.
 							var args = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(false, value);
 							if (args.ErrorCode == 0) {
-								VM.SecuredPassword = args.Result;
+								SecuredPassword = args.Result;
 							}
 						}
 					}
 					else if (ini.Read("IMAP_Account", "Password", out value)) {			// encrypted password
-						VM.SecuredPassword = DecryptStoredPassword(value);
+						SecuredPassword = DecryptStoredPassword(value);
 					}
 				}
 				else if (ini.Read("IMAP_Account", "Password", out value)) {			// encrypted password
-					VM.SecuredPassword = DecryptStoredPassword(value);
+					SecuredPassword = DecryptStoredPassword(value);
 				}
-				if (ini.Read("IMAP_Account", "ServerPort", out value)) { VM.ServerPort = value; }
+				if (ini.Read("IMAP_Account", "ServerPort", out value)) { ServerPort = value; }
 				if (ini.Read("IMAP_Account", "ConnectionSecurity", out value)) {
 					// The file stores "SSL/TLS" but the editor holds "SSL_TLS", the SSL member
 					// name. SaveIMAPFile converts it back.
 					if (value == "SSL/TLS") {
-						VM.ConnectionSecurity = "SSL_TLS";
+						ConnectionSecurity = "SSL_TLS";
 					}
 					else {
-						VM.ConnectionSecurity = value;
+						ConnectionSecurity = value;
 					}
 				}
-				if (ini.Read("IMAP_Account", "UseLogFile", out bool b1)) { VM.UseLogFile = b1; }
+				if (ini.Read("IMAP_Account", "UseLogFile", out bool b1)) { UseLogFile = b1; }
 
 				// This runs after UseLogFile is read, so a non-empty LogFile turns logging on even
 				// when UseLogFile is false.
 				if (ini.Read("IMAP_Account", "LogFile", out value)) {
 					if (value != "") {
-						VM.UseLogFile = true;
+						UseLogFile = true;
 					}
 				}
 
@@ -153,37 +151,37 @@ namespace Aid4Mail5.ViewModel {
 				// old stuff no more used now than expect the user to have the old UI :
 				//
 				if (ini.Read("IMAP_Account", "InvalidChars", out value)) {
-					VM.InvalidChars = value;
+					InvalidChars = value;
 				}
 				if (ini.Read("IMAP_Account", "LogFile", out value)) {
-					VM.LogFile = value;
+					LogFile = value;
 				}
 				if (ini.Read("IMAP_Account", "MaxEmailSize", out int i)) {
-					VM.MaxEmailSize = i;
+					MaxEmailSize = i;
 				}
 				if (ini.Read("IMAP_Account", "MaxFolderLength", out i)) {
-					VM.MaxFolderLength = i;
+					MaxFolderLength = i;
 				}
 				if (ini.Read("IMAP_Account", "MaxPathLength", out i)) {
-					VM.MaxPathLength = i;
+					MaxPathLength = i;
 				}
 				if (ini.Read("IMAP_Account", "Password", out value)) {
-					VM.Password = value;
+					Password = value;
 				}
 				if (ini.Read("IMAP_Account", "ServerTimeout", out i)) {
-					VM.ServerTimeout = i;
+					ServerTimeout = i;
 				}
 				if (ini.Read("IMAP_Account", "UseProxy", out value)) {
-					VM.UseProxy = value;
+					UseProxy = value;
 				}
 				if (ini.Read("IMAP_Account", "EmailAddress", out value)) {
-					VM.EmailAddress = value;
+					EmailAddress = value;
 				}
 				// With no EmailAddress key, the address is the file name minus its last nine
 				// characters. A shorter name throws, which ends loading.
 				if (EmailAddress == "") {
 					var s = Path.GetFileName(ImapFilePath);
-					VM.EmailAddress = s.Substring(0, s.Length - 9);
+					EmailAddress = s.Substring(0, s.Length - 9);
 				}
 				//
 				// end of note
@@ -234,8 +232,7 @@ namespace Aid4Mail5.ViewModel {
 		public void SaveIMAPFile(string password = "") {    // save settings in imap settings file named after the email address
 			IsModified = false;
 			try {
-				string s1 = EmailAddress + App.ImapIniExt;
-                LastImapFilePath = App.ImapFilesFolderPath + "\\" + s1;
+                LastImapFilePath = App.ImapFilesFolderPath + "\\" + EmailAddress + App.ImapIniExt;
 				var ini = new IniFileWriter(LastImapFilePath);
                 if (password != "") {
 					SecuredPassword = password;  // kept readable in memory, as after loading
@@ -308,8 +305,7 @@ namespace Aid4Mail5.ViewModel {
 				//
 				// end of note
 				//
-				bool bWriteShortPaths = false;
-				ini.WriteFile(bWriteShortPaths);
+				ini.WriteFile();
 
 				// for IsModified ...
 				_trickString += (ServerHost == null ? "" : ServerHost);

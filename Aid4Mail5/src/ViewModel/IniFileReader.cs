@@ -800,7 +800,7 @@ namespace Aid4Mail5.ViewModel
 			bool retVal = true;
 			try
 			{
-				string strValue = (string)_dictionary[(section + key).ToLower()];
+				string strValue = _dictionary[(section + key).ToLower()];
 				// Enum names match case-insensitively. Numeric strings are also accepted.
 				value = (Enum)Enum.Parse(enumType, strValue, true);
 			}

@@ -388,8 +388,7 @@ namespace Aid4Mail5.ViewModel
                     {
                         // This is stored as a boolean that is true only for CaseDetection.Auto.
                         // Every other mode is saved as false.
-                        Boolean b = (Aid4MailSettings_VM.Get().CaseDetection == CaseDetection.Auto);
-                        iniFileReaderWriter.InsertLine(++posLastSectionValue, "filter.smartcasedetection", "SmartCaseDetection", b);
+                        iniFileReaderWriter.InsertLine(++posLastSectionValue, "filter.smartcasedetection", "SmartCaseDetection", Aid4MailSettings_VM.Get().CaseDetection == CaseDetection.Auto);
                     }
                 }
                 else
@@ -398,8 +397,7 @@ namespace Aid4Mail5.ViewModel
                         iniFileReaderWriter.ModifyType(key, LINE_TYPE.SKIP);
                     else
                     {
-                        Boolean b = (Aid4MailSettings_VM.Get().CaseDetection == CaseDetection.Auto);
-                        iniFileReaderWriter.ModifyValue(key, b, true);
+                        iniFileReaderWriter.ModifyValue(key, Aid4MailSettings_VM.Get().CaseDetection == CaseDetection.Auto, true);
                     }
                 }
 

@@ -150,8 +150,7 @@ namespace Aid4Mail5.ViewModel
             String s = String.Format("{0:#,##0}", ItemsProcessed);
             if (TotalItems != 0)
             {
-               String t = String.Format("{0:#,##0}", TotalItems);
-               s += " of " + t.ToString();
+               s += " of " + String.Format("{0:#,##0}", TotalItems);
             }
             s += " items";
             return s;
@@ -184,8 +183,7 @@ namespace Aid4Mail5.ViewModel
             String s = String.Format("{0:#,##0}", FolderProcessed);
             if (FolderItems != 0)
             {
-               String t = String.Format("{0:#,##0}", FolderItems);
-               s += " of " + t.ToString();
+               s += " of " + String.Format("{0:#,##0}", FolderItems);
             }
             s += " items";
             return s;
@@ -235,8 +233,8 @@ namespace Aid4Mail5.ViewModel
             SizeUnit sizeUnit = GetSizeUnit(_bytesPerSecond);
             var sizeUnitIndex = (int)sizeUnit;
             var size = (_bytesPerSecond / Math.Pow(1000, sizeUnitIndex));
-            string formatString = (int)sizeUnit == 0 ? "N0" : "N2";
-            String unit = (int)sizeUnit == 0 ? "bytes" : sizeUnit.ToString();
+            string formatString = sizeUnit == SizeUnit.Byte ? "N0" : "N2";
+            String unit = sizeUnit == SizeUnit.Byte ? "bytes" : sizeUnit.ToString();
             return Math.Round(size, 2).ToString(formatString) + " " + unit + "/s";
          }
 
@@ -262,16 +260,16 @@ namespace Aid4Mail5.ViewModel
       /// </summary>
       private SizeUnit GetSizeUnit(double sizeInBytes)
       {
-         int sizeUnirIndex = 0;
+         int sizeUnitIndex = 0;
          // The cap keeps huge sizes on the last defined unit rather than casting to an undefined
          // enum value.
          int lastIndex = Enum.GetValues(typeof(SizeUnit)).Cast<int>().Last();
          for (int i = 0; i <= lastIndex && sizeInBytes >= Math.Pow(1000, i); i++)
          {
-            sizeUnirIndex = i;
+            sizeUnitIndex = i;
          }
 
-         return (SizeUnit)sizeUnirIndex;
+         return (SizeUnit)sizeUnitIndex;
       }
 
       /// <summary>
@@ -286,8 +284,8 @@ namespace Aid4Mail5.ViewModel
          double subset = subsetBytes / Math.Pow(1000, sizeUnitIndex);
          double total = totalBytes / Math.Pow(1000, sizeUnitIndex);
          // Index 0 means whole bytes, so decimals are dropped there; every larger unit shows two.
-         string formatString = (int)sizeUnitIndex == 0 ? "N0" : "N2";
-         String unit = (int)sizeUnit == 0 ? "bytes" : sizeUnit.ToString();
+         string formatString = sizeUnit == SizeUnit.Byte ? "N0" : "N2";
+         String unit = sizeUnit == SizeUnit.Byte ? "bytes" : sizeUnit.ToString();
          return Math.Round(subset, 2).ToString(formatString) + " of " + Math.Round(total, 2).ToString(formatString) + " " + unit;
       }
 
