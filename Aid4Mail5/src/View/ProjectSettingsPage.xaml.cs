@@ -289,7 +289,7 @@ namespace Aid4Mail5.View
                         temp2 += temp.Substring(caretIndex);
 
                         // Insert the filtered and trimmed input into project name entry field.
-                        tbxProjectName.Text = temp2.Substring(0, Math.Min(temp2.Length, 64));
+                        tbxProjectName.Text = temp2.Substring(0, Math.Min(temp2.Length, tbxProjectName.MaxLength));
                         // The caret goes after the inserted text. If truncation happened, this
                         // index can point past the end of the text.
                         tbxProjectName.CaretIndex = caretIndex + modifiedClipboardText.Length;

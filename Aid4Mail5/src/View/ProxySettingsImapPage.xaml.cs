@@ -47,7 +47,7 @@ namespace Aid4Mail5.View
          private void SaveProxySettingsImap_Click(object sender, RoutedEventArgs e)
         {
             ProxyArgs proxyArgs = _SaveProxySettingsImap();
-            if (proxyArgs.ErrorCode != 0)
+            if (proxyArgs.ErrorCode != (int)ErrorCode.Ok)
                 _mainWindow_VM.MainWindow.ShowMessage(proxyArgs.ErrorMsg, App.Aid4Mail, MessageBoxDlgButtons.OK, System.Drawing.SystemIcons.Warning);
             _mainWindow_VM.BackwardNav();
         }

@@ -274,9 +274,9 @@ namespace Aid4Mail5.View
 
 					string tbxContentWithInsertedPastedData = tbxContent.Substring(0, selIdx) + newText;
 					tbxContentWithInsertedPastedData += tbxContent.Substring(selIdx);
-					// The result is cut to 64 characters, so a long paste keeps only its head; the
-					// caret below may then sit past the end of the shortened text.
-					tbxSessionName.Text = tbxContentWithInsertedPastedData.Substring(0, Math.Min(tbxContentWithInsertedPastedData.Length, 64));
+					// The result is cut to the box's maximum length, so a long paste keeps only its
+					// head; the caret below may then sit past the end of the shortened text.
+					tbxSessionName.Text = tbxContentWithInsertedPastedData.Substring(0, Math.Min(tbxContentWithInsertedPastedData.Length, tbxSessionName.MaxLength));
 
 					tbxSessionName.CaretIndex = selIdx + newText.Length;
 					// The cleaned text was already written into the box, so the original paste is

@@ -48,10 +48,10 @@ public partial class ProxySettings_IntroPage : Page
 
         // An error code of zero is the only success case; otherwise nothing is saved and the user
         // stays on this page, as when the save fails.
-        if (proxyArgs.ErrorCode == 0)
+        if (proxyArgs.ErrorCode == (int)ErrorCode.Ok)
         {
             proxyArgs = _proxy_VM.SaveProxySettings();
-            if (proxyArgs.ErrorCode == 0)
+            if (proxyArgs.ErrorCode == (int)ErrorCode.Ok)
                 _mainWindow_VM.LoadIntroActivationLicensePage();
             else
                 _mainWindow_VM.MainWindow.ShowMessage(proxyArgs.ErrorMsg, App.Aid4Mail, MessageBoxDlgButtons.OK, SystemIcons.Warning, MessageBoxDefaultButton.Button1);

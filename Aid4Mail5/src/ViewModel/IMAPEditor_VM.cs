@@ -114,7 +114,7 @@ namespace Aid4Mail5.ViewModel {
 							// StringEncryptDecrypt with false, while SaveIMAPFile passes true. On
 							// a nonzero ErrorCode, SecuredPassword stays unchanged.
 							var args = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(false, value);
-							if (args.ErrorCode == 0) {
+							if (args.ErrorCode == (int)ErrorCode.Ok) {
 								SecuredPassword = args.Result;
 							}
 						}
@@ -177,11 +177,11 @@ namespace Aid4Mail5.ViewModel {
 				if (ini.Read("IMAP_Account", "EmailAddress", out value)) {
 					EmailAddress = value;
 				}
-				// With no EmailAddress key, the address is the file name minus its last nine
-				// characters. A shorter name throws, which ends loading.
+				// With no EmailAddress key, the address is the file name minus the IMAP settings
+				// extension. A shorter name throws, which ends loading.
 				if (EmailAddress == "") {
 					var s = Path.GetFileName(ImapFilePath);
-					EmailAddress = s.Substring(0, s.Length - 9);
+					EmailAddress = s.Substring(0, s.Length - App.ImapIniExt.Length);
 				}
 				//
 				// end of note
@@ -206,7 +206,7 @@ namespace Aid4Mail5.ViewModel {
 				return value;
 			}
 			var decArgs = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(false, value);
-			return decArgs.ErrorCode == 0 ? decArgs.Result : value;
+			return decArgs.ErrorCode == (int)ErrorCode.Ok ? decArgs.Result : value;
 		}
 
 		/// <summary>
@@ -216,7 +216,7 @@ namespace Aid4Mail5.ViewModel {
 		/// </summary>
 		public void LoadImapConfig(string emailAddress) {
 			var args = A4MQueryConsoleModel.Get(false).GetImapConfig(emailAddress);
-			if (args != null && args.ErrorCode == 0) {
+			if (args != null && args.ErrorCode == (int)ErrorCode.Ok) {
 				EmailAddress = args.EmailAddress;
 				UserName = args.UserName;
 				ServerHost = args.ServerHost;
@@ -246,7 +246,7 @@ namespace Aid4Mail5.ViewModel {
 				string storedPassword = SecuredPassword;
 				if (!_hasExpiryDate && !string.IsNullOrEmpty(storedPassword)) {
 					var encArgs = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(true, storedPassword);
-					if (encArgs.ErrorCode != 0) {
+					if (encArgs.ErrorCode != (int)ErrorCode.Ok) {
 						throw new InvalidOperationException("Password encryption failed.");
 					}
 					storedPassword = encArgs.Result;

@@ -57,7 +57,7 @@ namespace Aid4Mail5.ViewModel
                     MainWindow.Opacity = 0.5;
 
                     var args = model.GetEmailFieldList(SelectedSession.SessionSettings.TargetMailFormat.ToString());
-                    if (args.ErrorCode == 0)
+                    if (args.ErrorCode == (int)ErrorCode.Ok)
                     {
                         // Try to find the fields file in the user folder, if not found, want it from the templates folder
                         string fieldsFileFullName = App.UserTemplatesFolderPath + Path.DirectorySeparatorChar + App.FieldsFolderName + Path.DirectorySeparatorChar + SelectedSession.SessionSettings.FieldsFileFullName;
@@ -160,7 +160,7 @@ namespace Aid4Mail5.ViewModel
                     MainWindow.Opacity = 0.5;
 
                     var args = model.GetEmailFieldList(SelectedSession.SessionSettings.TargetMailFormat.ToString());
-                    if (args.ErrorCode == 0)
+                    if (args.ErrorCode == (int)ErrorCode.Ok)
                     {
                         // A null path tells the view model there is no existing file, so the right
                         // list starts empty.

@@ -586,7 +586,7 @@ namespace Aid4Mail5.ViewModel
             ProxyArgs proxyArgs = (_proxySettingsHttpPage?.DataContext as Proxy_VM)?.CheckProxySettings();
             string caption = App.Localized["strProxySettingsHttp"] ?? "";
 
-            if (proxyArgs != null && proxyArgs.ErrorCode == 0)
+            if (proxyArgs != null && proxyArgs.ErrorCode == (int)ErrorCode.Ok)
             {
                 MainWindow.ShowMessage("The proxy server answered.", caption, MessageBoxDlgButtons.OK, System.Drawing.SystemIcons.Information, MessageBoxDefaultButton.Button1, false);
             }
@@ -676,7 +676,7 @@ namespace Aid4Mail5.ViewModel
         {
             A4MQueryConsoleModel a4MQueryConsoleModel = A4MQueryConsoleModel.Get(false);
             GetOutlookInfoArgs getOutlookInfoArgs = a4MQueryConsoleModel.Run() ? a4MQueryConsoleModel.GetOutlookInfo() : null;
-            if (getOutlookInfoArgs == null || getOutlookInfoArgs.ErrorCode != 0 || getOutlookInfoArgs.Result == null)
+            if (getOutlookInfoArgs == null || getOutlookInfoArgs.ErrorCode != (int)ErrorCode.Ok || getOutlookInfoArgs.Result == null)
             {
                 MainWindow.ShowMessage(getOutlookInfoArgs?.ErrorMsg ?? App.Localized["msgNoDescriptionError"] ?? "", "Microsoft Outlook",
                     MessageBoxDlgButtons.OK, System.Drawing.SystemIcons.Warning);
@@ -700,7 +700,7 @@ namespace Aid4Mail5.ViewModel
         /// </summary>
         public void FillNewsInserts(NewsInsertPage_VM newsInsertPage_VM, NewsInsertPage_VM blogInsertPage_VM)
         {
-            if (_getAppNewsArgs == null || _getAppNewsArgs.ErrorCode != 0 || _getAppNewsArgs.Result == null)
+            if (_getAppNewsArgs == null || _getAppNewsArgs.ErrorCode != (int)ErrorCode.Ok || _getAppNewsArgs.Result == null)
             {
                 string error = (App.Localized["msgServerConnexionError_1"] ?? "") + (_getAppNewsArgs?.ErrorMsg ?? "");
                 foreach (NewsInsertPage_VM insert in new[] { newsInsertPage_VM, blogInsertPage_VM })
@@ -1041,7 +1041,7 @@ namespace Aid4Mail5.ViewModel
                 return "";
             }
             GetStorePathArgs getStorePathArgs = a4MQueryConsoleModel.GetStorePath(mailFormat.ToString(), location);
-            return (getStorePathArgs != null && getStorePathArgs.ErrorCode == 0) ? getStorePathArgs.Result ?? "" : "";
+            return (getStorePathArgs != null && getStorePathArgs.ErrorCode == (int)ErrorCode.Ok) ? getStorePathArgs.Result ?? "" : "";
         }
 
         private FontSize _ConvertStringToFontSize(string fontSize)

@@ -923,7 +923,7 @@ namespace Aid4Mail5.ViewModel
                         {
                             // With no result and an error code of 0, nothing is shown, even for a
                             // menu request.
-                            if (checkAppUpdateArgs.ErrorCode != 0)
+                            if (checkAppUpdateArgs.ErrorCode != (int)ErrorCode.Ok)
                             {
                                 if (String.IsNullOrEmpty(checkAppUpdateArgs.ErrorMsg))
                                 {

@@ -153,7 +153,7 @@ namespace Aid4Mail5.ViewModel
                 SharedPasswordArgs ao_sharedPasswordArgs = A4MQueryConsoleModel.Get(false).GetSharedPassword();
                 // Without the shared password the whole OAuth section is left untouched. The file
                 // is still written with only the FileVersion refreshed.
-                if (ao_sharedPasswordArgs.ErrorCode == 0)
+                if (ao_sharedPasswordArgs.ErrorCode == (int)ErrorCode.Ok)
                 {
                     hasInsertedSection = false;
                     if ((foundIndex = iniFileReaderWriter.FindFullKey("oauth", 0)) >= 0)
@@ -175,7 +175,7 @@ namespace Aid4Mail5.ViewModel
                     StringEncryptDecryptArgs ao_strEncryptDecryptArg = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(true, Aid4MailSettings_VM.Get().ClientID, ao_sharedPasswordArgs.Result);
                     // If encryption fails, an existing ClientID line keeps its old value and a
                     // missing one is not added.
-                    if (ao_strEncryptDecryptArg.ErrorCode == 0)
+                    if (ao_strEncryptDecryptArg.ErrorCode == (int)ErrorCode.Ok)
                     {
                         if ((foundIndex = iniFileReaderWriter.FindFullKey("oauth.clientid", 0)) < 0)
                         {
@@ -190,7 +190,7 @@ namespace Aid4Mail5.ViewModel
                     ao_strEncryptDecryptArg = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(true, Aid4MailSettings_VM.Get().ClientSecret, ao_sharedPasswordArgs.Result);
                     // Same rule as ClientID: an encryption failure leaves the file's ClientSecret
                     // line as it was.
-                    if (ao_strEncryptDecryptArg.ErrorCode == 0)
+                    if (ao_strEncryptDecryptArg.ErrorCode == (int)ErrorCode.Ok)
                     {
                         if ((foundIndex = iniFileReaderWriter.FindFullKey("oauth.clientsecret", 0)) < 0)
                         {
@@ -248,14 +248,14 @@ namespace Aid4Mail5.ViewModel
                 SharedPasswordArgs ao_sharedPasswordArgs = A4MQueryConsoleModel.Get(false).GetSharedPassword();
                 // Without the shared password nothing is loaded, not even the plain-text
                 // RedirectUrl and UserAgent. The view model keeps its current values.
-                if (ao_sharedPasswordArgs.ErrorCode == 0)
+                if (ao_sharedPasswordArgs.ErrorCode == (int)ErrorCode.Ok)
                 {
                     // A key missing from the file leaves the matching view-model property
                     // unchanged rather than clearing it.
                     if (ao_iniFile.Read("OAuth", "ClientID", out string as_value))
                     {
                         StringEncryptDecryptArgs ao_strEncryptDecryptArg = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(false, as_value, ao_sharedPasswordArgs.Result);
-                        if (ao_strEncryptDecryptArg.ErrorCode == 0)
+                        if (ao_strEncryptDecryptArg.ErrorCode == (int)ErrorCode.Ok)
                         {
                             Aid4MailSettings_VM.Get().ClientID = ao_strEncryptDecryptArg.Result;
                         }
@@ -269,7 +269,7 @@ namespace Aid4Mail5.ViewModel
                     if (ao_iniFile.Read("OAuth", "ClientSecret", out as_value))
                     {
                         StringEncryptDecryptArgs ao_strEncryptDecryptArg = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(false, as_value, ao_sharedPasswordArgs.Result);
-                        if (ao_strEncryptDecryptArg.ErrorCode == 0)
+                        if (ao_strEncryptDecryptArg.ErrorCode == (int)ErrorCode.Ok)
                         {
                             Aid4MailSettings_VM.Get().ClientSecret = ao_strEncryptDecryptArg.Result;
                         }

@@ -30,7 +30,7 @@ namespace Aid4Mail5.ViewModel
         public void LoadProxySettings(ProxyType proxyType)
         {
             ProxyArgs proxyArgs = A4MQueryConsoleModel.Get(false)?.GetProxy(proxyType.ToString());
-            if (proxyArgs == null || proxyArgs.ErrorCode != 0 || proxyArgs.Result == null)
+            if (proxyArgs == null || proxyArgs.ErrorCode != (int)ErrorCode.Ok || proxyArgs.Result == null)
                 return;
 
             Enabled = proxyArgs.Result.Enabled;

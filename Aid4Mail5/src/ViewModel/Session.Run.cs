@@ -212,7 +212,7 @@ namespace Aid4Mail5.ViewModel
         {
             object reply = new QueryArgs();
             NetJsonReader.ReadObject(json, ref reply);
-            if (((QueryArgs)reply).ErrorCode == 0)
+            if (((QueryArgs)reply).ErrorCode == (int)ErrorCode.Ok)
                 return;
             _OnUIThread(() =>
             {

@@ -358,7 +358,7 @@ namespace Aid4Mail5.ViewModel
                     // Only an error code of 0 is taken as success. Any other code leaves the
                     // script empty and the result false, so callers should check the return value
                     // rather than the out string.
-                    if (getDateRangeScriptArgs.ErrorCode == 0)
+                    if (getDateRangeScriptArgs.ErrorCode == (int)ErrorCode.Ok)
                     {
                         dateRangeScript = getDateRangeScriptArgs.Result;
                         result = true;

@@ -609,7 +609,7 @@ namespace Aid4Mail5.ViewModel
                         // Only the encrypted form is written. If encryption reports an error or
                         // returns an empty result, nothing is inserted.
                         seda = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(true, sourcePassword, "");
-                        if (seda.ErrorCode == 0 && !(string.IsNullOrEmpty(seda.Result)))
+                        if (seda.ErrorCode == (int)ErrorCode.Ok && !(string.IsNullOrEmpty(seda.Result)))
                             iniFileReaderWriter.InsertLine(insertionOrderLine = insertionOrderLine + 1, "source.password", "Password", IniFileReaderWriter.AddQuotes(seda.Result));
                     }
                 }
@@ -618,7 +618,7 @@ namespace Aid4Mail5.ViewModel
                     seda = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(true, sourcePassword, "");
                     // If re-encryption fails, the old value is hidden rather than kept, so a stale
                     // secret is not left active.
-                    if (seda.ErrorCode == 0 && !(string.IsNullOrEmpty(seda.Result)))
+                    if (seda.ErrorCode == (int)ErrorCode.Ok && !(string.IsNullOrEmpty(seda.Result)))
                         iniFileReaderWriter.ModifyValue(insertPos, IniFileReaderWriter.AddQuotes(seda.Result), true);
                     else
                         iniFileReaderWriter.ModifyType(insertPos, LINE_TYPE.SKIP);
@@ -1676,10 +1676,10 @@ namespace Aid4Mail5.ViewModel
                 {
                     // A failed encryption (non-zero ErrorCode) omits the key, or hides an existing
                     // one.
-                    if (MailFormatHelper.IsPstFormat(this.TargetMailFormat) == true && TargetPstFile != "" && !(string.IsNullOrWhiteSpace(this.TargetPstPassword)) && seda.ErrorCode == 0)
+                    if (MailFormatHelper.IsPstFormat(this.TargetMailFormat) == true && TargetPstFile != "" && !(string.IsNullOrWhiteSpace(this.TargetPstPassword)) && seda.ErrorCode == (int)ErrorCode.Ok)
                         iniFileReaderWriter.InsertLine(insertionOrderLine = insertionOrderLine + 1, "target.password", "Password", IniFileReaderWriter.AddQuotes(seda.Result));
                 }
-                else if (!MailFormatHelper.IsPstFormat(this.TargetMailFormat) || !(TargetPstFile != "") || string.IsNullOrWhiteSpace(this.TargetPstPassword) || seda.ErrorCode != 0)
+                else if (!MailFormatHelper.IsPstFormat(this.TargetMailFormat) || !(TargetPstFile != "") || string.IsNullOrWhiteSpace(this.TargetPstPassword) || seda.ErrorCode != (int)ErrorCode.Ok)
                 {
                     iniFileReaderWriter.ModifyType(insertPos, LINE_TYPE.SKIP);
                 }
@@ -1940,10 +1940,10 @@ namespace Aid4Mail5.ViewModel
                 seda = A4MQueryConsoleModel.Get(false).StringEncryptDecrypt(true, ProjectSettings_VM.Get().PasswordOwner, "");
                 if ((insertPos = iniFileReaderWriter.FindFullKey("pdf.passwordowner", sectionLinePos)) < 0)
                 {
-                    if (TargetMailFormat == MailFormat.PDF && seda.ErrorCode == 0)
+                    if (TargetMailFormat == MailFormat.PDF && seda.ErrorCode == (int)ErrorCode.Ok)
                         iniFileReaderWriter.InsertLine(insertionOrderLine = insertionOrderLine + 1, "pdf.passwordowner", "PasswordOwner", seda.Result);
                 }
-                else if (TargetMailFormat != MailFormat.PDF || seda.ErrorCode != 0)
+                else if (TargetMailFormat != MailFormat.PDF || seda.ErrorCode != (int)ErrorCode.Ok)
                     iniFileReaderWriter.ModifyType(insertPos, LINE_TYPE.SKIP);
                 else
                     iniFileReaderWriter.ModifyValue(insertPos, seda.Result, true);
