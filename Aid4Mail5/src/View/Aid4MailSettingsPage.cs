@@ -234,11 +234,11 @@ namespace Aid4Mail5.View
                     var textBoxCaretIndex = textBox.CaretIndex;
                     // First removes the selected range, so the paste replaces the selection as a
                     // normal paste would.
-                    var password1 = textBox.Text.Substring(0, textBoxSelectionStart);
-                    password1 += textBox.Text.Substring(textBoxSelectionStart + textBoxSelectionLength);
+                    var textWithoutSelection = textBox.Text.Substring(0, textBoxSelectionStart);
+                    textWithoutSelection += textBox.Text.Substring(textBoxSelectionStart + textBoxSelectionLength);
 
-                    var newText = password1.Substring(0, textBox.CaretIndex) + newPasteStr;
-                    newText += password1.Substring(textBoxCaretIndex);
+                    var newText = textWithoutSelection.Substring(0, textBox.CaretIndex) + newPasteStr;
+                    newText += textWithoutSelection.Substring(textBoxCaretIndex);
                     textBox.Text = newText;
                     textBox.CaretIndex = textBoxCaretIndex + newPasteStr.Length;
 

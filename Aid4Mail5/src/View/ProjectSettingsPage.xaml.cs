@@ -518,9 +518,9 @@ namespace Aid4Mail5.View
             {
                 // Word list items are key/value pairs, and the key is the file name inside the
                 // tokenization folder.
-                var projectFile = (KeyValuePair<string, string>)cmbxWordList.SelectedItem;
+                var wordListItem = (KeyValuePair<string, string>)cmbxWordList.SelectedItem;
                 
-                var path = App.TokenizationFolderPath + System.IO.Path.DirectorySeparatorChar + projectFile.Key;
+                var path = App.TokenizationFolderPath + System.IO.Path.DirectorySeparatorChar + wordListItem.Key;
 
                 _mainWindow_VM.OpenA4MEditor(A4MFileType.TokenizationFile, path);
             }

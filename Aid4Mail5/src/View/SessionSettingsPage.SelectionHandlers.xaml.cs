@@ -449,10 +449,10 @@ namespace Aid4Mail5.View {
 							// None also turns off the Mimecast download.
 							_mainWindow_VM.SelectedSession.SessionSettings.SourceMimecastDownload = false;
 						}
-						string pastFieldsFileName = _mainWindow_VM.SelectedSession.SessionSettings.FieldsFileFullName;
+						string previousFieldsFileName = _mainWindow_VM.SelectedSession.SessionSettings.FieldsFileFullName;
 						_mainWindow_VM.A4MFileManager.LoadFieldsFileDictionary(item.Key);
-						if (_mainWindow_VM.A4MFileManager.FieldsFileDictionaryContainsKey(pastFieldsFileName)) {
-							_mainWindow_VM.SelectedSession.SessionSettings.FieldsFileFullName = pastFieldsFileName;
+						if (_mainWindow_VM.A4MFileManager.FieldsFileDictionaryContainsKey(previousFieldsFileName)) {
+							_mainWindow_VM.SelectedSession.SessionSettings.FieldsFileFullName = previousFieldsFileName;
 						} else {
 							_mainWindow_VM.SelectedSession.SessionSettings.FieldsFileFullName = "(None)";
 						}

@@ -127,10 +127,10 @@ namespace Aid4Mail5.ViewModel
         /// is used for every section. The header is looked up by its lowercase section name. If it
         /// is found, the walk stops at the first BLANK or END line, so lastIndex ends on the
         /// section's last line. If it is not found, a blank line and a header are inserted after
-        /// the previous section's end, and flag is set. Missing keys are then inserted at
-        /// ++lastIndex, directly under that section, and existing keys are changed in place. This
-        /// keeps new sections in the fixed order INI, App, Editor, GUI, Splitter, UI, UI-Source,
-        /// UI-Target.
+        /// the previous section's end, and hasInsertedSection is set. Missing keys are then
+        /// inserted at ++lastIndex, directly under that section, and existing keys are changed in
+        /// place. This keeps new sections in the fixed order INI, App, Editor, GUI, Splitter, UI,
+        /// UI-Source, UI-Target.
         /// </summary>
         private void _MergeGuiIniFileLines(ref IniFileReaderWriter iniFileReaderWriter)
         {
@@ -188,14 +188,14 @@ namespace Aid4Mail5.ViewModel
             // file.
             try
             {
-                bool flag;
+                bool hasInsertedSection;
                 int iFullKey;
 
                 // Starting at -1 makes the first ++lastIndex yield 0. When the file has no [INI]
                 // section, the blank line and header go at the very top.
                 int lastIndex = -1;
 
-                flag = false;
+                hasInsertedSection = false;
 
                 iFullKey = iniFileReaderWriter.FindFullKey("ini");
 
@@ -213,7 +213,7 @@ namespace Aid4Mail5.ViewModel
                 }
                 else
                 {
-                    flag = true;
+                    hasInsertedSection = true;
                     iniFileReaderWriter.InsertBlankLine(++lastIndex);
                     iniFileReaderWriter.InsertSectionLine(++lastIndex, "INI");
                 }
@@ -233,16 +233,16 @@ namespace Aid4Mail5.ViewModel
                     iniFileReaderWriter.ModifyValue(iFullKey, App.CurrentVersionGuiIni);
                 }
 
-                // flag is true only when this section was created above. The extra blank line then
-                // separates the new section from the next one. An existing section already ends at
-                // a blank line or at the end of the file.
-                if (flag)
+                // hasInsertedSection is true only when this section was created above. The extra
+                // blank line then separates the new section from the next one. An existing section
+                // already ends at a blank line or at the end of the file.
+                if (hasInsertedSection)
                 {
                     iniFileReaderWriter.InsertBlankLine(++lastIndex);
                 }
 
 
-                flag = false;
+                hasInsertedSection = false;
 
                 iFullKey = iniFileReaderWriter.FindFullKey("app");
 
@@ -257,7 +257,7 @@ namespace Aid4Mail5.ViewModel
                 }
                 else
                 {
-                    flag = true;
+                    hasInsertedSection = true;
                     iniFileReaderWriter.InsertBlankLine(++lastIndex);
                     iniFileReaderWriter.InsertSectionLine(++lastIndex, "App");
                 }
@@ -274,13 +274,13 @@ namespace Aid4Mail5.ViewModel
                     iniFileReaderWriter.ModifyValue(iFullKey, App.HasRestarted);
                 }
 
-                if (flag)
+                if (hasInsertedSection)
                 {
                     iniFileReaderWriter.InsertBlankLine(++lastIndex);
                 }
 
 
-                flag = false;
+                hasInsertedSection = false;
 
                 iFullKey = iniFileReaderWriter.FindFullKey("editor");
 
@@ -295,7 +295,7 @@ namespace Aid4Mail5.ViewModel
                 }
                 else
                 {
-                    flag = true;
+                    hasInsertedSection = true;
                     iniFileReaderWriter.InsertBlankLine(++lastIndex);
                     iniFileReaderWriter.InsertSectionLine(++lastIndex, "Editor");
                 }
@@ -332,13 +332,13 @@ namespace Aid4Mail5.ViewModel
                     iniFileReaderWriter.ModifyValue(iFullKey, A4MEditor_VM.Get().Editor_VM.Format.Wrap == TextWrapping.Wrap);
                 }
 
-                if (flag)
+                if (hasInsertedSection)
                 {
                     iniFileReaderWriter.InsertBlankLine(++lastIndex);
                 }
 
 
-                flag = false;
+                hasInsertedSection = false;
 
                 iFullKey = iniFileReaderWriter.FindFullKey("gui");
 
@@ -353,7 +353,7 @@ namespace Aid4Mail5.ViewModel
                 }
                 else
                 {
-                    flag = true;
+                    hasInsertedSection = true;
                     iniFileReaderWriter.InsertBlankLine(++lastIndex);
                     iniFileReaderWriter.InsertSectionLine(++lastIndex, "GUI");
                 }
@@ -422,7 +422,7 @@ namespace Aid4Mail5.ViewModel
                     iniFileReaderWriter.ModifyValue(iFullKey, Convert.ToInt32(Zoom * 100));
                 }
 
-                if (flag)
+                if (hasInsertedSection)
                 {
                     iniFileReaderWriter.InsertBlankLine(++lastIndex);
                 }
@@ -443,13 +443,13 @@ namespace Aid4Mail5.ViewModel
                     iniFileReaderWriter.ModifyType(iFullKey, LINE_TYPE.SKIP);
                 }
 
-                if (flag)
+                if (hasInsertedSection)
                 {
                     iniFileReaderWriter.InsertBlankLine(++lastIndex);
                 }
 
 
-                flag = false;
+                hasInsertedSection = false;
 
                 iFullKey = iniFileReaderWriter.FindFullKey("splitter");
 
@@ -464,7 +464,7 @@ namespace Aid4Mail5.ViewModel
                 }
                 else
                 {
-                    flag = true;
+                    hasInsertedSection = true;
                     iniFileReaderWriter.InsertBlankLine(++lastIndex);
                     iniFileReaderWriter.InsertSectionLine(++lastIndex, "Splitter");
                 }
@@ -490,13 +490,13 @@ namespace Aid4Mail5.ViewModel
                     iniFileReaderWriter.ModifyValue(iFullKey, MementoSplitterState.Get().SettingsWidth);
                 }
 
-                if (flag)
+                if (hasInsertedSection)
                 {
                     iniFileReaderWriter.InsertBlankLine(++lastIndex);
                 }
 
 
-                flag = false;
+                hasInsertedSection = false;
                 iFullKey = iniFileReaderWriter.FindFullKey("ui");
 
                 if (iFullKey >= 0)
@@ -510,7 +510,7 @@ namespace Aid4Mail5.ViewModel
                 }
                 else
                 {
-                    flag = true;
+                    hasInsertedSection = true;
                     iniFileReaderWriter.InsertBlankLine(++lastIndex);
                     iniFileReaderWriter.InsertSectionLine(++lastIndex, "UI");
                 }
@@ -545,7 +545,7 @@ namespace Aid4Mail5.ViewModel
                     iniFileReaderWriter.ModifyValue(iFullKey, isTargetSettingsExpandedOnStart);
                 }
 
-                if (flag)
+                if (hasInsertedSection)
                 {
                     iniFileReaderWriter.InsertBlankLine(++lastIndex);
                 }
@@ -557,7 +557,7 @@ namespace Aid4Mail5.ViewModel
                 if (!App.OnUsbKey)
                 {
 
-                    flag = false;
+                    hasInsertedSection = false;
 
                     if (Aid4MailSettings_VM.Get().LastSourceMailLocation_DiskImage != "" ||
                         Aid4MailSettings_VM.Get().LastSourceMailLocation_EML != "" ||
@@ -590,7 +590,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
-                            flag = true;
+                            hasInsertedSection = true;
                             iniFileReaderWriter.InsertBlankLine(++lastIndex);
                             iniFileReaderWriter.InsertSectionLine(++lastIndex, "UI-Source");
                         }
@@ -968,16 +968,16 @@ namespace Aid4Mail5.ViewModel
                         iniFileReaderWriter.DeleteSection("ui-source");
                     }
 
-                    if (flag)
+                    if (hasInsertedSection)
                     {
                         iniFileReaderWriter.InsertBlankLine(++lastIndex);
                     }
 
 
 
-                    // flag is reset so that the trailing blank line below depends only on whether
-                    // [UI-Target] was created here.
-                    flag = false;
+                    // hasInsertedSection is reset so that the trailing blank line below depends only
+                    // on whether [UI-Target] was created here.
+                    hasInsertedSection = false;
 
                     if (Aid4MailSettings_VM.Get().LastTargetMailLocation_CSV != "" ||
                         Aid4MailSettings_VM.Get().LastTargetMailLocation_EML != "" ||
@@ -1007,7 +1007,7 @@ namespace Aid4Mail5.ViewModel
                         }
                         else
                         {
-                            flag = true;
+                            hasInsertedSection = true;
                             iniFileReaderWriter.InsertBlankLine(++lastIndex);
                             iniFileReaderWriter.InsertSectionLine(++lastIndex, "UI-Target");
                         }
@@ -1275,7 +1275,7 @@ namespace Aid4Mail5.ViewModel
                         iniFileReaderWriter.DeleteSection("ui-target");
                     }
 
-                    if (flag)
+                    if (hasInsertedSection)
                     {
                         iniFileReaderWriter.InsertBlankLine(++lastIndex);
                     }
@@ -1344,11 +1344,11 @@ namespace Aid4Mail5.ViewModel
                     A4MEditor_VM.Get().Editor_VM.Format.Wrap = TextWrapping.Wrap;
                 }
 
-                // flag stays true only if all three expander keys were read. If any one of them is
-                // missing or unreadable, InitExpanders resets all three to the defaults. This also
-                // discards the ones that were read, so the panels never start in a mix of saved
-                // and default states.
-                bool flag = true;                
+                // allExpanderKeysRead stays true only if all three expander keys were read. If any
+                // one of them is missing or unreadable, InitExpanders resets all three to the
+                // defaults. This also discards the ones that were read, so the panels never start
+                // in a mix of saved and default states.
+                bool allExpanderKeysRead = true;                
 
                 if (iniFileReader.Read("UI", "IsSourceSettingsExpandedOnStart", out hasRestarted))
                 {
@@ -1356,7 +1356,7 @@ namespace Aid4Mail5.ViewModel
                 }
                 else
                 {
-                    flag = false;
+                    allExpanderKeysRead = false;
                 }
 
                 if (iniFileReader.Read("UI", "IsTargetSettingsExpandedOnStart", out hasRestarted))
@@ -1365,7 +1365,7 @@ namespace Aid4Mail5.ViewModel
                 }
                 else
                 {
-                    flag = false;
+                    allExpanderKeysRead = false;
                 }
 
                 if (iniFileReader.Read("UI", "IsFilterSettingsExpandedOnStart", out hasRestarted))
@@ -1374,9 +1374,9 @@ namespace Aid4Mail5.ViewModel
                 }
                 else
                 {
-                    flag = false;
+                    allExpanderKeysRead = false;
                 }
-                if(!flag)
+                if(!allExpanderKeysRead)
                 {
                     InitExpanders();
                 }

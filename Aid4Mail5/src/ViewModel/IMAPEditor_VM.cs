@@ -24,12 +24,12 @@ namespace Aid4Mail5.ViewModel {
 		public string LastImapFilePath { get; set; }
 
 		/// <summary>
-		/// _trickString is filled only during load or save and then emptied; _savTrickString keeps
-		/// the last snapshot. Example: host "h", user "u", empty password, port "993", security
+		/// _settingsSnapshot is filled only during load or save and then emptied;
+		/// _savedSettingsSnapshot keeps the last snapshot. Example: host "h", user "u", empty password, port "993", security
 		/// "Auto" give "hu993Auto".
 		/// </summary>
-		private string _trickString = null;
-		private string _savTrickString = null;
+		private string _settingsSnapshot = null;
+		private string _savedSettingsSnapshot = null;
 		private string _connectionSecurity = null;
 		private string _securedPassword = null;
 		private string _serverHost = null;
@@ -69,8 +69,8 @@ namespace Aid4Mail5.ViewModel {
 			SSL_DisplayOptions = new Dictionary<SSL, string>() {
 				{ SSL.None, "(None)" }, { SSL.Auto, "Auto" }, { SSL.StartTLS, "StartTLS" }, { SSL.SSL_TLS, "SSL/TLS" }, { SSL.OAUTH2, "OAuth2" },
 			};
-			_trickString = "";
-			_savTrickString = "";
+			_settingsSnapshot = "";
+			_savedSettingsSnapshot = "";
 			IsModified = false;
 			IsModeEdition = false;
 			ConnectionSecurity = "Auto";
@@ -188,14 +188,14 @@ namespace Aid4Mail5.ViewModel {
 				//
 
 				// for IsModified ...
-				_trickString += (ServerHost == null ? "" : ServerHost);
-				_trickString += (UserName == null ? "" : UserName);
-				_trickString += (SecuredPassword == null ? "" : SecuredPassword);
-				_trickString += (ServerPort == null ? "" : ServerPort);
-				_trickString += (ConnectionSecurity == null ? "" : ConnectionSecurity);
+				_settingsSnapshot += (ServerHost == null ? "" : ServerHost);
+				_settingsSnapshot += (UserName == null ? "" : UserName);
+				_settingsSnapshot += (SecuredPassword == null ? "" : SecuredPassword);
+				_settingsSnapshot += (ServerPort == null ? "" : ServerPort);
+				_settingsSnapshot += (ConnectionSecurity == null ? "" : ConnectionSecurity);
 				// This snapshot is what SaveIMAPFile compares against to set IsModified.
-				_savTrickString = _trickString;
-				_trickString = "";
+				_savedSettingsSnapshot = _settingsSnapshot;
+				_settingsSnapshot = "";
 			}
 			catch {
 			}
@@ -308,16 +308,16 @@ namespace Aid4Mail5.ViewModel {
 				ini.WriteFile();
 
 				// for IsModified ...
-				_trickString += (ServerHost == null ? "" : ServerHost);
-				_trickString += (UserName == null ? "" : UserName);
+				_settingsSnapshot += (ServerHost == null ? "" : ServerHost);
+				_settingsSnapshot += (UserName == null ? "" : UserName);
 				// This snapshot takes the password argument where the loaded one took
 				// SecuredPassword. IsModified is true whenever the two strings differ.
-				_trickString += (password == null ? "" : password);
-				_trickString += (ServerPort == null ? "" : ServerPort);
-				_trickString += (ConnectionSecurity == null ? "" : ConnectionSecurity);
-				IsModified = _trickString != _savTrickString;
-				_savTrickString = _trickString;
-				_trickString = "";
+				_settingsSnapshot += (password == null ? "" : password);
+				_settingsSnapshot += (ServerPort == null ? "" : ServerPort);
+				_settingsSnapshot += (ConnectionSecurity == null ? "" : ConnectionSecurity);
+				IsModified = _settingsSnapshot != _savedSettingsSnapshot;
+				_savedSettingsSnapshot = _settingsSnapshot;
+				_settingsSnapshot = "";
 			}
 			catch {
 			}

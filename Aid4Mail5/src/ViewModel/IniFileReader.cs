@@ -70,7 +70,7 @@ namespace Aid4Mail5.ViewModel
 			{
 				int separatorIndex = 0;
 				string line = "";
-				string sectionChecked = "";
+				string currentSection = "";
 
 				string key = "";
 				string value = "";
@@ -95,7 +95,7 @@ namespace Aid4Mail5.ViewModel
 						if (line.Substring(0, 1) == "[")
 						{
 							// Drops the first and last characters, so "[Main]" gives "Main".
-							sectionChecked = line.Substring(1, line.Length - 2).Trim();
+							currentSection = line.Substring(1, line.Length - 2).Trim();
 						}
 						else
 						{
@@ -108,7 +108,7 @@ namespace Aid4Mail5.ViewModel
 							{
 								key = line.Substring(0, separatorIndex).Trim();
 								value = line.Substring(separatorIndex + 1, line.Length - separatorIndex - 1).Trim();
-								string fullKey = (sectionChecked + key).ToLower();
+								string fullKey = (currentSection + key).ToLower();
 								// Keeps the first value seen for a key, even if it comes from an
 								// earlier call.
 								if (!_dictionary.ContainsKey(fullKey))
@@ -116,7 +116,7 @@ namespace Aid4Mail5.ViewModel
 									_dictionary.Add(fullKey, value);
 								}
 							}
-							else if (sectionChecked.ToLower() == "filterfolderlist")
+							else if (currentSection.ToLower() == "filterfolderlist")
 							{
 								// In FilterFolderList, any line that is not a key/value pair is
 								// taken as a folder path. The section name is matched
@@ -161,7 +161,7 @@ namespace Aid4Mail5.ViewModel
 				Lines.Clear();
 				List<string> tmpLines = new List<string>();
 
-				string sectionChecked = "";
+				string currentSection = "";
 				//***************************************************************************
 				// Open the INI file
 				tmpLines = File.ReadAllLines(_filePath, encoding).ToList();
@@ -188,9 +188,9 @@ namespace Aid4Mail5.ViewModel
 
 					if (line.Substring(0, 1) == "[")
 					{
-						sectionChecked = line.Substring(1, line.Length - 2).Trim();
+						currentSection = line.Substring(1, line.Length - 2).Trim();
 						// The section name must match exactly, including case.
-						inSection = (sectionChecked == searchedSection);
+						inSection = (currentSection == searchedSection);
 					}
 					else if (inSection)	// Within section already. Just grab all lines
 					{
@@ -240,7 +240,7 @@ namespace Aid4Mail5.ViewModel
 				Lines.Clear();
 				List<string> tmpLines = new List<string>();
 
-				string sectionChecked = "";
+				string currentSection = "";
 
 				string key = "";
 				string value = "";
@@ -267,10 +267,10 @@ namespace Aid4Mail5.ViewModel
 						if (line.Substring(0, 1) == "[")
 						{
 							strippedString = line.Substring(1, line.Length - 2);
-							sectionChecked = strippedString;
+							currentSection = strippedString;
 							// The section name is not trimmed here, so "[ Main ]" only matches "
 							// Main ".
-							inSection = (sectionChecked == searchedSection);
+							inSection = (currentSection == searchedSection);
 						}
 						else if (inSection)
 						{
@@ -285,7 +285,7 @@ namespace Aid4Mail5.ViewModel
 								// Unlike ReadFile and ReadProjectIniFile, values here have their
 								// surrounding quotes removed.
 								value = IniFileIOBase.RemoveQuotes(value);
-								string fullKey = (sectionChecked + key).ToLower();
+								string fullKey = (currentSection + key).ToLower();
 								if (!_dictionary.ContainsKey(fullKey))
 								{
 									_dictionary.Add(fullKey, value);
@@ -322,7 +322,7 @@ namespace Aid4Mail5.ViewModel
 				int i = 0;
 				int separatorIndex = 0;
 				string line = "";
-				string sectionChecked = "";
+				string currentSection = "";
 
 				string key = "";
 				string value = "";
@@ -350,7 +350,7 @@ namespace Aid4Mail5.ViewModel
 							strippedLine = line.TrimEnd();
 							// Takes the length after trimming trailing blanks, so trailing spaces
 							// after "]" are excluded from the name.
-							sectionChecked = line.Substring(1, strippedLine.Length - 2);
+							currentSection = line.Substring(1, strippedLine.Length - 2);
 						}
 						else
 						{
@@ -363,7 +363,7 @@ namespace Aid4Mail5.ViewModel
 								value = line.Substring(separatorIndex + 1, line.Length - separatorIndex - 1);
 								value = value.Trim();
 								value = IniFileIOBase.RemoveQuotes(value);
-								string fullKey = (sectionChecked + key).ToLower();
+								string fullKey = (currentSection + key).ToLower();
 								if (!_dictionary.ContainsKey(fullKey))
 								{
 									_dictionary.Add(fullKey, value);
@@ -435,7 +435,7 @@ namespace Aid4Mail5.ViewModel
 			{
 				int separatorIndex = 0;
 				string line = "";
-				string sectionChecked = "";
+				string currentSection = "";
 
 				string key = "";
 				string value = "";
@@ -472,7 +472,7 @@ namespace Aid4Mail5.ViewModel
 
 					if (line.Substring(0, 1) == "[")
 					{
-						sectionChecked = line.Substring(1, line.Length - 2).Trim();
+						currentSection = line.Substring(1, line.Length - 2).Trim();
 						if (first)
 						{
 							first = false;
@@ -495,7 +495,7 @@ namespace Aid4Mail5.ViewModel
 							key = line.Substring(0, separatorIndex).Trim();
 							// Values are kept with any quotes still in place.
 							value = line.Substring(separatorIndex + 1, line.Length - separatorIndex - 1).Trim();
-							string fullKey = (sectionChecked + key).ToLower();
+							string fullKey = (currentSection + key).ToLower();
 							if (!_dictionary.ContainsKey(fullKey))
 							{
 								_dictionary.Add(fullKey, value);
@@ -545,7 +545,7 @@ namespace Aid4Mail5.ViewModel
 
 				//***************************************************************************
 				// Parse the file
-				string sectionChecked = "";
+				string currentSection = "";
 
 				// Skip comments which start at the beginning of the line and
 				// blank lines, and remove leading/trailing blanks.
@@ -574,10 +574,10 @@ namespace Aid4Mail5.ViewModel
 						if (line2.Substring(0, 1) == "[")
 						{
 							strippedString = line2.TrimEnd();
-							sectionChecked = line2.Substring(1, strippedString.Length - 2);
+							currentSection = line2.Substring(1, strippedString.Length - 2);
 							// Matched case-sensitively, unlike the "filterfolderlist" check in
 							// ReadFile.
-							inFilterFolderList = (sectionChecked == "FilterFolderList");
+							inFilterFolderList = (currentSection == "FilterFolderList");
 						}
 						else
 						{
@@ -593,7 +593,7 @@ namespace Aid4Mail5.ViewModel
 								value = line2.Substring(separatorIndex + 1, line2.Length - separatorIndex - 1);
 								value = value.Trim();
 								value = IniFileIOBase.RemoveQuotes(value);
-								string fullKey = (sectionChecked + key).ToLower();
+								string fullKey = (currentSection + key).ToLower();
 								if (!_dictionary.ContainsKey(fullKey))
 								{
 									_dictionary.Add(fullKey, value);

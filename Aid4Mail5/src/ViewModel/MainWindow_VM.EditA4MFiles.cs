@@ -731,13 +731,13 @@ namespace Aid4Mail5.ViewModel
         {
             // The fields file extension depends on the target mail format, so only lists for that
             // format are shown.
-            string NestingSettingsExtPredicate = A4MFileManager.GetA4MFieldsFileExt(SelectedSession.SessionSettings.TargetMailFormat);
+            string fieldsFileExtPredicate = A4MFileManager.GetA4MFieldsFileExt(SelectedSession.SessionSettings.TargetMailFormat);
             if (SessionSettingsPage != null)
             {
                 System.Windows.Data.CollectionView cv = (System.Windows.Data.CollectionView)System.Windows.Data.CollectionViewSource.GetDefaultView(SessionSettingsPage.cmbxTargetFieldsFileName.ItemsSource);
                 if (cv != null)
                 {
-                    cv.Filter = o => { KeyValuePair<string, string> val = (KeyValuePair<string, string>)o; string key = val.Key; return key == "(None)" || ((key.Contains(NestingSettingsExtPredicate))); };
+                    cv.Filter = o => { KeyValuePair<string, string> val = (KeyValuePair<string, string>)o; string key = val.Key; return key == "(None)" || ((key.Contains(fieldsFileExtPredicate))); };
                     cv.Refresh();
                 }
             }

@@ -406,7 +406,7 @@ namespace Aid4Mail5.ViewModel
 		{
 			MainWindow.Opacity = 0.5;
 
-			bool htmlFileAreAddToDictonary = false;
+			bool fileInstalled = false;
 
 			OpenFileDialog openFileDialog = new()
 			{
@@ -416,14 +416,14 @@ namespace Aid4Mail5.ViewModel
 
 			// Each file type sets its own messages, dialog title, filter and starting folder. Only
 			// the filter extensions limit what can be picked before the content check below.
-			string feedbackAlreadyInstall = "", requestUserToOverwrite = "", feedbackFailureTitle = "";
+			string feedbackAlreadyInstall = "", requestUserToOverwrite = "", feedbackFailureMessage = "";
 			string initialDirectory = "";
 			switch (a4MFileType)
 			{
 				case A4MFileManager.A4MFileType.FilterScript:
 					feedbackAlreadyInstall = App.Localized["msgScriptAlreadyInstalled"] ?? "";
 					requestUserToOverwrite = App.Localized["qstScriptAlreadyExists"] ?? "";
-					feedbackFailureTitle = App.Localized["msgScriptInstallationFailed"] ?? "";
+					feedbackFailureMessage = App.Localized["msgScriptInstallationFailed"] ?? "";
 
 					initialDirectory = App.DocumentsFolderPath;
 					openFileDialog.Title = App.Localized["dlgAddPythonScript"] ?? "";
@@ -433,7 +433,7 @@ namespace Aid4Mail5.ViewModel
 				case A4MFileManager.A4MFileType.ModifierScript:
 					feedbackAlreadyInstall = App.Localized["msgScriptAlreadyInstalled"] ?? "";
 					requestUserToOverwrite = App.Localized["qstScriptAlreadyExists"] ?? "";
-					feedbackFailureTitle = App.Localized["msgScriptInstallationFailed"] ?? "";
+					feedbackFailureMessage = App.Localized["msgScriptInstallationFailed"] ?? "";
 
 					initialDirectory = App.DocumentsFolderPath;
 					openFileDialog.Title = App.Localized["dlgAddPythonScript"] ?? "";
@@ -443,7 +443,7 @@ namespace Aid4Mail5.ViewModel
 				case A4MFileManager.A4MFileType.OAuthToken:
 					feedbackAlreadyInstall = "This token is already installed.";
 					requestUserToOverwrite = "A token with this name already exists." + Environment.NewLine + "Do you want to overwrite it?";
-					feedbackFailureTitle = "The token failed to install.";
+					feedbackFailureMessage = "The token failed to install.";
 
 					initialDirectory = App.DocumentsFolderPath;
 					openFileDialog.Title = App.Localized["dlgImportTokenFile"] ?? "";
@@ -453,7 +453,7 @@ namespace Aid4Mail5.ViewModel
 				case A4MFileManager.A4MFileType.GoogleOAuthToken:
 					feedbackAlreadyInstall = "This token is already installed.";
 					requestUserToOverwrite = "A token with this name already exists." + Environment.NewLine + "Do you want to overwrite it?";
-					feedbackFailureTitle = "The token failed to install.";
+					feedbackFailureMessage = "The token failed to install.";
 
 					initialDirectory = App.DocumentsFolderPath;
 					openFileDialog.Title = App.Localized["dlgImportTokenFile"] ?? "";
@@ -463,7 +463,7 @@ namespace Aid4Mail5.ViewModel
 				case A4MFileManager.A4MFileType.MicrosoftOAuthToken:
 					feedbackAlreadyInstall = "This token is already installed.";
 					requestUserToOverwrite = "A token with this name already exists." + Environment.NewLine + "Do you want to overwrite it?";
-					feedbackFailureTitle = "The token failed to install.";
+					feedbackFailureMessage = "The token failed to install.";
 
 					initialDirectory = App.DocumentsFolderPath;
 					openFileDialog.Title = App.Localized["dlgImportTokenFile"] ?? "";
@@ -473,7 +473,7 @@ namespace Aid4Mail5.ViewModel
 				case A4MFileManager.A4MFileType.ImapFile:
 					feedbackAlreadyInstall = "This configuration is already installed.";
 					requestUserToOverwrite = "A configuration with this name already exists." + Environment.NewLine + "Do you want to overwrite it?";
-					feedbackFailureTitle = "The configuration failed to install.";
+					feedbackFailureMessage = "The configuration failed to install.";
 
 					initialDirectory = App.DocumentsFolderPath;
 					openFileDialog.Title = App.Localized["dlgAddIMAPFile"] ?? "";
@@ -483,7 +483,7 @@ namespace Aid4Mail5.ViewModel
 				case A4MFileManager.A4MFileType.CsvFieldsFile:
 					feedbackAlreadyInstall = "This configuration is already installed.";
 					requestUserToOverwrite = "A configuration with this name already exists." + Environment.NewLine + "Do you want to overwrite it?";
-					feedbackFailureTitle = "The configuration failed to install.";
+					feedbackFailureMessage = "The configuration failed to install.";
 
 					initialDirectory = App.DocumentsFolderPath;
 					openFileDialog.Title = "Import CSV Settings";
@@ -493,7 +493,7 @@ namespace Aid4Mail5.ViewModel
 				case A4MFileManager.A4MFileType.HtmlFieldsFile:
 					feedbackAlreadyInstall = "This configuration is already installed.";
 					requestUserToOverwrite = "A configuration with this name already exists." + Environment.NewLine + "Do you want to overwrite it?";
-					feedbackFailureTitle = "The configuration failed to install.";
+					feedbackFailureMessage = "The configuration failed to install.";
 
 					initialDirectory = App.DocumentsFolderPath;
 					openFileDialog.Title = "Import HTML Settings";
@@ -503,7 +503,7 @@ namespace Aid4Mail5.ViewModel
 				case A4MFileManager.A4MFileType.JsonFieldsFile:
 					feedbackAlreadyInstall = "This configuration is already installed.";
 					requestUserToOverwrite = "A configuration with this name already exists." + Environment.NewLine + "Do you want to overwrite it?";
-					feedbackFailureTitle = "The configuration failed to install.";
+					feedbackFailureMessage = "The configuration failed to install.";
 
 					initialDirectory = App.DocumentsFolderPath;
 					openFileDialog.Title = "Import JSON Settings";
@@ -513,7 +513,7 @@ namespace Aid4Mail5.ViewModel
 				case A4MFileManager.A4MFileType.PdfFieldsFile:
 					feedbackAlreadyInstall = "This configuration is already installed.";
 					requestUserToOverwrite = "A configuration with this name already exists." + Environment.NewLine + "Do you want to overwrite it?";
-					feedbackFailureTitle = "The configuration failed to install.";
+					feedbackFailureMessage = "The configuration failed to install.";
 
 					initialDirectory = App.DocumentsFolderPath;
 					openFileDialog.Title = "Import PDF Settings";
@@ -523,7 +523,7 @@ namespace Aid4Mail5.ViewModel
 				case A4MFileManager.A4MFileType.TextFieldsFile:
 					feedbackAlreadyInstall = "This configuration is already installed.";
 					requestUserToOverwrite = "A configuration with this name already exists." + Environment.NewLine + "Do you want to overwrite it?";
-					feedbackFailureTitle = "The configuration failed to install.";
+					feedbackFailureMessage = "The configuration failed to install.";
 
 					initialDirectory = App.DocumentsFolderPath;
 					openFileDialog.Title = "Import Text Settings";
@@ -533,7 +533,7 @@ namespace Aid4Mail5.ViewModel
 				case A4MFileManager.A4MFileType.TsvFieldsFile:
 					feedbackAlreadyInstall = "This configuration is already installed.";
 					requestUserToOverwrite = "A configuration with this name already exists." + Environment.NewLine + "Do you want to overwrite it?";
-					feedbackFailureTitle = "The configuration failed to install.";
+					feedbackFailureMessage = "The configuration failed to install.";
 
 					openFileDialog.Title = "Import TSV Settings";
 					openFileDialog.Filter = "TSV Settings (*" + A4MFileManager.TsvFieldsFileExt
@@ -542,7 +542,7 @@ namespace Aid4Mail5.ViewModel
 				case A4MFileManager.A4MFileType.XmlFieldsFile:
 					feedbackAlreadyInstall = "This configuration is already installed.";
 					requestUserToOverwrite = "A configuration with this name already exists." + Environment.NewLine + "Do you want to overwrite it?";
-					feedbackFailureTitle = "The configuration failed to install.";
+					feedbackFailureMessage = "The configuration failed to install.";
 
 					initialDirectory = App.DocumentsFolderPath;
 					openFileDialog.Title = "Import XML Settings";
@@ -552,7 +552,7 @@ namespace Aid4Mail5.ViewModel
 				case A4MFileManager.A4MFileType.StemmingFile:
 					feedbackAlreadyInstall = "This file is already installed.";
 					requestUserToOverwrite = "A file with this name already exists." + Environment.NewLine + "Do you want to overwrite it?";
-					feedbackFailureTitle = "The file failed to install.";
+					feedbackFailureMessage = "The file failed to install.";
 
 					initialDirectory = App.DownloadsFolderPath;
 					openFileDialog.Title = "Import Stemming Dictionary";
@@ -561,7 +561,7 @@ namespace Aid4Mail5.ViewModel
 				case A4MFileManager.A4MFileType.TokenizationFile:
 					feedbackAlreadyInstall = "This file is already installed.";
 					requestUserToOverwrite = "A file with this name already exists." + Environment.NewLine + "Do you want to overwrite it?";
-					feedbackFailureTitle = "The file failed to install.";
+					feedbackFailureMessage = "The file failed to install.";
 
 					initialDirectory = App.ProjectsFolderPath;
 					openFileDialog.Title = "Import Tokenization File";
@@ -570,7 +570,7 @@ namespace Aid4Mail5.ViewModel
 				case A4MFileManager.A4MFileType.SearchListFile:
 					feedbackAlreadyInstall = "This file is already installed.";
 					requestUserToOverwrite = "A file with this name already exists." + Environment.NewLine + "Do you want to overwrite it?";
-					feedbackFailureTitle = "The file failed to install.";
+					feedbackFailureMessage = "The file failed to install.";
 					initialDirectory = App.ProjectsFolderPath;
 					openFileDialog.Title = "Import Search List File";
 					openFileDialog.Filter = "Search List File (*.txt) | *.txt";
@@ -578,7 +578,7 @@ namespace Aid4Mail5.ViewModel
 				default:
 					feedbackAlreadyInstall = "This file is already installed.";
 					requestUserToOverwrite = "A file with this name already exists." + Environment.NewLine + "Do you want to overwrite it?";
-					feedbackFailureTitle = "The file failed to install.";
+					feedbackFailureMessage = "The file failed to install.";
 
 					initialDirectory = App.DocumentsFolderPath;
 					openFileDialog.Title = "Import File";
@@ -600,7 +600,7 @@ namespace Aid4Mail5.ViewModel
 						MessageBoxDlgButtons.OK,
 						System.Drawing.SystemIcons.Warning);
 					MainWindow.Opacity = 1;
-					return htmlFileAreAddToDictonary;
+					return fileInstalled;
 				}
 
 				// Check if token already exists in the template folder
@@ -647,8 +647,8 @@ namespace Aid4Mail5.ViewModel
 					// the method returns false without an error message.
 					if (replaceFile)
 					{
-						htmlFileAreAddToDictonary = A4MFileManager.InstallA4MFile(srcFilePath, dstFilePath, a4MFileType);
-						if (htmlFileAreAddToDictonary)
+						fileInstalled = A4MFileManager.InstallA4MFile(srcFilePath, dstFilePath, a4MFileType);
+						if (fileInstalled)
 						{
 							// After a successful install the new file becomes the selection of the
 							// matching setting, using only the file name because lookups resolve
@@ -692,14 +692,14 @@ namespace Aid4Mail5.ViewModel
 						else
 						{
 							// Signal the user the token cannot be installed
-							_ = MainWindow.ShowMessage(feedbackFailureTitle, openFileDialog.Title,
+							_ = MainWindow.ShowMessage(feedbackFailureMessage, openFileDialog.Title,
 								MessageBoxDlgButtons.OK, System.Drawing.SystemIcons.Error);
 						}
 					}
 				}
 			}
 			MainWindow.Opacity = 1;
-			return htmlFileAreAddToDictonary;
+			return fileInstalled;
 		}
 	}
 }

@@ -734,7 +734,7 @@ namespace Aid4Mail5.ViewModel
 				// This is taken before mailLocation is replaced below, so it is the last segment
 				// of the caller's path. For example, "D:\Out\Box.pst" gives "Box.pst", and with no
 				// argument it is "".
-				var sessionName = Path.GetFileName(mailLocation);
+				var initialFileName = Path.GetFileName(mailLocation);
 
 				var initialTargetMailLocation = Aid4MailSettings_VM.Get().GetLastTargetMailLocationFromFormat(SelectedSession.SessionSettings.TargetMailFormat);
 
@@ -787,7 +787,7 @@ namespace Aid4Mail5.ViewModel
 						OverwritePrompt = false,
 						Filter = MailFormatHelper.GetDialogFilter(SelectedSession.SessionSettings.TargetMailFormat),
 						InitialDirectory = mailLocation,
-						FileName = sessionName,
+						FileName = initialFileName,
 
 					};
 

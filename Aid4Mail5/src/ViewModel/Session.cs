@@ -195,11 +195,11 @@ namespace Aid4Mail5.ViewModel
 									true); // Create folder for source PST files
 							}   
 						}
-						catch (ExceptionEx exeptionEx)
+						catch (ExceptionEx exceptionEx)
 						{
 							// A console failure is reported through the exit code; any nonzero
 							// code leads to the generic error message below.
-							ExitCode = exeptionEx.ExitCode;
+							ExitCode = exceptionEx.ExitCode;
 						}
 
 						// On cancellation the loading message, cursor, counter and links are
@@ -789,9 +789,9 @@ namespace Aid4Mail5.ViewModel
 								   false); // Do not create dir for PST files
 							}
 						}
-						catch (ExceptionEx exeptionEx)
+						catch (ExceptionEx exceptionEx)
 						{
-							ExitCode = exeptionEx.ExitCode;
+							ExitCode = exceptionEx.ExitCode;
 						}
 
 						// This cancellation path leaves the cursor and loading message as they are

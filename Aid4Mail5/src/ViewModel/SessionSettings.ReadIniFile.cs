@@ -217,7 +217,7 @@ namespace Aid4Mail5.ViewModel
 
                 // ImapConfig=Imap-GMail.json
 
-                bool IsSentAt = false;
+                bool fileFound = false;
                 try
                 {
                     // Only the file name is kept, and it must be a known IMAP config file; a
@@ -229,13 +229,13 @@ namespace Aid4Mail5.ViewModel
                         if (_session.MainWindow_VM.A4MFileManager.SourceImapFileDictionary.ContainsKey(FileName))
                         {
                             SourceImapFullFileName = FileName;
-                            IsSentAt = true;
+                            fileFound = true;
                         }
                     }
                 }
                 catch (Exception) { }
 
-                if (!IsSentAt)
+                if (!fileFound)
                 {
                     SourceImapFullFileName = "(None)";
                 }
@@ -734,7 +734,7 @@ namespace Aid4Mail5.ViewModel
                     SearchFileMetadata = b;
                 }
 
-                IsSentAt = false;
+                fileFound = false;
                 try
                 {
                     if (ifr.Read("Filter", "Script", out value) && value != "")
@@ -751,13 +751,13 @@ namespace Aid4Mail5.ViewModel
                         if (_session.MainWindow_VM.A4MFileManager.FilterScriptDictionary.ContainsKey(FileName))
                         {
                             ScriptFileFullName = FileName;
-                            IsSentAt = true;
+                            fileFound = true;
                         }
                     }
                 }
                 catch (Exception) { }
 
-                if (!IsSentAt)
+                if (!fileFound)
                 {
                     ScriptFileFullName = "(None)";
                 }
@@ -840,7 +840,7 @@ namespace Aid4Mail5.ViewModel
                     FileNameTemplate = value;
                 }
 
-                IsSentAt = false;
+                fileFound = false;
                 try
                 {
                     if (ifr.Read("Modify", "Script", out value) && value != "")
@@ -857,13 +857,13 @@ namespace Aid4Mail5.ViewModel
                         if (_session.MainWindow_VM.A4MFileManager.ModifierScriptDictionary.ContainsKey(FileName))
                         {
                             ModifierScriptFullName = FileName;
-                            IsSentAt = true;
+                            fileFound = true;
                         }
                     }
                 }
                 catch (Exception) { }
 
-                if (!IsSentAt)
+                if (!fileFound)
                 {
                     ModifierScriptFullName = "(None)";
                 }
@@ -986,7 +986,7 @@ namespace Aid4Mail5.ViewModel
 
                 //  ImapConfig=Imap-GMail.json
 
-                IsSentAt = false;
+                fileFound = false;
                 try
                 {
                     if (ifr.Read("Target", "ImapConfig", out value) && value != "")
@@ -996,13 +996,13 @@ namespace Aid4Mail5.ViewModel
                         if (_session.MainWindow_VM.A4MFileManager.TargetImapFileDictionary.ContainsKey(FileName))
                         {
                             TargetImapFullFileName = FileName;
-                            IsSentAt = true;
+                            fileFound = true;
                         }
                     }
                 }
                 catch (Exception) { }
 
-                if (!IsSentAt)
+                if (!fileFound)
                 {
                     TargetImapFullFileName = "(None)";
                 }
@@ -1012,7 +1012,7 @@ namespace Aid4Mail5.ViewModel
 
                 // AuthTokenFile=OAuth-Access_tokens-Outlook365.txt
 
-                IsSentAt = false;
+                fileFound = false;
                 try
                 {
                     if (ifr.Read("Target", "AuthTokenFile", out value) && value != "")
@@ -1025,20 +1025,20 @@ namespace Aid4Mail5.ViewModel
                             A4MFileManager.GetOAuthTokenType(FileName) == A4MFileManager.GetA4MFileTypeFromMailFormat(TargetMailFormat))
                         {
                             TargetOAuthTokenFullFileName = FileName;
-                            IsSentAt = true;
+                            fileFound = true;
                         }
                     }
                 }
                 catch (Exception) { }
 
-                if (!IsSentAt)
+                if (!fileFound)
                 {
                     TargetOAuthTokenFullFileName = "(None)";
                 }
 
                 // FieldsFileName=Fields-CrossTenantMigration.json
 
-                IsSentAt = false;
+                fileFound = false;
                 try
                 {
                     if (ifr.Read("Target", "FieldsFileName", out value) && value != "")
@@ -1053,7 +1053,7 @@ namespace Aid4Mail5.ViewModel
                         if (File.Exists($@"{App.UserTemplatesFolderPath}{Path.DirectorySeparatorChar}{App.FieldsFolderName}{Path.DirectorySeparatorChar}{FileName}"))
                         {
                             FieldsFileFullName = FileName;
-                            IsSentAt = true;
+                            fileFound = true;
                         }
                         else
                         {
@@ -1061,14 +1061,14 @@ namespace Aid4Mail5.ViewModel
                             if (File.Exists($@"{App.TemplatesFolderPath}{Path.DirectorySeparatorChar}{App.FieldsFolderName}{Path.DirectorySeparatorChar}{FileName}"))
                             {
                                 FieldsFileFullName = FileName;
-                                IsSentAt = true;
+                                fileFound = true;
                             }
                         }
                     }
                 }
                 catch (Exception) { }
 
-                if (!IsSentAt)
+                if (!fileFound)
                 {
                     FieldsFileFullName = "(None)";
                 }
