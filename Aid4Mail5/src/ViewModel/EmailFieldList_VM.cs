@@ -194,33 +194,24 @@ namespace Aid4Mail5.ViewModel
         {
             string ext = _mainWindow_VM.A4MFileManager.GetA4MFieldsFileExt(_mainWindow_VM.SelectedSession.SessionSettings.TargetMailFormat);
 
-            try
+            // Set before writing, so it keeps the attempted path even if writing then fails.
+            EmailFieldListFilePath = App.UserTemplatesFolderPath + System.IO.Path.DirectorySeparatorChar + App.FieldsFolderName + System.IO.Path.DirectorySeparatorChar + name + ext;
+
+            IniFileWriter iniFileWriter = new IniFileWriter(EmailFieldListFilePath);
+
+            iniFileWriter.AddSectionWithoutNewLine("Info");
+            iniFileWriter.AddLine("Description", description);
+
+            iniFileWriter.AddSection("Fields");
+
+            for (int i = 0; i < selectedEmailFields.Count; ++i)
             {
-
-                // Set before writing, so it keeps the attempted path even if writing then fails.
-                EmailFieldListFilePath = App.UserTemplatesFolderPath + System.IO.Path.DirectorySeparatorChar + App.FieldsFolderName + System.IO.Path.DirectorySeparatorChar + name + ext;
-
-                IniFileWriter iniFileWriter = new IniFileWriter(EmailFieldListFilePath);
-
-                iniFileWriter.AddSectionWithoutNewLine("Info");
-                iniFileWriter.AddLine("Description", description);
-
-                iniFileWriter.AddSection("Fields");
-
-                for (int i = 0; i < selectedEmailFields.Count; ++i)
-                {
-                    iniFileWriter.AddLine(selectedEmailFields[i]);
-                }
-
-                if (iniFileWriter.WriteFile() != 0)
-                {
-                    throw new System.IO.IOException();
-                }
-
+                iniFileWriter.AddLine(selectedEmailFields[i]);
             }
-            catch (Exception)
+
+            if (iniFileWriter.WriteFile() != 0)
             {
-                throw;
+                throw new System.IO.IOException();
             }
         }
 
