@@ -600,8 +600,9 @@ namespace Aid4Mail5.ViewModel
                         {
                             // Per-format rule: a key that does not exist yet is inserted only when
                             // its path is non-empty. An existing key takes the current path and is
-                            // marked SKIP when it is empty. The key is "ui-source." plus the lowercased enum name,
-                            // and the written name is the enum name itself. For example,
+                            // marked SKIP when it is empty. The key is "ui-source." plus the
+                            // lowercased enum name, and the written name is the enum name itself.
+                            // For example,
                             // MailFormat.Mbox gives the key "ui-source.mbox" and the name "Mbox".
                             // ReadGuiIniFile reads it back by MailFormat.Mbox.ToString().
                             if (Aid4MailSettings_VM.Get().LastSourceMailLocation_DBX != "")

@@ -25,8 +25,8 @@ namespace Aid4Mail5.ViewModel {
 
 		/// <summary>
 		/// _settingsSnapshot is filled only during load or save and then emptied;
-		/// _savedSettingsSnapshot keeps the last snapshot. Example: host "h", user "u", empty password, port "993", security
-		/// "Auto" give "hu993Auto".
+		/// _savedSettingsSnapshot keeps the last snapshot. Example: host "h", user "u", empty
+		/// password, port "993", security "Auto" give "hu993Auto".
 		/// </summary>
 		private string _settingsSnapshot = null;
 		private string _savedSettingsSnapshot = null;
