@@ -59,7 +59,7 @@ namespace Aid4Mail5.View
                         }
                         else
                         {
-                            BindingOperations.GetBindingExpression(cbxSourceImapAddress, ComboBox.SelectedValueProperty).UpdateSource();
+                            BindingOperations.GetBindingExpression(cbxTargetImapAddress, ComboBox.SelectedValueProperty).UpdateSource();
                         }
 
                         _mainWindow_VM.SelectedSession.Update_EditTargetImapTokenFileLink();
