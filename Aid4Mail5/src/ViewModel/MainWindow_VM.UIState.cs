@@ -980,7 +980,7 @@ namespace Aid4Mail5.ViewModel
 
                 return (SelectedSession.SessionSettings.TargetOAuthTokenFullFileName != "(None)"
                     && MailFormatHelper.AcceptsDelegateAddress(SelectedSession.SessionSettings.TargetMailFormat)
-                    && A4MLicense.CanShowSourceDelegateSection);
+                    && A4MLicense.CanShowTargetDelegateSection);
             }
         }
 
