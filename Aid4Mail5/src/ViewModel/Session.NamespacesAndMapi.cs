@@ -640,7 +640,7 @@ namespace Aid4Mail5.ViewModel
         public void InitSourceMapiStores(string mapiStore)
         {
             SourceMapiStores = new List<string>() { App.Localized["strDefaultMapiStore"] ?? "" };
-            if (mapiStore != (App.Localized["strDefaultMapiProfile"] ?? ""))
+            if (mapiStore != (App.Localized["strDefaultMapiStore"] ?? ""))
                 SourceMapiStores.Add(mapiStore);
             IsSourceMapiStoresLoaded = false;
 
