@@ -310,9 +310,8 @@ namespace Aid4Mail5.ViewModel {
 				// for IsModified ...
 				_settingsSnapshot += (ServerHost == null ? "" : ServerHost);
 				_settingsSnapshot += (UserName == null ? "" : UserName);
-				// This snapshot takes the password argument where the loaded one took
-				// SecuredPassword. IsModified is true whenever the two strings differ.
-				_settingsSnapshot += (password == null ? "" : password);
+				// Like the loaded snapshot, it takes SecuredPassword: the typed password or the kept one.
+				_settingsSnapshot += (SecuredPassword == null ? "" : SecuredPassword);
 				_settingsSnapshot += (ServerPort == null ? "" : ServerPort);
 				_settingsSnapshot += (ConnectionSecurity == null ? "" : ConnectionSecurity);
 				IsModified = _settingsSnapshot != _savedSettingsSnapshot;
