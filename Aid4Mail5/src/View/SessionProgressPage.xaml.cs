@@ -144,7 +144,7 @@ namespace Aid4Mail5.View
 
                     try
                     {
-                        System.Diagnostics.Process.Start(locationPath);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(locationPath) { UseShellExecute = true });
                     }
                     catch (Exception ex)
                     {
@@ -220,7 +220,7 @@ namespace Aid4Mail5.View
 
                     try
                     {
-                        System.Diagnostics.Process.Start(locationPath);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(locationPath) { UseShellExecute = true });
                     }
                     catch (Exception ex)
                     {

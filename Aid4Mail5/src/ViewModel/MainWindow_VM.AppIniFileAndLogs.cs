@@ -744,6 +744,7 @@ namespace Aid4Mail5.ViewModel
             {
                 qProcess.StartInfo.FileName = filePath;
                 qProcess.StartInfo.Verb = "Open";
+                qProcess.StartInfo.UseShellExecute = true;
                 qProcess.StartInfo.CreateNoWindow = true;
                 qProcess.Start();
             }
@@ -944,6 +945,7 @@ namespace Aid4Mail5.ViewModel
             {
                 qProcess.StartInfo.FileName = SelectedSession.ErrorLogFilePath;
                 qProcess.StartInfo.Verb = "Open";
+                qProcess.StartInfo.UseShellExecute = true;
                 qProcess.StartInfo.CreateNoWindow = true;
                 qProcess.Start();
             }

@@ -434,7 +434,7 @@ namespace Aid4Mail5.ViewModel
 						SelectedSession.ManageFolderTree.Export(SelectedSession.SourceFolderTreeView, SelectedSession.CounterFolderTreeItems, SelectedSession.HideEmptyFolders,  exportLocation);
 						// Opening the exported file by path hands it to the program associated
 						// with .txt.
-						Process.Start(exportLocation);
+						Process.Start(new ProcessStartInfo(exportLocation) { UseShellExecute = true });
  					}
 				}
 
