@@ -535,6 +535,7 @@ namespace Aid4Mail5.ViewModel
 					requestUserToOverwrite = "A configuration with this name already exists." + Environment.NewLine + "Do you want to overwrite it?";
 					feedbackFailureMessage = "The configuration failed to install.";
 
+					initialDirectory = App.DocumentsFolderPath;
 					openFileDialog.Title = "Import TSV Settings";
 					openFileDialog.Filter = "TSV Settings (*" + A4MFileManager.TsvFieldsFileExt
 						+ ") | *" + A4MFileManager.TsvFieldsFileExt;
