@@ -260,6 +260,7 @@ public class BridgeTests : IDisposable
         Assert.Equal("BAD OBridge command lines can only have 1 parameter", bridge.Ask("folder select In box"));
         Assert.Equal("BAD disk is not a valid command-line object", bridge.Ask("disk open"));
         Assert.Equal("BAD shred is not a valid File command", bridge.Ask("file shred"));
+        Assert.Equal("BAD x is not a valid File command", bridge.Ask("file x"));
         Assert.Equal("BAD Command lines must have an ID, Object and Command", bridge.Ask("file"));
         Assert.Equal("OK", bridge.Ask("file close \"\""));
         bridge.WriteLine("");

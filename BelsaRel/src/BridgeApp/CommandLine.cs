@@ -105,6 +105,11 @@ namespace BelsaRel.BridgeApp
                             this.ParseParameters(parameters);
                             break;
                         }
+                        // A one-character last token ends where it starts.
+                        if (lastChar)
+                        {
+                            this.SetMandatoryToken(this.Content.Substring(firstCharIndex));
+                        }
                     }
                 }
                 this.IsParsed = true;
