@@ -57,8 +57,9 @@ namespace Aid4Mail5.View
             if (_imapEditor_VM.IsModeEdition && !String.Equals(_savEmailAddress, _imapEditor_VM.EmailAddress, StringComparison.OrdinalIgnoreCase))
                 _imapEditor_VM.IMAPFileToDelete = App.ImapFilesFolderPath + Path.DirectorySeparatorChar + _savEmailAddress + App.ImapIniExt;
             _imapEditor_VM.ImapFileNameWithoutExtension = _imapEditor_VM.EmailAddress;
-            _imapEditor_VM.SaveIMAPFile(pwdPassword.Password);
-            DialogResult = true;
+            // A failed save closes without accepting, so the caller neither deletes the old file
+            // nor lists the new one.
+            DialogResult = _imapEditor_VM.SaveIMAPFile(pwdPassword.Password);
         }
     }
 }

@@ -227,9 +227,9 @@ namespace Aid4Mail5.ViewModel {
 
 		/// <summary>
 		/// Writes to App.ImapFilesFolderPath\EmailAddress + App.ImapIniExt. An empty password keeps
-		/// the current SecuredPassword. Failures are swallowed and leave IsModified false.
+		/// the current SecuredPassword. A failure is shown, leaves IsModified false and returns false.
 		/// </summary>
-		public void SaveIMAPFile(string password = "") {    // save settings in imap settings file named after the email address
+		public bool SaveIMAPFile(string password = "") {    // save settings in imap settings file named after the email address
 			IsModified = false;
 			try {
                 LastImapFilePath = App.ImapFilesFolderPath + "\\" + EmailAddress + App.ImapIniExt;
@@ -305,7 +305,8 @@ namespace Aid4Mail5.ViewModel {
 				//
 				// end of note
 				//
-				ini.WriteFile();
+				if (ini.WriteFile() != 0)
+					throw new IOException();
 
 				// for IsModified ...
 				_settingsSnapshot += (ServerHost == null ? "" : ServerHost);
@@ -317,8 +318,11 @@ namespace Aid4Mail5.ViewModel {
 				IsModified = _settingsSnapshot != _savedSettingsSnapshot;
 				_savedSettingsSnapshot = _settingsSnapshot;
 				_settingsSnapshot = "";
+				return true;
 			}
-			catch {
+			catch (Exception ex) {
+				MainWindow_VM.Get().MainWindow.ShowMessage(ex.Message, App.Aid4Mail, MessageBoxDlgButtons.OK, System.Drawing.SystemIcons.Error);
+				return false;
 			}
 		}
 
