@@ -64,8 +64,9 @@ namespace Aid4Mail5.View
             {
                 _proxy_VM.Server = textboxServer.Text;
                 _proxy_VM.Port = textboxPort.Text;
-                // Loaded gives the combo a selection, "(None)" for no protocol.
-                _proxy_VM.Protocol = cmbxProtocol.SelectedValue.ToString();
+                // Loaded selects the stored protocol, "(None)" for none; one the combo does not
+                // list leaves no selection and is kept.
+                _proxy_VM.Protocol = cmbxProtocol.SelectedValue?.ToString() ?? _proxy_VM.Protocol;
                 _proxy_VM.UserName = textboxUsername.Text;
                 _proxy_VM.Password = passwordbox.Password;
             }
@@ -184,7 +185,7 @@ namespace Aid4Mail5.View
         void CmbxProtocol_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             // Captured on mouse down, before the drop-down changes the selection.
-            _savLocalProtocol = cmbxProtocol.SelectedValue.ToString();
+            _savLocalProtocol = cmbxProtocol.SelectedValue?.ToString();
         }
 
         // When two proxy protocols have default services with different ports, this method detects the change of proxy protocol and loads automatically the corresponding default port number
